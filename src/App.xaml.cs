@@ -197,7 +197,7 @@ namespace torneTec.SetupGen.MasterSetup
                     ProgressDialog = new ProgressDlg();
                     ProgressDialog.Visibility = Visibility.Hidden;
                     SetNotifyIcon();
-                    if (!CommandParameters.MsCmdLineStates.Unattended)
+                    if (!Core.CommandParameters.MsCmdLineStates.Unattended)
                     {
                         // Interactive runs need a desktop of at least 1024 x 768. A desktop of
                         // 1280 x 720 fails the height check and exits with 1.
@@ -207,7 +207,7 @@ namespace torneTec.SetupGen.MasterSetup
                             DsErrorState.IncrementErrorCount();
                             string errMsg = string.Format(MyResources.Screen_resolution_to_small, DialogConnector.Obj.ItemNamePlural);
                             Logger.Instance.LogErrorMessage(errMsg);
-                            if (!CommandParameters.MsCmdLineStates.Unattended)
+                            if (!Core.CommandParameters.MsCmdLineStates.Unattended)
                             {
                                 if (Dispatcher.Thread.Equals(Thread.CurrentThread))
                                 {
@@ -237,7 +237,7 @@ namespace torneTec.SetupGen.MasterSetup
                         // ShowProgress was requested on the command line.
                         if (ProgressDialog != null)
                         {
-                            if (CommandParameters.MsCmdLineStates.ShowProgress)
+                            if (Core.CommandParameters.MsCmdLineStates.ShowProgress)
                             {
                                 ProgressDialog.Visibility = Visibility.Visible;
                                 ProgressDialog.Activate();
@@ -276,7 +276,7 @@ namespace torneTec.SetupGen.MasterSetup
                             // ignored. OK ends the application with exit code 0.
                             if (dres != MessageBoxResult.OK)
                             {
-                                CommandParameters.MsCmdLineStates.Ignorependingreboot = true;
+                                Core.CommandParameters.MsCmdLineStates.Ignorependingreboot = true;
                                 Logger.Instance.LogInfoMessage(MyResources.User_Ignores_Pending_Restart);
                             }
                             else
@@ -295,7 +295,7 @@ namespace torneTec.SetupGen.MasterSetup
                         string errMsg = string.IsNullOrEmpty(DsErrorState.Message) ? MyResources.OnStartup_Errors_ln : DsErrorState.Message;
                         DsErrorState.ClearMessage();
                         DsErrorState.IncrementErrorCount(); // we need to increment the error state counter once more
-                        if (!CommandParameters.MsCmdLineStates.Unattended)
+                        if (!Core.CommandParameters.MsCmdLineStates.Unattended)
                         {
                             Dispatcher.Invoke(() =>
                                               {
@@ -316,7 +316,7 @@ namespace torneTec.SetupGen.MasterSetup
                     // Unattended runs start the sequence directly from this task and shut down
                     // with the current result right after Start returns. Interactive runs leave
                     // shutdown to the UI.
-                    if (CommandParameters.MsCmdLineStates.Unattended)
+                    if (Core.CommandParameters.MsCmdLineStates.Unattended)
                     {
                         DialogConnector.Obj.Start();
                         ShutdownMs(MsResult);
@@ -341,7 +341,7 @@ namespace torneTec.SetupGen.MasterSetup
                         Helper.LogFiles.FallBackLogger.LogPlainText(String.Format(MyResources.OnStartup_Errors + " " + DsBasicInformation.CurrentLogPath));                
                     }
                  
-                if (!CommandParameters.MsCmdLineStates.Unattended)
+                if (!Core.CommandParameters.MsCmdLineStates.Unattended)
                 {
                     if (Dispatcher.Thread.Equals(Thread.CurrentThread))
                     {
@@ -414,7 +414,7 @@ namespace torneTec.SetupGen.MasterSetup
                 // address it as MenuItems[0].
                 ctxm.MenuItems.Add(MyResources.Abort, Obj.OnNotifyIconAbortClick);
                 NotifyIcon.ContextMenu = ctxm;
-                if (CommandParameters.MsCmdLineStates.Unattended)
+                if (Core.CommandParameters.MsCmdLineStates.Unattended)
                 {
                     // In unattended runs Abort starts disabled until OnDisableAbort enables it.
                     NotifyIcon.ContextMenu.MenuItems[0].Enabled = false;
@@ -438,7 +438,7 @@ namespace torneTec.SetupGen.MasterSetup
                         }
                     };
                 }
-                if (!CommandParameters.MsCmdLineStates.Unattended)
+                if (!Core.CommandParameters.MsCmdLineStates.Unattended)
                 {
                     //Wire-up an event that shows the main window when it's double-clicked
                     NotifyIcon.DoubleClick += (s, a) =>
@@ -542,7 +542,7 @@ namespace torneTec.SetupGen.MasterSetup
             else
             {
                 CloseButtonCommand closeButtonCommand =
-                  new CloseButtonCommand(DialogConnector.Obj.InstallationStarted, CommandParameters.MsCmdLineStates.Unattended);
+                  new CloseButtonCommand(DialogConnector.Obj.InstallationStarted, Core.CommandParameters.MsCmdLineStates.Unattended);
                 closeButtonCommand.Execute(null);
             }
         }
@@ -617,12 +617,12 @@ namespace torneTec.SetupGen.MasterSetup
             }
             // The progress file is written only when a path was given, and it is held to the same
             // no-going-back rule as the tooltip.
-            if (!string.IsNullOrWhiteSpace(CommandParameters.MsCmdLineStates.ProgressFile))
+            if (!string.IsNullOrWhiteSpace(Core.CommandParameters.MsCmdLineStates.ProgressFile))
             {
                 ProgressState progressState = (ProgressState)e.Value;
                 if (progressState.StatusProgressValue >= MsProgress.CurrentOverAllProgress)
                 {
-                    Helper.LogFiles.ProgressLog.WriteProgressLogFile(CommandParameters.MsCmdLineStates.ProgressFile,
+                    Helper.LogFiles.ProgressLog.WriteProgressLogFile(Core.CommandParameters.MsCmdLineStates.ProgressFile,
                         progressState);
                 }
             }

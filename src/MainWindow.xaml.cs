@@ -241,7 +241,7 @@ namespace torneTec.SetupGen.MasterSetup
 			try
 			{
 				// Show modern dialog and main window, if command line parameter /unattended is not set
-				if (!CommandParameters.MsCmdLineStates.Unattended)
+				if (!Core.CommandParameters.MsCmdLineStates.Unattended)
 				{
 					DsModernDialog.Visible = true;
 					DsModernDialog.Visible = true;
@@ -504,7 +504,7 @@ namespace torneTec.SetupGen.MasterSetup
 			vm.__LeftBarTitle = @"SETUP";
 
 			// Configonly is not a specified mode to be placed into dialogconnector
-			if (CommandParameters.MsCmdLineStates.Configonly)
+			if (Core.CommandParameters.MsCmdLineStates.Configonly)
 			{
 				vm.__ReleaseMode = InstallModeEnum.Configure.ToString();
 				vm.__LeftBarTitle = @"CONFIGURE";

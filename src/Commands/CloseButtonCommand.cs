@@ -111,8 +111,8 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                         if (MainWindow.CloseButton != null)
                             MainWindow.CloseButton.IsEnabled = false;
 
-                        if (Install.BtnAbort != null)
-                            Install.BtnAbort.IsEnabled = false;
+                        if (Content.Release.Install.BtnAbort != null)
+                            Content.Release.Install.BtnAbort.IsEnabled = false;
 
                         if (Release.Obj != null)
                         {

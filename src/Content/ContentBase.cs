@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using FirstFloor.ModernUI.Windows.Navigation;
+using FirstFloor.ModernUI.Windows;
 using torneTec.SetupGen.Logging;
 using torneTec.SetupGen.MasterSetup.Base.Enums;
 using torneTec.SetupGen.MasterSetup.Base.Events;
@@ -17,13 +18,13 @@ namespace torneTec.SetupGen.MasterSetup.Content
 	/// <summary>
 	/// Basic element type for page navigation
 	/// </summary>
-	public abstract class ContentBase : UserControl
+	public abstract class ContentBase : UserControl, IContent
 	{
 		/// <summary>
 		/// Allows for activities when navigating within the current fragment.
 		/// </summary>
 		/// <param name="e">The fragment navigation arguments.</param>
-		public void OnFragmentNavigation(FragmentNavigationEventArgs e)
+		public virtual void OnFragmentNavigation(FragmentNavigationEventArgs e)
 		{
 		}
 
@@ -31,7 +32,7 @@ namespace torneTec.SetupGen.MasterSetup.Content
 		/// Called when the fragment has been (navigated) away from.
 		/// </summary>
 		/// <param name="e">The navigation arguments.</param>
-		public void OnNavigatedFrom(NavigationEventArgs e)
+		public virtual void OnNavigatedFrom(NavigationEventArgs e)
 		{
 		}
 
@@ -39,7 +40,7 @@ namespace torneTec.SetupGen.MasterSetup.Content
 		/// Called when the fragment is navigating away.
 		/// </summary>
 		/// <param name="e">The navigation cancelation arguments, to enable navigation cancelation.</param>
-		public void OnNavigatingFrom(NavigatingCancelEventArgs e)
+		public virtual void OnNavigatingFrom(NavigatingCancelEventArgs e)
 		{
 		}
 
@@ -48,7 +49,7 @@ namespace torneTec.SetupGen.MasterSetup.Content
 		/// </summary>
 		/// <param name="e">The navigation event arguments.</param>
 		/// <inheritdoc />
-		public void OnNavigatedTo(NavigationEventArgs e)
+		public virtual void OnNavigatedTo(NavigationEventArgs e)
 		{
 			Logger.Instance.LogTraceMessage(Properties.Resources.Navigate_to_UI_element, this.GetType().Name);
 			BaseViewModel tmpViewModel = this.DataContext as BaseViewModel;

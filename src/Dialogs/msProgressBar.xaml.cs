@@ -35,7 +35,7 @@ namespace torneTec.SetupGen.MasterSetup.Dialogs
 			// thread, either directly or through Dispatcher.Invoke.
 			if (this.Dispatcher.Thread.Equals(Thread.CurrentThread))
 			{
-				ProgressHelper.ProgressState state = (ProgressHelper.ProgressState)e.Value;
+				Helper.ProgressHelper.ProgressState state = (Helper.ProgressHelper.ProgressState)e.Value;
 				try
 				{
 					// Progress only moves forward: a lower value, such as 40 arriving after 55, is
@@ -66,7 +66,7 @@ namespace torneTec.SetupGen.MasterSetup.Dialogs
 				// updated.
 				this.Dispatcher.Invoke(() =>
 				{
-					ProgressHelper.ProgressState state = (ProgressHelper.ProgressState)e.Value;
+					Helper.ProgressHelper.ProgressState state = (Helper.ProgressHelper.ProgressState)e.Value;
 					try
 					{
 						if (((MsProgressBarViewModel)this.DataContext).ProgressAll < state.StatusProgressValue)

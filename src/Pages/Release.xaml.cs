@@ -8,7 +8,7 @@ using torneTec.SetupGen.MasterSetup.Helper.Dialog;
 using torneTec.SetupGen.MasterSetup.Pages.Interfaces;
 using torneTec.SetupGen.MasterSetup.Properties;
 using torneTec.SetupGen.MasterSetup.ViewModels;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using FirstFloor.ModernUI.Presentation;
 using FirstFloor.ModernUI.Windows;
 using FirstFloor.ModernUI.Windows.Controls;
@@ -170,7 +170,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         {
             DialogConnector.Obj.ShutdownAfterInstallation = InitialShutDownCheckBoxChecked;
             ((ReleaseViewModel) Release.Obj.DataContext).__CbxShutdownChecked = DialogConnector.Obj.ShutdownAfterInstallation;
-            ((ReleaseViewModel) Release.Obj.DataContext).__CbxStartIMText = ((ReleaseViewModel) Release.Obj.DataContext).__CbxShutdownChecked? Resources.after_Reboot : startImText;
+            ((ReleaseViewModel) Release.Obj.DataContext).__CbxStartIMText = ((ReleaseViewModel) Release.Obj.DataContext).__CbxShutdownChecked? Properties.Resources.after_Reboot : startImText;
         }
         
         public static void SetPostInstallCheckboxRunIm()
@@ -241,7 +241,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
                         break;
                 }
             }
-            ((ReleaseViewModel) Release.Obj.DataContext).__CbxStartIMText = ((ReleaseViewModel) Release.Obj.DataContext).__CbxShutdownChecked? Resources.after_Reboot  : startImText;
+            ((ReleaseViewModel) Release.Obj.DataContext).__CbxStartIMText = ((ReleaseViewModel) Release.Obj.DataContext).__CbxShutdownChecked? Properties.Resources.after_Reboot  : startImText;
         }
 
         protected sealed override ModernTab LeftMainNavigationModernTab => LeftNavigationGrid.FindName("LeftNavigation") as ModernTab;
@@ -273,16 +273,16 @@ namespace torneTec.SetupGen.MasterSetup.Pages
                 if (SessionLoaded == null)
                 {
                     // First time reading, otherwise they have already been read once
-                    Logger.Instance.LogInfoMessage(Resources.Loading_session);
+                    Logger.Instance.LogInfoMessage(Properties.Resources.Loading_session);
 
                     // This call blocks until the dialog closes. ThreadedOnSessionLoaded closes it
                     // on success, and ThreadedOnSessionLoadedCancelled sets DialogResult false, so
                     // only a Cancel pressed by the user reaches the shutdown below.
-                    var result = DsModernDialog.ShowMessage(Resources.wait_til_the_installation_data_is_read, Resources.Loading_session, MessageBoxButton.OKCancel);
+                    var result = DsModernDialog.ShowMessage(Properties.Resources.wait_til_the_installation_data_is_read, Properties.Resources.Loading_session, MessageBoxButton.OKCancel);
 
                     if (result == MessageBoxResult.Cancel)
                     {
-                        Logger.Instance.LogInfoMessage(Resources.Application_shutdown_by_user);
+                        Logger.Instance.LogInfoMessage(Properties.Resources.Application_shutdown_by_user);
                         Application.Current.Shutdown(App.MsResult);
                     }
                 }
@@ -377,7 +377,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
             DataContext = new ReleaseViewModel();
 
             IsEnabled = true;
-            DsModernDialog dialog = DsModernDialog.SearchDialog(Resources.Loading_session);
+            DsModernDialog dialog = DsModernDialog.SearchDialog(Properties.Resources.Loading_session);
             dialog?.Close();
         }
         
@@ -389,7 +389,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         {
             SessionLoaded = false;
             DialogConnector.Obj.StartUpCancled = true;
-            DsModernDialog dialog = DsModernDialog.SearchDialog(Resources.Loading_session);
+            DsModernDialog dialog = DsModernDialog.SearchDialog(Properties.Resources.Loading_session);
             if (dialog != null)
             {
                 // Setting DialogResult false before closing lets the blocked ShowMessage in the
@@ -401,7 +401,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
 
             if (alreadyLoaded)
             {
-                DsModernDialog.ShowMessage(Resources.OnStartup_Errors_ln, DsBasicInformation.CurrentLogPath, Resources.torneTec_Master_Setup, MessageBoxButton.OK);
+                DsModernDialog.ShowMessage(Properties.Resources.OnStartup_Errors_ln, DsBasicInformation.CurrentLogPath, Properties.Resources.torneTec_Master_Setup, MessageBoxButton.OK);
                 
                 // The exit code is stored on App before Shutdown, so the same value is reported as
                 // the result.
@@ -452,7 +452,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         private void OnCheckShutdown(object sender, RoutedEventArgs e)
         {
             var checkBox = (CheckBox) sender;
-            ((ReleaseViewModel) Obj.DataContext).__CbxStartIMText = (checkBox.IsChecked == true) ? Resources.after_Reboot : startImText;
+            ((ReleaseViewModel) Obj.DataContext).__CbxStartIMText = (checkBox.IsChecked == true) ? Properties.Resources.after_Reboot : startImText;
 
             DialogConnector.Obj.ShutdownAfterInstallation = checkBox.IsChecked == true;
             // The dirty flag marks that the user changed the box. It is reset only when a new page
@@ -485,28 +485,28 @@ namespace torneTec.SetupGen.MasterSetup.Pages
             switch (DialogConnector.Obj.RunMode)
             {
                 case InstallStateEnum.Install:
-                    shutdownText = Resources.shutdown_after_Install;
-                    startImText = Resources.after_Install;
+                    shutdownText = Properties.Resources.shutdown_after_Install;
+                    startImText = Properties.Resources.after_Install;
                     break;
                                                                                    
                 case InstallStateEnum.Modify:
-                    shutdownText = Resources.shutdown_after_Modify;
-                    startImText = Resources.after_Modify;
+                    shutdownText = Properties.Resources.shutdown_after_Modify;
+                    startImText = Properties.Resources.after_Modify;
                     break;
                 
                 case InstallStateEnum.Repair:
-                    shutdownText = Resources.shutdown_after_Repair;
-                    startImText = Resources.after_Repair;
+                    shutdownText = Properties.Resources.shutdown_after_Repair;
+                    startImText = Properties.Resources.after_Repair;
                     break;
                 
                 case InstallStateEnum.Uninstall:
-                    shutdownText = Resources.shutdown_after_Uninstall;
-                    startImText = Resources.after_uninstall;
+                    shutdownText = Properties.Resources.shutdown_after_Uninstall;
+                    startImText = Properties.Resources.after_uninstall;
                     break;
 
                 default:
-                    shutdownText = Resources.shutdown_after_Install;
-                    startImText = Resources.after_Install;
+                    shutdownText = Properties.Resources.shutdown_after_Install;
+                    startImText = Properties.Resources.after_Install;
                     break;
             }
 
@@ -514,7 +514,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
 
             // When a load file is given on the command line, the start text is not overwritten
             // here.
-            if (String.IsNullOrEmpty(CommandParameters.MsCmdLineStates.LoadFileName))
+            if (String.IsNullOrEmpty(Core.CommandParameters.MsCmdLineStates.LoadFileName))
             {
                 ((ReleaseViewModel)this.DataContext).__CbxStartIMText = startImText;
             }
@@ -528,16 +528,16 @@ namespace torneTec.SetupGen.MasterSetup.Pages
             {
                 if (cb.IsChecked.Value)
                 {
-                    cb.ToolTip = Resources.Cbx_ToolTipOpening_Click_to_deactivate;
+                    cb.ToolTip = Properties.Resources.Cbx_ToolTipOpening_Click_to_deactivate;
                 }
                 else
                 {
-                    cb.ToolTip = Resources.Cbx_ToolTipOpening_Click_to_activate;
+                    cb.ToolTip = Properties.Resources.Cbx_ToolTipOpening_Click_to_activate;
                 }
             }
             else
             {
-                cb.ToolTip = Resources.Cbx_ToolTipOpening_Click_to_activate;
+                cb.ToolTip = Properties.Resources.Cbx_ToolTipOpening_Click_to_activate;
             }
         }
 
@@ -548,16 +548,16 @@ namespace torneTec.SetupGen.MasterSetup.Pages
             {
                 if (cb.IsChecked.Value)
                 {
-                    cb.ToolTip = Resources.Cbx_ToolTipOpening_Click_to_deactivate;
+                    cb.ToolTip = Properties.Resources.Cbx_ToolTipOpening_Click_to_deactivate;
                 }
                 else
                 {
-                    cb.ToolTip = Resources.Cbx_ToolTipOpening_Click_to_activate;
+                    cb.ToolTip = Properties.Resources.Cbx_ToolTipOpening_Click_to_activate;
                 }
             }
             else
             {
-                cb.ToolTip = Resources.Cbx_ToolTipOpening_Click_to_activate;
+                cb.ToolTip = Properties.Resources.Cbx_ToolTipOpening_Click_to_activate;
             }
         }
     }

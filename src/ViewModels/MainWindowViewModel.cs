@@ -216,6 +216,8 @@ namespace torneTec.SetupGen.MasterSetup.ViewModels {
 
         public List<EulaViewModel2> CustomEulaDialogModels { get; set; }
 
+        public EulaViewModel TornetecEulaViewModel { get; set; }
+
         /// <summary>
         /// Order matters only where a value depends on shared state: DialogConnector.Obj must
         /// already hold ItemNameSingular when the blank search phrase is formatted.

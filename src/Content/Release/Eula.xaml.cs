@@ -73,12 +73,12 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
 
         private void CbxEula_Checked(object sender, RoutedEventArgs e)
         {
-            Tornetec.SetupGen.Logging.Logger.Instance.LogTraceMessage("User checked checkbox to agree '" + this.dlaTitle.Text + "'");
+            torneTec.SetupGen.Logging.Logger.Instance.LogTraceMessage("User checked checkbox to agree '" + this.dlaTitle.Text + "'");
         }
 
         private void CbxEula_Unchecked(object sender, RoutedEventArgs e)
         {
-            Tornetec.SetupGen.Logging.Logger.Instance.LogTraceMessage("User unchecked checkbox to disagree '" + this.dlaTitle.Text + "'");
+            torneTec.SetupGen.Logging.Logger.Instance.LogTraceMessage("User unchecked checkbox to disagree '" + this.dlaTitle.Text + "'");
         }
     }
 }

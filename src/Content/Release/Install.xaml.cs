@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using torneTec.SetupGen.MasterSetup.Base.Events;
 using torneTec.SetupGen.MasterSetup.Core.Enums;
 using torneTec.SetupGen.MasterSetup.DialogConfiguration;
@@ -113,14 +113,14 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
 
             if (DialogConnector.Obj.RunMode == InstallStateEnum.BundleUninstallation)
             {
-                App.NotifyIcon.SetLongText(Resources.A_torneTec_deinstallation_is_running);
+                App.NotifyIcon.SetLongText(Properties.Resources.A_torneTec_deinstallation_is_running);
                 // During uninstall the handler is removed rather than added, so DisableAbort
                 // cannot re-enable Abort there.
                 DialogConnector.Obj.DisableAbort -= OnDisableAbort;
             }
             else
             {
-                App.NotifyIcon.SetLongText(Resources.A_torneTec_installation_is_running);
+                App.NotifyIcon.SetLongText(Properties.Resources.A_torneTec_installation_is_running);
                 DialogConnector.Obj.DisableAbort += OnDisableAbort;
             }
             // This is added on every visit and is never removed in the code shown.
@@ -139,7 +139,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
                 if ((bool) args.Value &&
                     DsModernDialog.Dialog != null)
                 {
-                    var window = DsModernDialog.SearchDialog(Resources.Quit_setup);
+                    var window = DsModernDialog.SearchDialog(Properties.Resources.Quit_setup);
 
                     if (window != null)
                     {
@@ -171,7 +171,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
                             if ((bool) args.Value &&
                                 DsModernDialog.Dialog != null)
                             {
-                                var window = DsModernDialog.SearchDialog(Resources.Quit_setup);
+                                var window = DsModernDialog.SearchDialog(Properties.Resources.Quit_setup);
 
                                 if (window != null)
                                 {

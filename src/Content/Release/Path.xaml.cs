@@ -65,7 +65,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
             base.OnNavigatingFrom(e);
             // Logs the path the user leaves the page with, to help trace installs to an unexpected
             // folder.
-            Tornetec.SetupGen.Logging.Logger.Instance.LogTraceMessage("Leaving path dialog page. Current GlobalInstallationPath: '" + ((PathViewModel)DataContext).__GlobalInstallationPath+ "'");
+            torneTec.SetupGen.Logging.Logger.Instance.LogTraceMessage("Leaving path dialog page. Current GlobalInstallationPath: '" + ((PathViewModel)DataContext).__GlobalInstallationPath+ "'");
         }
     }
 }

@@ -9,7 +9,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using FirstFloor.ModernUI.Windows;
 using FirstFloor.ModernUI.Windows.Navigation;
 using torneTec.SetupGen.MasterSetup.Commands;

@@ -8,7 +8,7 @@ using torneTec.SetupGen.MasterSetup.Main.Session;
 using torneTec.SetupGen.MasterSetup.Pages;
 using torneTec.SetupGen.MasterSetup.Properties;
 using torneTec.SetupGen.MasterSetup.ViewModels;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using FirstFloor.ModernUI.Windows;
 using FirstFloor.ModernUI.Windows.Navigation;
 using System;

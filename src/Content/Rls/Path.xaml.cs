@@ -49,7 +49,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                 {
                     // The locked-path hint appears only when a load file was given on the command
                     // line and the target directory is unchangeable.
-                    if (!string.IsNullOrEmpty(CommandParameters.MsCmdLineStates.LoadFileName) && DialogConnector.Obj.UnchangeableTargetDir)
+                    if (!string.IsNullOrEmpty(Core.CommandParameters.MsCmdLineStates.LoadFileName) && DialogConnector.Obj.UnchangeableTargetDir)
                     {
                         ((PathViewModel)DataContext).__PathHintVisibility = Visibility.Visible;
                         ((PathViewModel)DataContext).__PathHint = Properties.Resources.Ignoring_TargetDirectory_all_Setups_have_unchangeable_target_directories_;

@@ -514,7 +514,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                 // reset at the end, with the behaviour disabled.
                 SelectionChangedBehaviour.IsDisabled = true;
                 ComboBox buttonComboBox = button.GetChild<ComboBox>();
-                Path buttonPath = buttonComboBox.FindChild<Path>("Arrow");
+                System.Windows.Shapes.Path buttonPath = buttonComboBox.FindChild<System.Windows.Shapes.Path>("Arrow");
                 buttonPath.Fill = Brushes.Transparent;
 
                 if (hideSelectionCheckBox)
@@ -793,7 +793,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
             // The post-install checkbox is set only when no selection was loaded from a file.
             if (string.IsNullOrEmpty(MsCmdLineStates.LoadFileName))
             {
-                Release.SetPostInstallCheckboxRunIm();
+                Pages.Release.SetPostInstallCheckboxRunIm();
             }
 
             Logger.Instance.LogTraceMessage("Leaving selection dialog page. Selection status:");
@@ -818,7 +818,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
             // Leaving the page clears the search, hides the free disk space item and hides the
             // search box.
             mainWindowViewModel.__SearchBoxEmptyCommand.Execute(null);
-            Release.ShowLeftDiskSpaceItem(false);
+            Pages.Release.ShowLeftDiskSpaceItem(false);
             MainWindow.SearchBox.Visibility = Visibility.Hidden;
         }
 
@@ -847,8 +847,8 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
             }
 
             List<DiskSpaceItem> diskSpaceItemList = DialogConnector.Obj.GetDiskSpace();
-            Release.SetDiskSpaceItems(diskSpaceItemList);
-            Release.ShowLeftDiskSpaceItem();
+            Pages.Release.SetDiskSpaceItems(diskSpaceItemList);
+            Pages.Release.ShowLeftDiskSpaceItem(true);
             // Runs after layout and loading at idle priority, so the default selection applies to
             // buttons that are already built.
             Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new Action(OnContextIdle));

@@ -31,7 +31,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
             // navigation.
             if (DialogConnector.Obj.RunMode == InstallStateEnum.Uninstall)
             {
-                Release.SetPostInstallCheckboxRunIm();
+                Pages.Release.SetPostInstallCheckboxRunIm();
             }
         }
 
@@ -50,7 +50,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
         {
             base.OnNavigatedTo(e);
 
-            Release.ShowImCheckBox(DialogConnector.Obj.ShowInstallationManagerCheckBox);
+            Pages.Release.ShowImCheckBox(DialogConnector.Obj.ShowInstallationManagerCheckBox);
 
             // When an older Gr version is found, the "[p]" superscript indices are dropped and the
             // referenced release list stays empty, so no index points at a list that isn't shown.
@@ -87,22 +87,22 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                 case InstallStateEnum.Install:
                     // Newlines in ReleaseLabel become spaces, so the title renders on one line.
                     firstPara.Inlines.Add(
-                        string.Format(Resources.Installation_of_Release,
+                        string.Format(Properties.Resources.Installation_of_Release,
                             DialogConnector.Obj.ReleaseLabel.Replace('\n', ' ')));
                     break;
                 case InstallStateEnum.Modify:
                     firstPara.Inlines.Add(
-                        string.Format(Resources.Modification_of_Release,
+                        string.Format(Properties.Resources.Modification_of_Release,
                             DialogConnector.Obj.ReleaseLabel.Replace('\n', ' ')));
                     break;
                 case InstallStateEnum.Repair:
                     firstPara.Inlines.Add(
-                        string.Format(Resources.Repair_of_Release,
+                        string.Format(Properties.Resources.Repair_of_Release,
                             DialogConnector.Obj.ReleaseLabel.Replace('\n', ' ')));
                     break;
                 case InstallStateEnum.Uninstall:
                     firstPara.Inlines.Add(
-                        string.Format(Resources.Uninstall_Release,
+                        string.Format(Properties.Resources.Uninstall_Release,
                             DialogConnector.Obj.ReleaseLabel.Replace('\n', ' ')));
                     break;
                 // Any run mode other than these four aborts building the page.
@@ -114,7 +114,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
 
             // Create a new Paragraph for the first permanent part (fixed text)
             var secondPara = new Paragraph { Style = Application.Current.Resources["SummaryHeading1"] as Style };
-            secondPara.Inlines.Add(Resources.Main_installation_path);
+            secondPara.Inlines.Add(Properties.Resources.Main_installation_path);
             RtfFlow.Blocks.Add(secondPara);
 
             // Create a new Paragraph for the installation path
@@ -150,14 +150,14 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                 {
                     // Create a new Paragraph for the permanent part 2
                     var permanentPara5 = new Paragraph();
-                    permanentPara5.Inlines.Add(Resources.Summary_Header_ActiveInstallations);
+                    permanentPara5.Inlines.Add(Properties.Resources.Summary_Header_ActiveInstallations);
                     permanentPara5.Style = Application.Current.Resources["SummaryHeading1"] as Style;
                     RtfFlow.Blocks.Add(permanentPara5);
 
                     // Create a new Paragraph for the comment text part
                     var permanentPara6 = new Paragraph();
                     permanentPara6.Style = Application.Current.Resources["SummaryItalic"] as Style;
-                    permanentPara6.Inlines.Add(Resources.Summary_Please_review_the_changes_);
+                    permanentPara6.Inlines.Add(Properties.Resources.Summary_Please_review_the_changes_);
                     RtfFlow.Blocks.Add(permanentPara6);
 
 
@@ -265,7 +265,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                 // Create a new Paragraph for the second permanent part (fixed text)
                 var permanentPara2 = new Paragraph();
                 permanentPara2.Style = Application.Current.Resources["SummaryHeading1"] as Style;
-                permanentPara2.Inlines.Add(Resources.Summary_OnNavigatedTo_Referenced_Releases);
+                permanentPara2.Inlines.Add(Properties.Resources.Summary_OnNavigatedTo_Referenced_Releases);
                 RtfFlow.Blocks.Add(permanentPara2);
 
                 Paragraph summaryReferencedReleases = null;
@@ -314,10 +314,10 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
 
                 // ItemNamePlural is lower-cased because it is placed inside a sentence.
                 repairInstallationText.Inlines.Add(
-                    string.Format(Resources.Summary_RepairComment_Include,
+                    string.Format(Properties.Resources.Summary_RepairComment_Include,
                     DialogConnector.Obj.ItemNamePlural.ToLower()));
 
-                repairInstallationText.Inlines.Add(Resources.SummaryRepairComment_Indiv);
+                repairInstallationText.Inlines.Add(Properties.Resources.SummaryRepairComment_Indiv);
                 RtfFlow.Blocks.Add(repairInstallationText);
             }
 

@@ -68,7 +68,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       DialogConnector.Obj.WelcomeDialogLeft = true;
       // When a load file is given, the following pages reuse the recorded data. Otherwise the EULA
       // acceptance is reset so it must be given again.
-      if (!string.IsNullOrEmpty(CommandParameters.MsCmdLineStates.LoadFileName))
+      if (!string.IsNullOrEmpty(Core.CommandParameters.MsCmdLineStates.LoadFileName))
       {
         DialogConnector.Obj.UseRecordedDataRunIm = true;
         DialogConnector.Obj.UseRecordedDataProductSetSelection = true;
@@ -77,9 +77,9 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       {
         DialogConnector.Obj.ResetEulaEulaAcceptedSates();
       }
-      Release.ResetRunImCheckBox();
-      Release.ResetCheckboxShutdown();
-      Release.SetPostInstallCheckboxRunIm();
+      Pages.Release.ResetRunImCheckBox();
+      Pages.Release.ResetCheckboxShutdown();
+      Pages.Release.SetPostInstallCheckboxRunIm();
     }
 
     private void OnRunModeChanged(object sender, EventArgs e)
@@ -109,98 +109,98 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       WelcomeViewModel welcomeViewModel = (WelcomeViewModel)this.DataContext;
       // Config-only mode returns here, ahead of both the RunMode switch and the product-set count
       // rule below.
-      if (CommandParameters.MsCmdLineStates.Configonly)
+      if (Core.CommandParameters.MsCmdLineStates.Configonly)
       {
         welcomeViewModel.__InstallButtonEnabled = true;
-        welcomeViewModel.__InstallButtonTooltip = Resources.Click_to_proceed;
+        welcomeViewModel.__InstallButtonTooltip = Properties.Resources.Click_to_proceed;
         welcomeViewModel.__ModifyButtonEnabled = true;
-        welcomeViewModel.__ModifyButtonTooltip = Resources.Click_to_proceed;
+        welcomeViewModel.__ModifyButtonTooltip = Properties.Resources.Click_to_proceed;
         welcomeViewModel.__RepairButtonEnabled = true;
-        welcomeViewModel.__RepairButtonTooltip = Resources.Click_to_proceed;
+        welcomeViewModel.__RepairButtonTooltip = Properties.Resources.Click_to_proceed;
         welcomeViewModel.__UninstallButtonEnabled = false;
-        welcomeViewModel.__UninstallButtonTooltip = Resources.No_additional_configurations_required;
+        welcomeViewModel.__UninstallButtonTooltip = Properties.Resources.No_additional_configurations_required;
         return;
       }
       switch (DialogConnector.Obj.RunMode)
       {
         case InstallStateEnum.Virgin:
           welcomeViewModel.__InstallButtonEnabled = true;
-          welcomeViewModel.__InstallButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__InstallButtonTooltip = Properties.Resources.Click_to_proceed;
           welcomeViewModel.__ModifyButtonEnabled = false;
-          welcomeViewModel.__ModifyButtonTooltip = string.Format(Resources.No_product_to_modify_installed, DialogConnector.Obj.ItemNameSingular.ToLower());
+          welcomeViewModel.__ModifyButtonTooltip = string.Format(Properties.Resources.No_product_to_modify_installed, DialogConnector.Obj.ItemNameSingular.ToLower());
           welcomeViewModel.__RepairButtonEnabled = false;
-          welcomeViewModel.__RepairButtonTooltip = string.Format(Resources.No_product_to_repeair_installed, DialogConnector.Obj.ItemNameSingular.ToLower());
+          welcomeViewModel.__RepairButtonTooltip = string.Format(Properties.Resources.No_product_to_repeair_installed, DialogConnector.Obj.ItemNameSingular.ToLower());
           welcomeViewModel.__UninstallButtonEnabled = false;
-          welcomeViewModel.__UninstallButtonTooltip = string.Format(Resources.No_product_to_uninstall_installed, DialogConnector.Obj.ItemNameSingular.ToLower());
+          welcomeViewModel.__UninstallButtonTooltip = string.Format(Properties.Resources.No_product_to_uninstall_installed, DialogConnector.Obj.ItemNameSingular.ToLower());
           break;
         case InstallStateEnum.ModifyMaintenance:
           welcomeViewModel.__InstallButtonEnabled = false;
-          welcomeViewModel.__InstallButtonTooltip = Resources.No_installation_within_maintenance_mode_allowed;
+          welcomeViewModel.__InstallButtonTooltip = Properties.Resources.No_installation_within_maintenance_mode_allowed;
           welcomeViewModel.__ModifyButtonEnabled = false;
-          welcomeViewModel.__ModifyButtonTooltip = Resources.No_configuration_within_maintenance_mode_allowed;
+          welcomeViewModel.__ModifyButtonTooltip = Properties.Resources.No_configuration_within_maintenance_mode_allowed;
           welcomeViewModel.__RepairButtonEnabled = true;
-          welcomeViewModel.__RepairButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__RepairButtonTooltip = Properties.Resources.Click_to_proceed;
           welcomeViewModel.__UninstallButtonEnabled = true;
-          welcomeViewModel.__UninstallButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__UninstallButtonTooltip = Properties.Resources.Click_to_proceed;
           // A single inactive instance in any product set disables Uninstall.
           if (DialogConnector.Obj.ProductSets.Any((DsProductSet e) => e.DsProductSetInstances.Any((DsProductSetInstance i) => i.Inaktiv)))
           {
             welcomeViewModel.__UninstallButtonEnabled = false;
-            welcomeViewModel.__UninstallButtonTooltip = string.Format(Resources.Activate_all_product_instances_to_uninstall_all, DialogConnector.Obj.ItemNameSingular);
+            welcomeViewModel.__UninstallButtonTooltip = string.Format(Properties.Resources.Activate_all_product_instances_to_uninstall_all, DialogConnector.Obj.ItemNameSingular);
           }
           break;
         case InstallStateEnum.UninstallMaintenance:
           welcomeViewModel.__InstallButtonEnabled = false;
-          welcomeViewModel.__InstallButtonTooltip = Resources.No_installation_within_uninstall_mode_allowed;
+          welcomeViewModel.__InstallButtonTooltip = Properties.Resources.No_installation_within_uninstall_mode_allowed;
           welcomeViewModel.__ModifyButtonEnabled = false;
-          welcomeViewModel.__ModifyButtonTooltip = Resources.No_configuration_within_uninstall_mode_allowed;
+          welcomeViewModel.__ModifyButtonTooltip = Properties.Resources.No_configuration_within_uninstall_mode_allowed;
           welcomeViewModel.__RepairButtonEnabled = false;
-          welcomeViewModel.__RepairButtonTooltip = Resources.No_repair_within_uninstall_mode_allowed;
+          welcomeViewModel.__RepairButtonTooltip = Properties.Resources.No_repair_within_uninstall_mode_allowed;
           welcomeViewModel.__UninstallButtonEnabled = true;
-          welcomeViewModel.__UninstallButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__UninstallButtonTooltip = Properties.Resources.Click_to_proceed;
           if (DialogConnector.Obj.ProductSets.Any((DsProductSet e) => e.DsProductSetInstances.Any((DsProductSetInstance i) => i.Inaktiv)))
           {
             welcomeViewModel.__UninstallButtonEnabled = false;
-            welcomeViewModel.__UninstallButtonTooltip = string.Format(Resources.Activate_all_product_instances_to_uninstall_all, DialogConnector.Obj.ItemNameSingular);
+            welcomeViewModel.__UninstallButtonTooltip = string.Format(Properties.Resources.Activate_all_product_instances_to_uninstall_all, DialogConnector.Obj.ItemNameSingular);
           }
           break;
         case InstallStateEnum.ModifyIncomplete:
           welcomeViewModel.__InstallButtonEnabled = false;
-          welcomeViewModel.__InstallButtonTooltip = Resources.To_complete_installation_execute_a_repair;
+          welcomeViewModel.__InstallButtonTooltip = Properties.Resources.To_complete_installation_execute_a_repair;
           welcomeViewModel.__ModifyButtonEnabled = false;
-          welcomeViewModel.__ModifyButtonTooltip = Resources.To_complete_installation_execute_a_repair;
+          welcomeViewModel.__ModifyButtonTooltip = Properties.Resources.To_complete_installation_execute_a_repair;
           welcomeViewModel.__RepairButtonEnabled = true;
-          welcomeViewModel.__RepairButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__RepairButtonTooltip = Properties.Resources.Click_to_proceed;
           welcomeViewModel.__UninstallButtonEnabled = true;
-          welcomeViewModel.__UninstallButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__UninstallButtonTooltip = Properties.Resources.Click_to_proceed;
           if (DialogConnector.Obj.ProductSets.Any((DsProductSet e) => e.DsProductSetInstances.Any((DsProductSetInstance i) => i.Inaktiv)))
           {
             welcomeViewModel.__UninstallButtonEnabled = false;
-            welcomeViewModel.__UninstallButtonTooltip = string.Format(Resources.Activate_all_product_instances_to_uninstall_all, DialogConnector.Obj.ItemNameSingular);
+            welcomeViewModel.__UninstallButtonTooltip = string.Format(Properties.Resources.Activate_all_product_instances_to_uninstall_all, DialogConnector.Obj.ItemNameSingular);
           }
           Product.ProductSetsSelectAllByDefault = true;
           welcomeViewModel.__HintVisibility = Visibility.Visible;
           // Newlines in the release label become spaces so the label fits on one line of the hint.
           // For example, "Release\n2" becomes "Release 2".
-          welcomeViewModel.__WelcomeHint = string.Format(Resources.Welcome_Setup_was_aborted_by_user_, DialogConnector.Obj.ReleaseLabel.Replace('\n', ' '));
+          welcomeViewModel.__WelcomeHint = string.Format(Properties.Resources.Welcome_Setup_was_aborted_by_user_, DialogConnector.Obj.ReleaseLabel.Replace('\n', ' '));
           break;
         case InstallStateEnum.UninstallIncomplete:
           welcomeViewModel.__InstallButtonEnabled = false;
-          welcomeViewModel.__InstallButtonTooltip = Resources.To_complete_installation_execute_a_repair;
+          welcomeViewModel.__InstallButtonTooltip = Properties.Resources.To_complete_installation_execute_a_repair;
           welcomeViewModel.__ModifyButtonEnabled = false;
-          welcomeViewModel.__ModifyButtonTooltip = Resources.To_complete_installation_execute_a_repair;
+          welcomeViewModel.__ModifyButtonTooltip = Properties.Resources.To_complete_installation_execute_a_repair;
           welcomeViewModel.__RepairButtonEnabled = true;
-          welcomeViewModel.__RepairButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__RepairButtonTooltip = Properties.Resources.Click_to_proceed;
           welcomeViewModel.__UninstallButtonEnabled = true;
-          welcomeViewModel.__UninstallButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__UninstallButtonTooltip = Properties.Resources.Click_to_proceed;
           if (DialogConnector.Obj.ProductSets.Any((DsProductSet e) => e.DsProductSetInstances.Any((DsProductSetInstance i) => i.Inaktiv)))
           {
             welcomeViewModel.__UninstallButtonEnabled = false;
-            welcomeViewModel.__UninstallButtonTooltip = string.Format(Resources.Activate_all_product_instances_to_uninstall_all, DialogConnector.Obj.ItemNameSingular);
+            welcomeViewModel.__UninstallButtonTooltip = string.Format(Properties.Resources.Activate_all_product_instances_to_uninstall_all, DialogConnector.Obj.ItemNameSingular);
           }
           Product.ProductSetsSelectAllByDefault = true;
           welcomeViewModel.__HintVisibility = Visibility.Visible;
-          welcomeViewModel.__WelcomeHint = string.Format(Resources.Welcome_Setup_is_in_undefined_state, DialogConnector.Obj.ReleaseLabel.Replace('\n', ' '));
+          welcomeViewModel.__WelcomeHint = string.Format(Properties.Resources.Welcome_Setup_is_in_undefined_state, DialogConnector.Obj.ReleaseLabel.Replace('\n', ' '));
           break;
         case InstallStateEnum.RunConfigonly:
           welcomeViewModel.__InstallButtonEnabled = false;
@@ -219,11 +219,11 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
           welcomeViewModel.__InstallButtonEnabled = false;
           welcomeViewModel.__InstallButtonTooltip = null;
           welcomeViewModel.__ModifyButtonEnabled = true;
-          welcomeViewModel.__ModifyButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__ModifyButtonTooltip = Properties.Resources.Click_to_proceed;
           welcomeViewModel.__RepairButtonEnabled = true;
-          welcomeViewModel.__RepairButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__RepairButtonTooltip = Properties.Resources.Click_to_proceed;
           welcomeViewModel.__UninstallButtonEnabled = true;
-          welcomeViewModel.__UninstallButtonTooltip = Resources.Click_to_proceed;
+          welcomeViewModel.__UninstallButtonTooltip = Properties.Resources.Click_to_proceed;
           break;
       }
       // Overrides whatever the switch set. With zero or one product set, Modify is always
@@ -231,7 +231,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       if (DialogConnector.Obj.ProductSets.Count<DsProductSet>() < 2)
       {
         welcomeViewModel.__ModifyButtonEnabled = false;
-        welcomeViewModel.__ModifyButtonTooltip = Resources.ModifyButtonSubtitleNotAvailable;
+        welcomeViewModel.__ModifyButtonTooltip = Properties.Resources.ModifyButtonSubtitleNotAvailable;
       }
     }
 
@@ -251,7 +251,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
           MainWindowViewModel dataContext = (MainWindowViewModel) MainWindow.Obj.DataContext;
           dataContext.__ReleaseLabel = DialogConnector.Obj.ReleaseLabel;
           dataContext.__ReleaseUrl = DialogConnector.Obj.ReleaseUrl;
-          dataContext.__BaseUrl = Resources.InstallNewsUrl;
+          dataContext.__BaseUrl = Properties.Resources.InstallNewsUrl;
           this.WelcomeInstallIcon.Visibility = Visibility.Visible;
           this.WelcomeModifyIcon.Visibility = Visibility.Visible;
           this.WelcomeRepairIcon.Visibility = Visibility.Visible;
@@ -280,16 +280,16 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
     private static void BlockSetupLockInstallations()
     {
       // Skipped in config-only mode and when no SetupLock is configured.
-      if (CommandParameters.MsCmdLineStates.Configonly || String.IsNullOrWhiteSpace(DialogConnector.Obj.DsReleaseDvdConfig.SetupLock))
+      if (Core.CommandParameters.MsCmdLineStates.Configonly || String.IsNullOrWhiteSpace(DialogConnector.Obj.DsReleaseDvdConfig.SetupLock))
         return;
 
       List<string> locks = DialogConnector.Obj.FindSetupLocks();
       if (locks.Any())
       {
         string lockList = String.Join("\n", locks.ToArray());
-        string message = String.Format(Resources.Welcome_BlockSetupLockInstallations_, lockList, DialogConnector.Obj.DsReleaseDvdConfig.DVDARPName);
+        string message = String.Format(Properties.Resources.Welcome_BlockSetupLockInstallations_, lockList, DialogConnector.Obj.DsReleaseDvdConfig.DVDARPName);
         Logger.Instance.LogErrorMessage(message);
-        DsModernDialog.ShowMessage(message, DsBasicInformation.CurrentLogPath, Resources.torneTec_Master_Setup, MessageBoxButton.OK);
+        DsModernDialog.ShowMessage(message, DsBasicInformation.CurrentLogPath, Properties.Resources.torneTec_Master_Setup, MessageBoxButton.OK);
         // Exit code 115 is used only for a setup lock. The newer-version and equal-version blocks
         // share exit code 114.
         App.MsResult = 4;
@@ -308,9 +308,9 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       if (string.IsNullOrEmpty(newer))
         return;
 
-      string message = String.Format(Resources.ShowNewerVersionBlockMessage_, newer);
+      string message = String.Format(Properties.Resources.ShowNewerVersionBlockMessage_, newer);
       Logger.Instance.LogErrorMessage(message);
-      DsModernDialog.ShowMessage(message, Resources.torneTec_Master_Setup, MessageBoxButton.OK, false);
+      DsModernDialog.ShowMessage(message, Properties.Resources.torneTec_Master_Setup, MessageBoxButton.OK, false);
       App.MsResult = 4;
       if (Application.Current != null)
         Application.Current.Shutdown(114);
@@ -325,9 +325,9 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       if (string.IsNullOrEmpty(equal))
         return;
 
-      string message = String.Format(Resources.ShowEqualVersionBlockMessage_, equal);
+      string message = String.Format(Properties.Resources.ShowEqualVersionBlockMessage_, equal);
       Logger.Instance.LogErrorMessage(message);
-      DsModernDialog.ShowMessage(message, Resources.torneTec_Master_Setup, MessageBoxButton.OK, false);
+      DsModernDialog.ShowMessage(message, Properties.Resources.torneTec_Master_Setup, MessageBoxButton.OK, false);
       App.MsResult = 4;
       if (Application.Current != null)
         Application.Current.Shutdown(114);
@@ -344,7 +344,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
         return;
       // The path is resolved under the application base directory, inside the configured resources
       // folder.
-      string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MasterSetupSession.Instance.InstallSession.DsReleaseDvd.DsReleaseDvDConfig.ResourcesFolder, MasterSetupSession.Instance.InstallSession.DsReleaseDvd.DsReleaseDvDConfig.PreReleaseDisclaimer);
+      string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MasterSetupSession.Instance.InstallSession.DsReleaseDvd.DsReleaseDvDConfig.ResourcesFolder, MasterSetupSession.Instance.InstallSession.DsReleaseDvd.DsReleaseDvDConfig.PreReleaseDisclaimer);
       FileInfo fi = new FileInfo(path);
       try
       {
@@ -354,7 +354,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
         if (!fi.Exists)
           throw new FileNotFoundException(fi.FullName);
         Logger.Instance.LogTraceMessage("Showing the pre release disclaimer dialog");
-        Welcome.preReleaseDisclaimerMessageBosResult = DsModernDialog.ShowMessage(fi, Resources.Prerelease_Disclaimer, MessageBoxButton.OKCancel, true);
+        Welcome.preReleaseDisclaimerMessageBosResult = DsModernDialog.ShowMessage(fi, Properties.Resources.Prerelease_Disclaimer, MessageBoxButton.OKCancel, true);
         Logger.Instance.LogTraceMessage(string.Format("User clicked <{0}> button in pre release disclaimer dialog", (object) Welcome.preReleaseDisclaimerMessageBosResult));
         if (Welcome.preReleaseDisclaimerMessageBosResult == MessageBoxResult.OK)
         {
@@ -371,8 +371,8 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       }
       catch (FileNotFoundException)
       {
-        Logger.Instance.LogErrorMessage(Resources.File_not_found, (object) fi.FullName);
-        MessageBoxResult messageBoxResult = DsModernDialog.ShowMessage(Resources.OnStartup_Errors_ln, DsBasicInformation.CurrentLogPath, Resources.torneTec_Master_Setup, MessageBoxButton.OK);
+        Logger.Instance.LogErrorMessage(Properties.Resources.File_not_found, (object) fi.FullName);
+        MessageBoxResult messageBoxResult = DsModernDialog.ShowMessage(Properties.Resources.OnStartup_Errors_ln, DsBasicInformation.CurrentLogPath, Properties.Resources.torneTec_Master_Setup, MessageBoxButton.OK);
         // Only an OK answer ends the application. Any other result lets setup continue.
         if (messageBoxResult != MessageBoxResult.OK)
           return;
@@ -384,7 +384,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       catch (Exception ex)
       {
         Logger.Instance.LogErrorMessage(ex.Message);
-        MessageBoxResult messageBoxResult = DsModernDialog.ShowMessage(ex.Message, Resources.Error, MessageBoxButton.OK, false);
+        MessageBoxResult messageBoxResult = DsModernDialog.ShowMessage(ex.Message, Properties.Resources.Error, MessageBoxButton.OK, false);
         if (messageBoxResult != MessageBoxResult.OK)
           return;
         App.MsResult = 4;
