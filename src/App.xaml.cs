@@ -265,6 +265,7 @@ namespace torneTec.SetupGen.MasterSetup
                     {
                         DsErrorState.IncrementErrorCount();
                     }
+                    bool userQuits = false;
                     if (MasterSetupSession.EvaluatePendingRestart())
                     {
                         Dispatcher.Invoke(() =>
@@ -283,9 +284,13 @@ namespace torneTec.SetupGen.MasterSetup
                             {
                                 Logger.Instance.LogInfoMessage(MyResources.User_has_decided_to_quit_the_setup);
                                 ShutdownMs(0);
-                                return;
+                                userQuits = true;
                             }
                         });
+                    }
+                    if (userQuits)
+                    {
+                        return;
                     }
                     // Any error counted so far, including those from StartUp, ends the run with
                     // exit code 3. The stored error message is shown once and then cleared.

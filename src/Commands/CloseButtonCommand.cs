@@ -178,7 +178,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
             switch (DialogConnector.Obj.RunMode)
             {
-                case InstallStateEnum.Installation:
+                case InstallStateEnum.Install:
                     sp.Children.Add(new TextBlock()
                     {
                         Text = Resources.You_are_about_to_abort_a_running_installation,
@@ -225,7 +225,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                     });
                     break;
 
-                case InstallStateEnum.Deinstallation:
+                case InstallStateEnum.Uninstall:
                     sp.Children.Add(new TextBlock()
                     {
                         Text = Resources.You_are_about_to_abort_the_deinstallation_of_your_setup,

@@ -220,8 +220,8 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 //prüfe ob ein Instanz im upd/rep liegt, wenn nicht ist eine Abfrage unnötig
                 var needreptest = false; //indikator für die Anzeige
                 // In Update mode, at least one instance must do something. This means a
-                // repair-default instance not set to Update or Reconfiguration, any other instance
-                // not set to None or Reconfiguration, or any instance whose default is a forced
+                // repair-default instance not set to Update or Reconfigure, any other instance
+                // not set to None or Reconfigure, or any instance whose default is a forced
                 // uninstall. Otherwise the user is pointed to uninstall mode, unless the
                 // config-only switch is set.
                 foreach (var prodset in DialogConnector.Obj.ProductSets)
@@ -231,7 +231,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                             i => i.UiActionDefaultState == InstallationActionStateEnum.Repair))
                     {
                         if (psInstance.UiActionState != InstallationActionStateEnum.Update &&
-                            psInstance.UiActionState != InstallationActionStateEnum.Reconfiguration)
+                            psInstance.UiActionState != InstallationActionStateEnum.Reconfigure)
                         {
                             needreptest = true;
                         }
@@ -241,7 +241,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                             i => i.UiActionDefaultState != InstallationActionStateEnum.Repair))
                     {
                         if (psInstance.UiActionState != InstallationActionStateEnum.None &&
-                            psInstance.UiActionState != InstallationActionStateEnum.Reconfiguration)
+                            psInstance.UiActionState != InstallationActionStateEnum.Reconfigure)
                         {
                             needreptest = true;
                         }

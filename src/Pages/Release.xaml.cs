@@ -87,10 +87,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
             viewModel.__FirstDiskSpaceRequiredWidth = firstItem.RequiredPercentage;
             viewModel.__FirstDiskSpaceUsedWidth = firstItem.UsedPercantge;
                 
-            // The error colour for the first bar is taken from items[0], while its text comes from
-            // firstItem found by system-drive match. The two are the same entry only when the list
-            // puts the system volume first.
-            if (items[0].Error)
+            if (firstItem.Error)
             {
                 // Has error
                 viewModel.__FirstDiskSpaceRequiredBackground = ReleaseViewModel.ErrorDiskSpaceRequiredBackground;
@@ -122,10 +119,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
                 viewModel.__SecondDiskSpaceRequiredWidth = secondItem.RequiredPercentage;
                 viewModel.__SecondDiskSpaceUsedWidth = secondItem.UsedPercantge;
                 
-                // As with the first bar, the error state is read from items[1], not from
-                // secondItem. This needs at least two items in the list, and it matches secondItem
-                // only when that entry sits at index 1.
-                if (items[1].Error)
+                if (secondItem.Error)
                 {
                     // Has error
                     viewModel.__SecondDiskSpaceRequiredBackground = ReleaseViewModel.ErrorDiskSpaceRequiredBackground;
@@ -319,9 +313,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
             {
                 Dispatcher.Invoke(()=>
                 {
-                    // A cross-thread cancel passes false here, so the error message and shutdown
-                    // are skipped, unlike the same-thread branch.
-                    ThreadedOnSessionLoadedCancelled(false); 
+                    ThreadedOnSessionLoadedCancelled(true); 
                 });
             }
 
