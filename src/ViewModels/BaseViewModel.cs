@@ -9,7 +9,7 @@ using torneTec.SetupGen.MasterSetup.Helper.Validation;
 
 namespace torneTec.SetupGen.MasterSetup.ViewModels
 {
-    public class BaseViewModel: ValidationBase
+    public class BaseViewModel: ValidationBase, INotifyPropertyChanged
     {
 
         public event PropertyChangedEventHandler PropertyChanged;
