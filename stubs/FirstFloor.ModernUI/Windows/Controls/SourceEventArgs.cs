@@ -1,0 +1,15 @@
+// Stand-in for the ModernUI library, written from the program's calls.
+using System;
+
+namespace FirstFloor.ModernUI.Windows.Controls
+{
+    public class SourceEventArgs : EventArgs
+    {
+        public SourceEventArgs(Uri source)
+        {
+            Source = source;
+        }
+
+        public Uri Source { get; private set; }
+    }
+}
