@@ -1,5 +1,6 @@
 // Stand-in for the ModernUI library, written from the program's calls.
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -79,6 +80,18 @@ namespace FirstFloor.ModernUI.Windows.Controls
             dialog.Buttons = dialog.ButtonsOf(button);
             dialog.ShowDialog();
             return dialog.MessageBoxResult;
+        }
+
+        /// <summary>
+        /// A cancelled close forgets the clicked button.
+        /// </summary>
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            base.OnClosing(e);
+            if (e.Cancel)
+            {
+                MessageBoxResult = MessageBoxResult.None;
+            }
         }
 
         private Button[] ButtonsOf(MessageBoxButton button)
