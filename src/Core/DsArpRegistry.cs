@@ -23,7 +23,7 @@ namespace torneTec.SetupGen.MasterSetup.Core
             public string MappingName { get; set; }
         }
 
-        public static string InstanceKey(DsProductSetInstance instance) => "torneTec_" + instance.UiIdent;
+        public static string InstanceKey(DsProductSetInstance instance) => $"torneTec_{instance.Parent.UniqueProductSetName}_{instance.InstanceId}";
 
         public static string ReleaseKey(DsReleaseDvdConfig config) => "torneTec_Release_" + config.DvdId;
 

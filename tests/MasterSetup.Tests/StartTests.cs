@@ -40,7 +40,7 @@ namespace MasterSetup.Tests
             DsReleaseDvdConfig config = session.InstallSession.DsReleaseDvd.DsReleaseDvDConfig;
             Assert.Equal(new[] { "Core", "Designer", "Simulation" }, config.ProductSets.Select(s => s.UniqueProductSetName));
             DsProductSet designer = config.ProductSets[1];
-            Assert.Equal(new[] { "Designer_1", "Designer_2", "Designer_3" }, designer.DsProductSetInstances.Select(i => i.UiIdent));
+            Assert.Equal(new[] { "_Designer_", "_Designer_2", "_Designer_3" }, designer.DsProductSetInstances.Select(i => i.UiIdent));
             Assert.True(designer.MultiInstance == true);
             Assert.Equal(new[] { "Core" }, designer.ProductSetDependencies);
             Assert.All(config.ProductSets.SelectMany(s => s.DsProductSetInstances), i => Assert.Equal(InstallationActionStateEnum.DoNotInstall, i.UiActionDefaultState));
@@ -104,8 +104,8 @@ namespace MasterSetup.Tests
             Assert.Equal("D:\\torneTec", ini.TargetPath);
             Assert.True(ini.ShutdownAfterInstallation);
             Assert.Equal(session.StartInstallationManager, ini.StartInstallationManager);
-            Assert.Equal(new[] { "Core_1", "Designer_3" }, ini.Selection.Keys.OrderBy(k => k));
-            Assert.Equal(InstallationActionStateEnum.Required, ini.Selection["Core_1"]);
+            Assert.Equal(new[] { "_Core_", "_Designer_3" }, ini.Selection.Keys.OrderBy(k => k));
+            Assert.Equal(InstallationActionStateEnum.Required, ini.Selection["_Core_"]);
         }
 
         [Theory]

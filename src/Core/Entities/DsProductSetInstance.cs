@@ -12,8 +12,11 @@ namespace torneTec.SetupGen.MasterSetup.Core.Entities
         /// <summary>"1", "2", ...</summary>
         public string InstanceId { get; set; }
         public string UiName { get; set; }
-        /// <summary>Unique name of the set and the instance id, e.g. "Core_1".</summary>
-        public string UiIdent => Parent.UniqueProductSetName + "_" + InstanceId;
+        /// <summary>
+        /// "_Name_" for instance 1, "_Name_2" for instance 2: the Products page gives the set button the Uid
+        /// "_" + UiIdent of instance 1, so a set button and its instance buttons differ by one character.
+        /// </summary>
+        public string UiIdent => "_" + Parent.UniqueProductSetName + "_" + (InstanceId == "1" ? string.Empty : InstanceId);
         public object UiToolTip { get; set; }
         /// <summary>Installed (an Add/Remove Programs entry exists).</summary>
         public bool IsInstalled { get; set; }
