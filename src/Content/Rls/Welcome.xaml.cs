@@ -39,9 +39,9 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       // Paired with the removal in OnNavigatedFrom. Removing a new delegate works because
       // delegates compare equal by target and method.
       DialogConnector.Obj.ContentChanged += new EventHandler(this.OnRunModeChanged);
-      if (MasterSetupSession.Instance.IsExclusive)
+      if (!MasterSetupSession.Instance.IsExclusive)
       {
-        // An exclusive session forces InstallByCmd, and that mode also suppresses the pre-release
+        // A nested session (not exclusive) forces InstallByCmd, and that mode also suppresses the pre-release
         // disclaimer.
         DialogConnector.Obj.RunMode = InstallStateEnum.InstallByCmd;
       }
