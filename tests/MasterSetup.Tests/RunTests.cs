@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using torneTec.SetupGen.MasterSetup.Base.Enums;
+using torneTec.SetupGen.MasterSetup.Base.Events;
+using torneTec.SetupGen.MasterSetup.Core;
+using torneTec.SetupGen.MasterSetup.Core.CommandParameters;
+using torneTec.SetupGen.MasterSetup.Core.Entities;
+using torneTec.SetupGen.MasterSetup.Core.Enums;
+using torneTec.SetupGen.MasterSetup.DialogConfiguration;
+using torneTec.SetupGen.MasterSetup.Helper.LogFiles;
+using torneTec.SetupGen.MasterSetup.Helper.ProgressHelper;
+using torneTec.SetupGen.MasterSetup.Main.Session;
+using WindowsHost;
+using Xunit;
+using static MasterSetup.Tests.DialogConnectorTests;
+
+namespace MasterSetup.Tests
+{
+    [Collection("Session")]
+    public class RunTests : IDisposable
+    {
+        private readonly string _temp = Path.Combine(Path.GetTempPath(), "RunTests_" + Guid.NewGuid().ToString("N"));
+        private readonly DialogConnector _c = DialogConnector.Obj;
+        private readonly List<ProgressState> _progress = new List<ProgressState>();
+        private readonly string _stateFile = PackageInstaller.StateFile;
+        private FinishStateEnum? _finished;
+        private bool _waitForShutdown;
+
+        public RunTests()
+        {
+            Directory.CreateDirectory(_temp);
+            PackageInstaller.StateFile = Path.Combine(_temp, "products.txt");
+            MsProgress.CurrentOverAllProgress = 0;
+            _c.InstallationStepDescriptionChanged += OnProgress;
+            _c.InstallationFinished += OnFinished;
+            _c.InstallationWaitForShutdown += OnWaitForShutdown;
+        }
+
+        public void Dispose()
+        {
+            _c.InstallationStepDescriptionChanged -= OnProgress;
+            _c.InstallationFinished -= OnFinished;
+            _c.InstallationWaitForShutdown -= OnWaitForShutdown;
+            foreach (DsProductSetInstance instance in _c.ProductSets.SelectMany(s => s.DsProductSetInstances))
+                DsArpRegistry.RemoveInstance(instance);
+            if (_c.DsReleaseDvdConfig != null)
+                DsArpRegistry.RemoveRelease(_c.DsReleaseDvdConfig);
+            PackageInstaller.StateFile = _stateFile;
+            MsCmdLineStates.Parse(new string[0]);
+            Directory.Delete(_temp, true);
+        }
+
+        private void OnProgress(object sender, ValueEventArgs e) => _progress.Add((ProgressState)e.Value);
+        private void OnFinished(object sender, ValueEventArgs e) => _finished = (FinishStateEnum)e.Value;
+        private void OnWaitForShutdown(object sender, EventArgs e) => _waitForShutdown = true;
+
+        /// <summary>Chooses the sets as the Products page does and starts as the Summary page's Start does.</summary>
+        private void Run(InstallStateEnum mode, string[] install, params string[] args)
+        {
+            Load(mode, args);
+            _c.PromoteNewTargetDirToCore(Path.Combine(_temp, "Target"));
+            _c.StartInstallationManager = false;
+            foreach (string uiIdent in install)
+                Instance(uiIdent).UiActionState = InstallationActionStateEnum.Install;
+            _finished = null;
+            _c.Start();
+        }
+
+        [Fact]
+        public void InstallEndsSuccessfulAndTheNextStartSeesIt()
+        {
+            string progressFile = Path.Combine(_temp, "progress.txt");
+            // App.OnInstallationStepDescriptionChanged with the ProgressFile switch
+            _c.InstallationStepDescriptionChanged += (s, e) => ProgressLog.WriteProgressLogFile(progressFile, (ProgressState)e.Value);
+
+            Run(InstallStateEnum.Install, new[] { "Core_1", "Designer_2" });
+
+            Assert.Equal(FinishStateEnum.Successful, _finished);
+            Assert.True(File.Exists(Path.Combine(_temp, "Target", "Core", "bin", "Runtime.dll")));
+            Assert.True(File.Exists(Path.Combine(_temp, "Target", DialogConnector.InstallationMarkerFile)));
+            Assert.Equal(new[] { 0, 333, 666, 1000 }, _progress.Select(p => p.StatusProgressValue));
+            Assert.Equal("100%;torneTec Sample Release 2024;Finished", File.ReadAllLines(progressFile).Last());
+            Assert.True(MasterSetupSession.Instance.SequenceStartedByUser);
+
+            Load(InstallStateEnum.Uninstall);
+            Assert.True(Instance("Core_1").IsInstalled && Instance("Designer_2").IsInstalled && !Instance("Designer_1").IsInstalled);
+            Assert.Equal(InstallationActionStateEnum.Uninstall, Instance("Designer_2").UiActionState);
+
+            // Removing everything again leaves neither entries nor files.
+            _c.Start();
+            Assert.Equal(FinishStateEnum.Successful, _finished);
+            Assert.True(MasterSetupSession.Instance.CanUninstallMasterSetupAtFinish);
+            Assert.False(File.Exists(Path.Combine(_temp, "Target", "Core", "bin", "Runtime.dll")));
+            Assert.False(File.Exists(Path.Combine(_temp, "Target", DialogConnector.InstallationMarkerFile)));
+            Load(InstallStateEnum.Install);
+            Assert.Equal(InstallStateEnum.Virgin, MasterSetupSession.Instance.InstallSession.DetectedState);
+        }
+
+        [Fact]
+        public void AbortStopsBeforeTheNextStep()
+        {
+            // The user aborts while the first step runs (CloseButtonCommand).
+            EventHandler<ValueEventArgs> abort = (s, e) => _c.InstallationAbort();
+            _c.InstallationStepDescriptionChanged += abort;
+            try
+            {
+                Run(InstallStateEnum.Install, new[] { "Simulation_1", "Core_1" });
+            }
+            finally
+            {
+                _c.InstallationStepDescriptionChanged -= abort;
+            }
+
+            Assert.Equal(FinishStateEnum.PartialEffective, _finished);
+            Assert.True(_waitForShutdown && _c.InstallationAborted);
+            Assert.True(Instance("Core_1").IsInstalled);
+            Assert.False(Instance("Simulation_1").IsInstalled);
+            Load(InstallStateEnum.Install);
+            Assert.Equal(InstallStateEnum.ModifyIncomplete, MasterSetupSession.Instance.InstallSession.DetectedState);
+        }
+
+        [Theory]
+        [InlineData(new[] { "Simulation_1" }, FinishStateEnum.FinishImpacted)]
+        [InlineData(new[] { "Simulation_1", "Core_1" }, FinishStateEnum.PartialEffective)]
+        public void AFailingPackageGivesItsFinishState(string[] install, FinishStateEnum expected)
+        {
+            string release = Path.Combine(_temp, "Release");
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*", SearchOption.AllDirectories)
+                         .Where(f => f.Contains("Packages") || f.Contains("Resources") || f.EndsWith(DsReleaseDvd.ConfigurationFileName)))
+            {
+                string target = Path.Combine(release, file.Substring(AppDomain.CurrentDomain.BaseDirectory.Length).TrimStart('/', '\\'));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+
+            File.Delete(Path.Combine(release, "Packages", "Solver.pkg"));
+
+            Run(InstallStateEnum.Install, install, "/Dvdroot=" + release);
+
+            Assert.Equal(expected, _finished);
+            Assert.False(Instance("Simulation_1").IsInstalled);
+            Assert.False(_waitForShutdown);
+        }
+    }
+}
