@@ -282,7 +282,7 @@ namespace torneTec.SetupGen.MasterSetup.ViewModels
             __DiskSpaceTitle = Resources.Disk_spaces;
             // Editing is enabled only for a normal installing run mode or when
             // MsCmdLineStates.Configonly is set.
-            __IsEnabled = DialogConnector.Obj.RunMode == InstallStateEnum.NormalInstalling
+            __IsEnabled = DialogConnector.Obj.RunMode == InstallStateEnum.Install
                           || MsCmdLineStates.Configonly;
             __OpenFolderCommand = new OpenFolderDialogCommand();
             // Handler checks if new path is valid. 

@@ -199,32 +199,32 @@ namespace torneTec.SetupGen.MasterSetup.ViewModels
 			string finishImpactedFinishedString = string.Empty;
 			string undefinedFinishedString = string.Empty;
 
-			// These defaults hold for every mode except Removed, which swaps in its own uninstall
+			// These defaults hold for every mode except Uninstall, which swaps in its own uninstall
 			// wording.
 			string messageNoReboot = Resources.Finish_installation_of_help_contents_might_still_be_running_NoRestart;
 			string messageNeedReboot = Resources.Finish_installation_of_help_contents_might_still_be_running_Restart;
 
 			switch (DialogConnector.Obj.RunMode)
 			{
-				case InstallStateEnum.Installed:
+				case InstallStateEnum.Install:
 					installedString = Resources.FinishViewModel_GetMessage_Installation_completed_;
 					partialEffectiveFinishedString = Resources.FinishViewModel_GetMessage_Installation_partially_completed_;
 					finishImpactedFinishedString = Resources.FinishViewModel_GetMessage_Installation_failed_;
 					undefinedFinishedString = Resources.FinishViewModel_GetMessage_Installation_is_undefined_;
 					break;
-				case InstallStateEnum.Modified:
+				case InstallStateEnum.Modify:
 					installedString = Resources.FinishViewModel_GetMessage_Modification_completed_;
 					partialEffectiveFinishedString = Resources.FinishViewModel_GetMessage_Modification_partially_completed_;
 					finishImpactedFinishedString = Resources.FinishViewModel_GetMessage_Modification_failed_;
 					undefinedFinishedString = Resources.FinishViewModel_GetMessage_Modification_is_undefined_;
 					break;
-				case InstallStateEnum.Repaired:
+				case InstallStateEnum.Repair:
 					installedString = Resources.FinishViewModel_GetMessage_Repair_process_completed_;
 					partialEffectiveFinishedString = Resources.FinishViewModel_GetMessage_Repair_process_partially_completed_;
 					finishImpactedFinishedString = Resources.FinishViewModel_GetMessage_Repair_process_failed_;
 					undefinedFinishedString = Resources.FinishViewModel_GetMessage_Repair_process_is_undefined_;
 					break;
-				case InstallStateEnum.Removed:
+				case InstallStateEnum.Uninstall:
 					installedString = Resources.FinishViewModel_GetMessage_Uninstall_process_completed_;
 					partialEffectiveFinishedString = Resources.FinishViewModel_GetMessage_Uninstall_process_partially_completed_;
 					finishImpactedFinishedString = Resources.FinishViewModel_GetMessage_Uninstall_process_failed_;
@@ -246,9 +246,9 @@ namespace torneTec.SetupGen.MasterSetup.ViewModels
 			string addHint = string.Empty;
 
 			//add hint for decrypt your software for Install, Modify and Repair action
-			if (DialogConnector.Obj.RunMode == InstallStateEnum.Installed ||
-				DialogConnector.Obj.RunMode == InstallStateEnum.Modified ||
-                DialogConnector.Obj.RunMode == InstallStateEnum.Repaired)
+			if (DialogConnector.Obj.RunMode == InstallStateEnum.Install ||
+				DialogConnector.Obj.RunMode == InstallStateEnum.Modify ||
+                DialogConnector.Obj.RunMode == InstallStateEnum.Repair)
             {
                 // The two trailing line breaks leave a blank line between the hint and the text
                 // that follows. Removal and the default mode get no hint.

@@ -348,9 +348,9 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
 
             foreach (DsProductSet set in productSets)
             {
-                // Only the Unknown, Modify and Repair run modes list any set. In Repair without
+                // Only the Install, Modify and Repair run modes list any set. In Repair without
                 // config-only, a set needs at least one instance installed by default.
-                if (DialogConnector.Obj.RunMode != InstallStateEnum.Unknown && DialogConnector.Obj.RunMode != InstallStateEnum.Modify)
+                if (DialogConnector.Obj.RunMode != InstallStateEnum.Install && DialogConnector.Obj.RunMode != InstallStateEnum.Modify)
                 {
                     if (DialogConnector.Obj.RunMode != InstallStateEnum.Repair)
                     {
