@@ -11,6 +11,7 @@ using torneTec.SetupGen.MasterSetup.Core;
 using torneTec.SetupGen.MasterSetup.Core.CommandParameters;
 using torneTec.SetupGen.MasterSetup.Core.Entities;
 using torneTec.SetupGen.MasterSetup.Core.Enums;
+using torneTec.SetupGen.MasterSetup.Helper.FileSystem;
 using torneTec.SetupGen.MasterSetup.Helper.ProgressHelper;
 using torneTec.SetupGen.MasterSetup.Main.Session;
 using WindowsHost;
@@ -19,9 +20,6 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
 {
     public partial class DialogConnector
     {
-        /// <summary>File that marks a folder as a torneTec installation.</summary>
-        public const string InstallationMarkerFile = "torneTec.installation";
-
         private enum PackageAction { Install, Repair, Remove }
 
         private readonly object _runLock = new object();
@@ -236,7 +234,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         private void FinishRegistration(DsReleaseDvdConfig config, bool complete)
         {
             bool anyInstalled = ProductSets.Any(s => s.DsProductSetInstances.Any(i => i.IsInstalled));
-            string marker = Path.Combine(GlobalInstallationPath, InstallationMarkerFile);
+            string marker = Path.Combine(GlobalInstallationPath, OtherInstallations.InstallationMarkerFile);
             try
             {
                 if (anyInstalled)

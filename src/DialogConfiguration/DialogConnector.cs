@@ -173,10 +173,10 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         #endregion
 
         #region product sets
-        /// <summary>The instance of a product button's Uid ("_Core_1", "__Core_2").</summary>
+        /// <summary>The instance of a product button's Uid: UiIdent on instance buttons, "_" + UiIdent on set buttons.</summary>
         public DsProductSetInstance GetProductSetInstanceDetailsByUiIdent(string uiIdent)
         {
-            string ident = (uiIdent ?? string.Empty).TrimStart('_');
+            string ident = uiIdent != null && uiIdent.StartsWith("__") ? uiIdent.Substring(1) : uiIdent;
             return ProductSets.SelectMany(s => s.DsProductSetInstances).FirstOrDefault(i => i.UiIdent == ident);
         }
 

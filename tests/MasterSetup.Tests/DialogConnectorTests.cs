@@ -28,7 +28,8 @@ namespace MasterSetup.Tests
             return DialogConnector.Obj;
         }
 
-        internal static DsProductSetInstance Instance(string uiIdent) => DialogConnector.Obj.GetProductSetInstanceDetailsByUiIdent("_" + uiIdent);
+        /// <summary>The instance behind a Products page button Uid: "__Core_" set button, "_Designer_2" instance button.</summary>
+        internal static DsProductSetInstance Instance(string uid) => DialogConnector.Obj.GetProductSetInstanceDetailsByUiIdent(uid);
 
         public DialogConnectorTests()
         {
@@ -60,10 +61,10 @@ namespace MasterSetup.Tests
         {
             Load(InstallStateEnum.Install);
 
-            Assert.Equal(new[] { "Core_1" }, _c.GetProductSetDependency("Designer").Select(i => i.UiIdent));
+            Assert.Equal(new[] { "_Core_" }, _c.GetProductSetDependency("Designer").Select(i => i.UiIdent));
             Assert.Empty(_c.GetProductSetDependency("Core"));
             Assert.False(_c.HasProductSetDependencyInstall("Core"));
-            Instance("Designer_2").UiActionState = InstallationActionStateEnum.Install;
+            Instance("_Designer_2").UiActionState = InstallationActionStateEnum.Install;
             Assert.True(_c.HasProductSetDependencyInstall("Core"));
             Assert.False(_c.HasProductSetDependencyInstall("Simulation"));
         }
@@ -89,8 +90,8 @@ namespace MasterSetup.Tests
             Directory.CreateDirectory(Path.Combine(_temp, "Designer"));
             File.WriteAllText(Path.Combine(_temp, "Designer", "old.dll"), "x");
             Directory.CreateDirectory(Path.Combine(_temp, "Simulation"));
-            Instance("Designer_1").UiActionState = InstallationActionStateEnum.Install;
-            Instance("Simulation_1").UiActionState = InstallationActionStateEnum.Install;
+            Instance("_Designer_").UiActionState = InstallationActionStateEnum.Install;
+            Instance("__Simulation_").UiActionState = InstallationActionStateEnum.Install;
 
             var blocked = _c.FindBlockedPathsBySelection(_c.ProductSets);
 
@@ -102,9 +103,9 @@ namespace MasterSetup.Tests
         public void DiskSpaceCountsTheSelectionOnItsVolume()
         {
             Load(InstallStateEnum.Install);
-            Instance("Core_1").UiActionState = InstallationActionStateEnum.Required;
-            Instance("Designer_1").UiActionState = InstallationActionStateEnum.Install;
-            Instance("Designer_2").UiActionState = InstallationActionStateEnum.Install;
+            Instance("__Core_").UiActionState = InstallationActionStateEnum.Required;
+            Instance("_Designer_").UiActionState = InstallationActionStateEnum.Install;
+            Instance("_Designer_2").UiActionState = InstallationActionStateEnum.Install;
 
             var items = _c.GetDiskSpace(_temp);
 
@@ -170,7 +171,7 @@ namespace MasterSetup.Tests
         {
             string ini = Path.Combine(_temp, "recorded.ini");
             Load(InstallStateEnum.Install, "/Configonly");
-            Instance("Designer_2").UiActionState = InstallationActionStateEnum.Install;
+            Instance("_Designer_2").UiActionState = InstallationActionStateEnum.Install;
             _c.GlobalInstallationPath = Path.Combine(_temp, "Target");
             _c.StartInstallationManager = false;
             // ConfigOnlyCommand
@@ -178,12 +179,12 @@ namespace MasterSetup.Tests
             Assert.True(MasterSetupSession.Instance.WriteMasterSetupUnattendedIniFile(ini));
 
             Load(InstallStateEnum.Install, "/LoadFileName=" + ini);
-            Assert.Equal(InstallationActionStateEnum.DoNotInstall, Instance("Designer_2").UiActionState);
+            Assert.Equal(InstallationActionStateEnum.DoNotInstall, Instance("_Designer_2").UiActionState);
             // Welcome.OnNavigatedFrom
             _c.SelectProductsByUnattendedData();
 
-            Assert.Equal(InstallationActionStateEnum.Install, Instance("Designer_2").UiActionState);
-            Assert.Equal(InstallationActionStateEnum.DoNotInstall, Instance("Designer_1").UiActionState);
+            Assert.Equal(InstallationActionStateEnum.Install, Instance("_Designer_2").UiActionState);
+            Assert.Equal(InstallationActionStateEnum.DoNotInstall, Instance("_Designer_").UiActionState);
             Assert.Equal(Path.Combine(_temp, "Target"), _c.GlobalInstallationPath);
             Assert.False(_c.StartInstallationManager);
         }

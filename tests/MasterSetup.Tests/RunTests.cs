@@ -9,6 +9,7 @@ using torneTec.SetupGen.MasterSetup.Core.CommandParameters;
 using torneTec.SetupGen.MasterSetup.Core.Entities;
 using torneTec.SetupGen.MasterSetup.Core.Enums;
 using torneTec.SetupGen.MasterSetup.DialogConfiguration;
+using torneTec.SetupGen.MasterSetup.Helper.FileSystem;
 using torneTec.SetupGen.MasterSetup.Helper.LogFiles;
 using torneTec.SetupGen.MasterSetup.Helper.ProgressHelper;
 using torneTec.SetupGen.MasterSetup.Main.Session;
@@ -75,25 +76,25 @@ namespace MasterSetup.Tests
             // App.OnInstallationStepDescriptionChanged with the ProgressFile switch
             _c.InstallationStepDescriptionChanged += (s, e) => ProgressLog.WriteProgressLogFile(progressFile, (ProgressState)e.Value);
 
-            Run(InstallStateEnum.Install, new[] { "Core_1", "Designer_2" });
+            Run(InstallStateEnum.Install, new[] { "__Core_", "_Designer_2" });
 
             Assert.Equal(FinishStateEnum.Successful, _finished);
             Assert.True(File.Exists(Path.Combine(_temp, "Target", "Core", "bin", "Runtime.dll")));
-            Assert.True(File.Exists(Path.Combine(_temp, "Target", DialogConnector.InstallationMarkerFile)));
+            Assert.True(File.Exists(Path.Combine(_temp, "Target", OtherInstallations.InstallationMarkerFile)));
             Assert.Equal(new[] { 0, 333, 666, 1000 }, _progress.Select(p => p.StatusProgressValue));
             Assert.Equal("100%;torneTec Sample Release 2024;Finished", File.ReadAllLines(progressFile).Last());
             Assert.True(MasterSetupSession.Instance.SequenceStartedByUser);
 
             Load(InstallStateEnum.Uninstall);
-            Assert.True(Instance("Core_1").IsInstalled && Instance("Designer_2").IsInstalled && !Instance("Designer_1").IsInstalled);
-            Assert.Equal(InstallationActionStateEnum.Uninstall, Instance("Designer_2").UiActionState);
+            Assert.True(Instance("__Core_").IsInstalled && Instance("_Designer_2").IsInstalled && !Instance("_Designer_").IsInstalled);
+            Assert.Equal(InstallationActionStateEnum.Uninstall, Instance("_Designer_2").UiActionState);
 
             // Removing everything again leaves neither entries nor files.
             _c.Start();
             Assert.Equal(FinishStateEnum.Successful, _finished);
             Assert.True(MasterSetupSession.Instance.CanUninstallMasterSetupAtFinish);
             Assert.False(File.Exists(Path.Combine(_temp, "Target", "Core", "bin", "Runtime.dll")));
-            Assert.False(File.Exists(Path.Combine(_temp, "Target", DialogConnector.InstallationMarkerFile)));
+            Assert.False(File.Exists(Path.Combine(_temp, "Target", OtherInstallations.InstallationMarkerFile)));
             Load(InstallStateEnum.Install);
             Assert.Equal(InstallStateEnum.Virgin, MasterSetupSession.Instance.InstallSession.DetectedState);
         }
@@ -106,7 +107,7 @@ namespace MasterSetup.Tests
             _c.InstallationStepDescriptionChanged += abort;
             try
             {
-                Run(InstallStateEnum.Install, new[] { "Simulation_1", "Core_1" });
+                Run(InstallStateEnum.Install, new[] { "__Simulation_", "__Core_" });
             }
             finally
             {
@@ -115,15 +116,15 @@ namespace MasterSetup.Tests
 
             Assert.Equal(FinishStateEnum.PartialEffective, _finished);
             Assert.True(_waitForShutdown && _c.InstallationAborted);
-            Assert.True(Instance("Core_1").IsInstalled);
-            Assert.False(Instance("Simulation_1").IsInstalled);
+            Assert.True(Instance("__Core_").IsInstalled);
+            Assert.False(Instance("__Simulation_").IsInstalled);
             Load(InstallStateEnum.Install);
             Assert.Equal(InstallStateEnum.ModifyIncomplete, MasterSetupSession.Instance.InstallSession.DetectedState);
         }
 
         [Theory]
-        [InlineData(new[] { "Simulation_1" }, FinishStateEnum.FinishImpacted)]
-        [InlineData(new[] { "Simulation_1", "Core_1" }, FinishStateEnum.PartialEffective)]
+        [InlineData(new[] { "__Simulation_" }, FinishStateEnum.FinishImpacted)]
+        [InlineData(new[] { "__Simulation_", "__Core_" }, FinishStateEnum.PartialEffective)]
         public void AFailingPackageGivesItsFinishState(string[] install, FinishStateEnum expected)
         {
             string release = Path.Combine(_temp, "Release");
@@ -140,7 +141,7 @@ namespace MasterSetup.Tests
             Run(InstallStateEnum.Install, install, "/Dvdroot=" + release);
 
             Assert.Equal(expected, _finished);
-            Assert.False(Instance("Simulation_1").IsInstalled);
+            Assert.False(Instance("__Simulation_").IsInstalled);
             Assert.False(_waitForShutdown);
         }
     }
