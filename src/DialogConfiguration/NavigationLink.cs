@@ -15,7 +15,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         public Visibility Checked
         {
             get { return _checked; }
-            set { _checked = value; }
+            set { _checked = value; OnPropertyChanged(nameof(Checked)); }
         }
     }
 }
