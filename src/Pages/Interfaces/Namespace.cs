@@ -1,0 +1,4 @@
+// Imported by the program; no type of it is used.
+namespace torneTec.SetupGen.MasterSetup.Pages.Interfaces
+{
+}
