@@ -27,6 +27,11 @@ namespace FirstFloor.ModernUI.Presentation
             set { source = value; OnPropertyChanged(nameof(Source)); }
         }
 
+        public override string ToString()
+        {
+            return DisplayName;
+        }
+
         protected virtual void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
