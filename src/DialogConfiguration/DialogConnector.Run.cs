@@ -175,12 +175,14 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                 case InstallationActionStateEnum.Install:
                 case InstallationActionStateEnum.Required:
                 case InstallationActionStateEnum.ModifyLocked:
-                    return PackageAction.Install;
+                    // In Repair mode the Products page marks an installed instance with this item.
+                    return RunMode == InstallStateEnum.Repair && instance.IsInstalled ? PackageAction.Repair : PackageAction.Install;
                 case InstallationActionStateEnum.Repair:
                     return instance.IsInstalled ? PackageAction.Repair : PackageAction.Install;
                 case InstallationActionStateEnum.Uninstall:
-                    // The same combo item reconfigures in Update and Configure mode.
-                    if (RunMode == InstallStateEnum.Update || RunMode == InstallStateEnum.Configure)
+                    // The same combo item reconfigures in Update and Configure mode, and repairs in
+                    // Repair mode (LoadPreSelectionCommand's index 5).
+                    if (RunMode == InstallStateEnum.Update || RunMode == InstallStateEnum.Configure || RunMode == InstallStateEnum.Repair)
                         return instance.IsInstalled ? PackageAction.Repair : (PackageAction?)null;
                     return instance.IsInstalled ? PackageAction.Remove : (PackageAction?)null;
                 case InstallationActionStateEnum.ModifyUninstall:

@@ -123,6 +123,23 @@ namespace MasterSetup.Tests
         }
 
         [Theory]
+        [InlineData(InstallationActionStateEnum.Install)]   // the Products page's toggle
+        [InlineData(InstallationActionStateEnum.Uninstall)] // LoadPreSelectionCommand's index 5
+        public void RepairPlacesTheFilesAgainAndKeepsTheSetInstalled(InstallationActionStateEnum mark)
+        {
+            string runtime = Path.Combine(_temp, "Target", "Core", "bin", "Runtime.dll");
+            Run(InstallStateEnum.Install, new[] { "__Core_" });
+            File.Delete(runtime);
+
+            Load(InstallStateEnum.Repair);
+            Instance("__Core_").UiActionState = mark;
+            _c.Start();
+
+            Assert.Equal(FinishStateEnum.Successful, _finished);
+            Assert.True(File.Exists(runtime) && Instance("__Core_").IsInstalled);
+        }
+
+        [Theory]
         [InlineData(new[] { "__Simulation_" }, FinishStateEnum.FinishImpacted)]
         [InlineData(new[] { "__Simulation_", "__Core_" }, FinishStateEnum.PartialEffective)]
         public void AFailingPackageGivesItsFinishState(string[] install, FinishStateEnum expected)
