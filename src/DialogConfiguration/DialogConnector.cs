@@ -66,8 +66,11 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         /// <summary>Kept apart: Mono's WindowsBase lacks these overloads, and tests have no dispatcher.</summary>
         private static void Dispatch(Dispatcher dispatcher, Action action, bool whenIdle)
         {
-            if (whenIdle)
+            // From another thread the caller waits, so an unattended run starts after the handlers ran.
+            if (whenIdle && dispatcher.CheckAccess())
                 dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, action);
+            else if (whenIdle)
+                dispatcher.Invoke(action, DispatcherPriority.ApplicationIdle);
             else if (dispatcher.CheckAccess())
                 action();
             else
