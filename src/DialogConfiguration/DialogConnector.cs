@@ -12,6 +12,7 @@ using torneTec.SetupGen.MasterSetup.Core;
 using torneTec.SetupGen.MasterSetup.Core.CommandParameters;
 using torneTec.SetupGen.MasterSetup.Core.Entities;
 using torneTec.SetupGen.MasterSetup.Core.Enums;
+using torneTec.SetupGen.MasterSetup.Helper.Extensions;
 using torneTec.SetupGen.MasterSetup.Main.Session;
 
 namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
@@ -225,24 +226,12 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                 var dependencies = GetProductSetDependency(set.UniqueProductSetName).Select(i => i.Parent.UiName).Distinct().ToList();
                 string dependencyText = dependencies.Any() ? set.GetProductDependencyList(dependencies) : string.Empty;
                 set.UiSearchIndex = 0;
+                // Counted as the Products page marks them, so the current hit is the marked one.
                 set.UiSearchCount = new[] { set.UiProdSetDescription, set.GetProductList(), dependencyText }
-                    .Sum(t => CountHits(t, searchText));
+                    .CountSearchTerm(searchText);
             }
 
             return new DsProductSetCollection(ProductSets);
-        }
-
-        private static int CountHits(string text, string term)
-        {
-            int count = 0;
-            if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(term)) return 0;
-            for (int i = text.IndexOf(term, StringComparison.CurrentCultureIgnoreCase); i >= 0;
-                 i = text.IndexOf(term, i + term.Length, StringComparison.CurrentCultureIgnoreCase))
-            {
-                count++;
-            }
-
-            return count;
         }
 
         /// <summary>Clears the highlight of every set.</summary>

@@ -36,6 +36,27 @@ namespace torneTec.SetupGen.MasterSetup.Helper.Extensions
         /// </summary>
         public static string[] HighlightSearchTerm(this string[] texts, string term, int index, bool selected)
         {
+            return Highlight(texts, term, index, selected, out _);
+        }
+
+        /// <summary>
+        /// The number of hits HighlightSearchTerm marks; 0 when the term is no valid pattern.
+        /// </summary>
+        public static int CountSearchTerm(this string[] texts, string term)
+        {
+            try
+            {
+                Highlight(texts, term, 0, false, out int hits);
+                return hits;
+            }
+            catch (ArgumentException)
+            {
+                return 0;
+            }
+        }
+
+        private static string[] Highlight(string[] texts, string term, int index, bool selected, out int hits)
+        {
             var pattern = new Regex(term, RegexOptions.IgnoreCase);
             int hit = 0;
             MatchEvaluator mark = m =>
@@ -64,6 +85,7 @@ namespace torneTec.SetupGen.MasterSetup.Helper.Extensions
                 }
                 result[i] = text.Append(pattern.Replace(texts[i].Substring(position), mark)).ToString();
             }
+            hits = hit;
             return result;
         }
     }
