@@ -78,12 +78,11 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
             if (install || mode == InstallStateEnum.Modify)
                 steps.Add(Step("Information", Rls + "Information.xaml"));
             steps.Add(Step("Summary", Rls + "Summary.xaml"));
-            // A config-only run ends on the summary page, where the settings are saved.
+            // A config-only run ends on the summary page, where the settings are saved; the Finish
+            // step still closes the part of the steps that shows the post-install options.
             if (!MsCmdLineStates.Configonly)
-            {
                 steps.Add(Step("Install", "/Content/Release/Install.xaml"));
-                steps.Add(Step("Finish", Rls + "Finish.xaml"));
-            }
+            steps.Add(Step("Finish", Rls + "Finish.xaml"));
 
             return steps;
         }

@@ -11,6 +11,7 @@ using torneTec.SetupGen.MasterSetup.Core;
 using torneTec.SetupGen.MasterSetup.Core.CommandParameters;
 using torneTec.SetupGen.MasterSetup.Core.Entities;
 using torneTec.SetupGen.MasterSetup.Core.Enums;
+using torneTec.SetupGen.MasterSetup.Helper.Errors;
 using torneTec.SetupGen.MasterSetup.Helper.FileSystem;
 using torneTec.SetupGen.MasterSetup.Helper.ProgressHelper;
 using torneTec.SetupGen.MasterSetup.Main.Session;
@@ -75,6 +76,12 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
             {
                 Run();
             }
+            catch (Exception ex)
+            {
+                Logger.Instance.LogErrorException(ex);
+                FinishState = FinishStateEnum.FinishImpacted;
+                InstallationFinished?.Invoke(this, new ValueEventArgs(FinishState));
+            }
             finally
             {
                 _running = false;
@@ -104,6 +111,8 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
             DsReleaseDvdConfig config = Config;
             Logger.Instance.LogInfoMessage($"Run '{RunMode}' started with {steps.Count} steps.");
             DsArpRegistry.WriteRelease(config, UninstallString, RunMode.ToString());
+            // The run can be aborted between its steps (the unattended tray item waits for this).
+            RaiseDisableAbort(false);
 
             foreach (var step in steps)
             {
@@ -120,11 +129,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                     PackageResult result = RunPackage(step.Action.Value, product, step.Instance);
                     done++;
                     Logger.Instance.LogInfoMessage($"{step.Action} {product.Name} ({step.Instance.UiIdent}): {result.ExitCode} {result.Message}");
-                    if (result.RestartRequired && !_rebootRequested)
-                    {
-                        _rebootRequested = true;
-                        UserWantsReboot?.Invoke(this, EventArgs.Empty);
-                    }
+                    _rebootRequested |= result.RestartRequired;
 
                     ok &= result.Succeeded;
                 }
@@ -147,6 +152,9 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
 
             RaiseDisableAbort(true);
             bool complete = !_abortRequested && failed == 0;
+            // A failed step is an error of the run (exit code 2).
+            if (failed > 0)
+                DsErrorState.IncrementErrorCount();
             FinishRegistration(config, complete);
             // A restart a package asked for replaces the shutdown (RebootSystemOnAppExit).
             Core.CanShutDownMachineAtFinish = ShutdownAfterInstallation && !_abortRequested && !_rebootRequested;
@@ -163,8 +171,15 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
             _running = false;
             Logger.Instance.LogInfoMessage($"Run '{RunMode}' finished: {FinishState}.");
             if (_abortRequested)
+            {
                 OnUiThread(() => InstallationWaitForShutdown?.Invoke(this, EventArgs.Empty), true);
+                return;
+            }
+
             InstallationFinished?.Invoke(this, new ValueEventArgs(FinishState));
+            // Raised once the finish page, which shows the restart line, is there.
+            if (_rebootRequested)
+                UserWantsReboot?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>What the instance's action state asks of the packages, null for nothing.</summary>
@@ -207,7 +222,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                     case PackageAction.Repair:
                         return PackageInstaller.Repair(package ?? string.Empty, product.Name, instance.InstanceId);
                     default:
-                        return PackageInstaller.Install(package ?? string.Empty, product.Name, instance.InstanceId, ProductFolder(product, GlobalInstallationPath));
+                        return PackageInstaller.Install(package ?? string.Empty, product.Name, instance.InstanceId, ProductFolder(product, GlobalInstallationPath, instance.InstanceId));
                 }
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
@@ -255,7 +270,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
             }
 
             Core.CanUninstallMasterSetupAtFinish = !anyInstalled && complete;
-            if (anyInstalled || !complete)
+            if (anyInstalled)
                 DsArpRegistry.WriteRelease(config, UninstallString, complete ? null : RunMode.ToString());
             else
                 DsArpRegistry.RemoveRelease(config);

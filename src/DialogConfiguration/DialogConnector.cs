@@ -28,6 +28,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         /// <summary>Created on the UI thread by App.OnStartup.</summary>
         private readonly Thread _uiThread;
         private bool? _preRelease;
+        private bool? _recordedStartInstallationManager;
         private bool _commandLineParsed;
 
         private DialogConnector()
@@ -163,9 +164,10 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
             set { _preRelease = value; }
         }
 
+        /// <summary>The recorded value while UseRecordedDataRunIm is set, else the user's choice.</summary>
         public bool StartInstallationManager
         {
-            get { return Core.StartInstallationManager; }
+            get { return UseRecordedDataRunIm && _recordedStartInstallationManager.HasValue ? _recordedStartInstallationManager.Value : Core.StartInstallationManager; }
             set { Core.StartInstallationManager = value; }
         }
 
@@ -244,9 +246,10 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         public Dictionary<string, List<string>> FindBlockedPathsBySelection(IEnumerable<DsProductSet> productSets)
         {
             var result = new Dictionary<string, List<string>>();
-            foreach (DsProductSet set in productSets.Where(s => s.DsProductSetInstances.Any(i => !i.IsInstalled && IsInstallAction(i.UiActionState))))
+            foreach (DsProductSet set in productSets)
             {
-                var paths = set.Products.Select(p => ProductFolder(p, GlobalInstallationPath)).Distinct()
+                var paths = set.DsProductSetInstances.Where(i => !i.IsInstalled && IsInstallAction(i.UiActionState))
+                    .SelectMany(i => set.Products.Select(p => ProductFolder(p, GlobalInstallationPath, i.InstanceId))).Distinct()
                     .Where(d => Directory.Exists(d) && Directory.EnumerateFileSystemEntries(d).Any()).ToList();
                 if (paths.Any())
                     result[set.UiName] = paths;
@@ -258,8 +261,12 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         private static bool IsInstallAction(InstallationActionStateEnum state) =>
             state == InstallationActionStateEnum.Install || state == InstallationActionStateEnum.Required;
 
-        private static string ProductFolder(DsProduct product, string root) =>
-            string.IsNullOrEmpty(product.Folder) ? root : Path.Combine(root, product.Folder);
+        /// <summary>The product's folder below the root; further instances of a set get folders of their own.</summary>
+        private static string ProductFolder(DsProduct product, string root, string instanceId = "1")
+        {
+            string folder = string.IsNullOrEmpty(product.Folder) ? root : Path.Combine(root, product.Folder);
+            return instanceId == "1" ? folder : folder + "_" + instanceId;
+        }
         #endregion
 
         #region paths and disk space
@@ -437,6 +444,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         /// <summary>Hands the installation path to the session, which writes the unattended ini from its state.</summary>
         public bool SaveDataToCore()
         {
+            Core.StartInstallationManager = StartInstallationManager;
             return Session != null && PromoteNewTargetDirToCore(GlobalInstallationPath);
         }
 
@@ -489,6 +497,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                 if (!UnchangeableTargetDir && !string.IsNullOrEmpty(ini.TargetPath))
                     PromoteNewTargetDirToCore(ini.TargetPath);
                 StartInstallationManager = ini.StartInstallationManager;
+                _recordedStartInstallationManager = ini.StartInstallationManager;
                 ShutdownAfterInstallation = ini.ShutdownAfterInstallation;
             }
 

@@ -64,10 +64,16 @@ namespace WindowsHost
                 var installed = Installed();
                 if (!installed.TryGetValue(product + "/" + instance, out string[] entry))
                     return new PackageResult(PackageResult.UnknownProduct, $"{product} is not installed.");
+                string folder = Path.GetFullPath(entry[0]);
                 foreach (string file in entry[1].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    if (File.Exists(Path.Combine(entry[0], file)))
-                        File.Delete(Path.Combine(entry[0], file));
+                    string path = Path.GetFullPath(Path.Combine(folder, file));
+                    if (File.Exists(path))
+                        File.Delete(path);
+                    // Folders left empty go too, up to the product's folder.
+                    for (var dir = new DirectoryInfo(Path.GetDirectoryName(path));
+                         dir.Exists && dir.FullName.StartsWith(folder) && !dir.EnumerateFileSystemInfos().Any(); dir = dir.Parent)
+                        dir.Delete();
                 }
 
                 installed.Remove(product + "/" + instance);

@@ -44,7 +44,7 @@ namespace MasterSetup.Tests
 
         [Theory]
         [InlineData(InstallStateEnum.Install, "", "Welcome,Eula,Third-party licences,Path,Select the product sets,Information,Summary,Install,Finish")]
-        [InlineData(InstallStateEnum.Install, "/Configonly", "Welcome,Eula,Third-party licences,Path,Select the product sets,Information,Summary")]
+        [InlineData(InstallStateEnum.Install, "/Configonly", "Welcome,Eula,Third-party licences,Path,Select the product sets,Information,Summary,Finish")]
         [InlineData(InstallStateEnum.Modify, "", "Welcome,Eula,Third-party licences,Select the product sets,Information,Summary,Install,Finish")]
         [InlineData(InstallStateEnum.Repair, "", "Welcome,Select the product sets,Summary,Install,Finish")]
         [InlineData(InstallStateEnum.Uninstall, "", "Welcome,Summary,Install,Finish")]

@@ -9,6 +9,7 @@ using torneTec.SetupGen.MasterSetup.Core.CommandParameters;
 using torneTec.SetupGen.MasterSetup.Core.Entities;
 using torneTec.SetupGen.MasterSetup.Core.Enums;
 using torneTec.SetupGen.MasterSetup.DialogConfiguration;
+using torneTec.SetupGen.MasterSetup.Helper.Errors;
 using torneTec.SetupGen.MasterSetup.Helper.FileSystem;
 using torneTec.SetupGen.MasterSetup.Helper.LogFiles;
 using torneTec.SetupGen.MasterSetup.Helper.ProgressHelper;
@@ -114,7 +115,9 @@ namespace MasterSetup.Tests
                 _c.InstallationStepDescriptionChanged -= abort;
             }
 
-            Assert.Equal(FinishStateEnum.PartialEffective, _finished);
+            // An aborted run ends with the wait for the shutdown alone.
+            Assert.Null(_finished);
+            Assert.Equal(FinishStateEnum.PartialEffective, _c.FinishState);
             Assert.True(_waitForShutdown && _c.InstallationAborted);
             Assert.True(Instance("__Core_").IsInstalled);
             Assert.False(Instance("__Simulation_").IsInstalled);
@@ -155,9 +158,11 @@ namespace MasterSetup.Tests
 
             File.Delete(Path.Combine(release, "Packages", "Solver.pkg"));
 
+            int errors = DsErrorState.ErrorCount;
             Run(InstallStateEnum.Install, install, "/Dvdroot=" + release);
 
             Assert.Equal(expected, _finished);
+            Assert.Equal(errors + 1, DsErrorState.ErrorCount); // exit code 2
             Assert.False(Instance("__Simulation_").IsInstalled);
             Assert.False(_waitForShutdown);
         }

@@ -32,17 +32,18 @@ namespace torneTec.SetupGen.MasterSetup.Main.Session
         {
             DsArpRegistry.ReadInstallStates(ProductSets);
             string runState = DsArpRegistry.ReadReleaseRunState(DsReleaseDvd.DsReleaseDvDConfig);
+            bool anyInstalled = ProductSets.Any(s => s.DsProductSetInstances.Any(i => i.IsInstalled));
             if (configOnly)
             {
                 DetectedState = InstallStateEnum.RunConfigonly;
             }
-            else if (runState != null)
+            else if (runState != null && anyInstalled)
             {
                 DetectedState = runState == nameof(InstallStateEnum.Uninstall) ? InstallStateEnum.UninstallIncomplete : InstallStateEnum.ModifyIncomplete;
             }
             else
             {
-                DetectedState = ProductSets.Any(s => s.DsProductSetInstances.Any(i => i.IsInstalled)) ? InstallStateEnum.Maintenance : InstallStateEnum.Virgin;
+                DetectedState = anyInstalled ? InstallStateEnum.Maintenance : InstallStateEnum.Virgin;
             }
 
             SetDefaultActionStates(DetectedState);

@@ -78,14 +78,15 @@ namespace FirstFloor.ModernUI.Windows.Controls
 
         private static void OnSelectedSourceChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
+            // As in the library, the change is reported before the page is shown; a handler that
+            // chose another source has navigated there already.
             var tab = (ModernTab)o;
-            if (!tab.navigator.Navigate((Uri)e.NewValue))
-            {
-                tab.SetCurrentValue(SelectedSourceProperty, e.OldValue);
-                return;
-            }
             tab.SelectLink();
             tab.SelectedSourceChanged?.Invoke(tab, new SourceEventArgs((Uri)e.NewValue));
+            if (tab.SelectedSource == (Uri)e.NewValue && !tab.navigator.Navigate((Uri)e.NewValue))
+            {
+                tab.SetCurrentValue(SelectedSourceProperty, e.OldValue);
+            }
         }
     }
 }
