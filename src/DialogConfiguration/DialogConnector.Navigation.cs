@@ -51,7 +51,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
             if (resetEulaNavigation || _eulaTitles == null)
             {
                 _eulaTitles = DsEulaConfigurationsDvdConfig.Where(e => e.UniqueEulaName != TorneTecEula)
-                    .Select(e => e.DlgTitle ?? e.UniqueEulaName).ToList();
+                    .Select(e => e.DlgTitle).ToList();
             }
 
             _steps = BuildSteps();

@@ -228,9 +228,12 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                 var dependencies = GetProductSetDependency(set.UniqueProductSetName).Select(i => i.Parent.UiName).Distinct().ToList();
                 string dependencyText = dependencies.Any() ? set.GetProductDependencyList(dependencies) : string.Empty;
                 set.UiSearchIndex = 0;
-                // Counted as the Products page marks them, so the current hit is the marked one.
-                set.UiSearchCount = new[] { set.UiProdSetDescription, set.GetProductList(), dependencyText }
-                    .CountSearchTerm(searchText);
+                // Counted as the Products page marks them, so the current hit is the marked one; in
+                // Repair the page lists only the installed sets.
+                bool listed = RunMode != InstallStateEnum.Repair || MsCmdLineStates.Configonly
+                    || set.DsProductSetInstances.Any(i => i.UiActionDefaultState == InstallationActionStateEnum.Installed);
+                set.UiSearchCount = listed ? new[] { set.UiProdSetDescription, set.GetProductList(), dependencyText }
+                    .CountSearchTerm(searchText) : 0;
             }
 
             return new DsProductSetCollection(ProductSets);

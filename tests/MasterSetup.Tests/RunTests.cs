@@ -86,6 +86,11 @@ namespace MasterSetup.Tests
             Assert.Equal("100%;torneTec Sample Release 2024;Finished", File.ReadAllLines(progressFile).Last());
             Assert.True(MasterSetupSession.Instance.SequenceStartedByUser);
 
+            // Modify locks the set the installed Designer needs; the own folder is no other installation.
+            Load(InstallStateEnum.Modify);
+            Assert.Equal(InstallationActionStateEnum.LockedDependency, Instance("__Core_").UiActionState);
+            Assert.False(OtherInstallations.FindDSInstallationInPath(Path.Combine(_temp, "Target")));
+
             Load(InstallStateEnum.Uninstall);
             Assert.True(Instance("__Core_").IsInstalled && Instance("_Designer_2").IsInstalled && !Instance("_Designer_").IsInstalled);
             Assert.Equal(InstallationActionStateEnum.Uninstall, Instance("_Designer_2").UiActionState);

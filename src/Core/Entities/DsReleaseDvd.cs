@@ -97,7 +97,8 @@ namespace torneTec.SetupGen.MasterSetup.Core.Entities
             c.DsEulaConfigurations.AddRange(r.Elements("Eula").Select(e => new DsEulaConfiguration
             {
                 UniqueEulaName = Required(e, "Name"),
-                DlgTitle = Text(e, "Title"),
+                // The page title names the EULA's step (Eula2.xaml#<title>); without one, the name does.
+                DlgTitle = Text(e, "Title") ?? Text(e, "Name"),
                 LoadFileName = Required(e, "File")
             }));
             foreach (XElement e in r.Elements("ProductSet"))

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using torneTec.SetupGen.MasterSetup.DialogConfiguration;
 
 namespace torneTec.SetupGen.MasterSetup.Helper.FileSystem
 {
@@ -10,13 +12,16 @@ namespace torneTec.SetupGen.MasterSetup.Helper.FileSystem
         public const string InstallationMarkerFile = "torneTec.installation";
 
         /// <summary>
-        /// True when the path or one of its parents holds another torneTec installation.
+        /// True when the path or one of its parents holds another torneTec installation; the
+        /// marker's second line is the release's DVD id, so this release's own folder does not count.
         /// </summary>
         public static bool FindDSInstallationInPath(string path)
         {
+            string own = DialogConnector.Obj.DvdId;
             for (var dir = new DirectoryInfo(path); dir != null; dir = dir.Parent)
             {
-                if (File.Exists(Path.Combine(dir.FullName, InstallationMarkerFile)))
+                string marker = Path.Combine(dir.FullName, InstallationMarkerFile);
+                if (File.Exists(marker) && (own == null || File.ReadLines(marker).Skip(1).FirstOrDefault() != own))
                 {
                     return true;
                 }

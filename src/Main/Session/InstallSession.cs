@@ -62,7 +62,11 @@ namespace torneTec.SetupGen.MasterSetup.Main.Session
                     switch (runMode)
                     {
                         case InstallStateEnum.Modify:
-                            state = InstallationActionStateEnum.Leave;
+                            // A set another installed set needs is locked (LockedDependency), the others stay.
+                            state = ProductSets.Any(s => s.ProductSetDependencies.Contains(instance.Parent.UniqueProductSetName)
+                                                         && s.DsProductSetInstances.Any(i => i.IsInstalled))
+                                ? InstallationActionStateEnum.LockedDependency
+                                : InstallationActionStateEnum.Leave;
                             break;
                         case InstallStateEnum.Uninstall:
                             state = InstallationActionStateEnum.Uninstall;
