@@ -200,6 +200,11 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                     if (RunMode == InstallStateEnum.Update || RunMode == InstallStateEnum.Configure || RunMode == InstallStateEnum.Repair)
                         return instance.IsInstalled ? PackageAction.Repair : (PackageAction?)null;
                     return instance.IsInstalled ? PackageAction.Remove : (PackageAction?)null;
+                case InstallationActionStateEnum.Lockeddisabled:
+                    // Forced: the Products page selects every set after an aborted run.
+                    if (!instance.IsInstalled) return null;
+                    return RunMode == InstallStateEnum.Repair ? PackageAction.Repair
+                        : RunMode == InstallStateEnum.Uninstall ? PackageAction.Remove : (PackageAction?)null;
                 case InstallationActionStateEnum.ModifyUninstall:
                     return instance.IsInstalled ? PackageAction.Remove : (PackageAction?)null;
                 default:

@@ -128,6 +128,14 @@ namespace MasterSetup.Tests
             Assert.False(Instance("__Simulation_").IsInstalled);
             Load(InstallStateEnum.Install);
             Assert.Equal(InstallStateEnum.ModifyIncomplete, MasterSetupSession.Instance.InstallSession.DetectedState);
+
+            // The repair the Welcome page then offers, with the set the Products page forces, completes it.
+            Load(InstallStateEnum.Repair);
+            Instance("__Core_").UiActionState = InstallationActionStateEnum.Lockeddisabled;
+            _c.Start();
+            Assert.Equal(FinishStateEnum.Successful, _finished);
+            Load(InstallStateEnum.Install);
+            Assert.Equal(InstallStateEnum.Maintenance, MasterSetupSession.Instance.InstallSession.DetectedState);
         }
 
         [Theory]

@@ -32,9 +32,13 @@ namespace torneTec.SetupGen.MasterSetup.Core.Enums
         /// <summary>Locked by the manufacturer (lock message).</summary>
         LockedManufacturer = 6,
         Blocked = 6,
-        /// <summary>Locked, the selection cannot be changed.</summary>
+        /// <summary>
+        /// Locked, the selection cannot be changed; without a lock message it is the forced action
+        /// of a set the page selects by default (after an aborted run), which NextButtonCommand counts.
+        /// </summary>
         Lockeddisabled = 7,
         Preinstalled = 7,
+        UninstallForced = 7,
         /// <summary>Kept because a set that stays depends on it.</summary>
         LockedDependency = 8,
         /// <summary>Update is mandatory.</summary>
@@ -43,7 +47,6 @@ namespace torneTec.SetupGen.MasterSetup.Core.Enums
         /// <summary>Installed instance that is to be removed.</summary>
         ModifyUninstall = 10,
         Uninstalling = 10,
-        UninstallForced = 10,
         ProductIncomplete = 11,
         Suggested = 12
     }
