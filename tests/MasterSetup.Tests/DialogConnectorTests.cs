@@ -38,6 +38,7 @@ namespace MasterSetup.Tests
 
         public void Dispose()
         {
+            _c.UseRecordedDataRunIm = false;
             MsCmdLineStates.Parse(new string[0]);
             Directory.Delete(_temp, true);
         }
@@ -174,19 +175,23 @@ namespace MasterSetup.Tests
             Instance("_Designer_2").UiActionState = InstallationActionStateEnum.Install;
             _c.GlobalInstallationPath = Path.Combine(_temp, "Target");
             _c.StartInstallationManager = false;
+            _c.ShutdownAfterInstallation = true;
             // ConfigOnlyCommand
             Assert.True(_c.SaveDataToCore());
             Assert.True(MasterSetupSession.Instance.WriteMasterSetupUnattendedIniFile(ini));
 
             Load(InstallStateEnum.Install, "/LoadFileName=" + ini);
             Assert.Equal(InstallationActionStateEnum.DoNotInstall, Instance("_Designer_2").UiActionState);
-            // Welcome.OnNavigatedFrom
+            // Welcome.OnNavigatedFrom, then the Release page's reset of its Installation Manager check box
             _c.SelectProductsByUnattendedData();
+            _c.UseRecordedDataRunIm = true;
+            _c.StartInstallationManager = true;
 
             Assert.Equal(InstallationActionStateEnum.Install, Instance("_Designer_2").UiActionState);
             Assert.Equal(InstallationActionStateEnum.DoNotInstall, Instance("_Designer_").UiActionState);
             Assert.Equal(Path.Combine(_temp, "Target"), _c.GlobalInstallationPath);
             Assert.False(_c.StartInstallationManager);
+            Assert.True(_c.ShutdownAfterInstallation);
         }
     }
 }

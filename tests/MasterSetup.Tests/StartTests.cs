@@ -84,30 +84,6 @@ namespace MasterSetup.Tests
             Assert.Equal(InstallStateEnum.Virgin, session.RunMode);
         }
 
-        [Fact]
-        public void UnattendedIniIsReadBackAsWritten()
-        {
-            MasterSetupSession session = Start("/Configonly");
-            Assert.Equal(InstallStateEnum.RunConfigonly, session.RunMode);
-            session.RunMode = InstallStateEnum.Install;
-            session.TargetPath = "D:\\torneTec";
-            session.ShutdownAfterInstallation = true;
-            session.InstallSession.ProductSets[1].DsProductSetInstances[2].UiActionState = InstallationActionStateEnum.Install;
-            session.InstallSession.ProductSets[0].DsProductSetInstances[0].UiActionState = InstallationActionStateEnum.Required;
-            string file = Path.GetTempFileName();
-
-            Assert.True(session.WriteMasterSetupUnattendedIniFile(file));
-            UnattendedIni ini = session.ReadMasterSetupUnattendedIniFile(file);
-            File.Delete(file);
-
-            Assert.Equal(InstallStateEnum.Install, ini.RunMode);
-            Assert.Equal("D:\\torneTec", ini.TargetPath);
-            Assert.True(ini.ShutdownAfterInstallation);
-            Assert.Equal(session.StartInstallationManager, ini.StartInstallationManager);
-            Assert.Equal(new[] { "_Core_", "_Designer_3" }, ini.Selection.Keys.OrderBy(k => k));
-            Assert.Equal(InstallationActionStateEnum.Required, ini.Selection["_Core_"]);
-        }
-
         [Theory]
         [InlineData(null, "was not found")]
         [InlineData("<Release><ProductSet Name=\"A\">", "cannot be read")]
