@@ -195,9 +195,8 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                 case InstallationActionStateEnum.Repair:
                     return instance.IsInstalled ? PackageAction.Repair : PackageAction.Install;
                 case InstallationActionStateEnum.Uninstall:
-                    // The same combo item reconfigures in Update and Configure mode, and repairs in
-                    // Repair mode (LoadPreSelectionCommand's index 5).
-                    if (RunMode == InstallStateEnum.Update || RunMode == InstallStateEnum.Configure || RunMode == InstallStateEnum.Repair)
+                    // The same combo item repairs in Repair mode (LoadPreSelectionCommand's index 5).
+                    if (RunMode == InstallStateEnum.Repair)
                         return instance.IsInstalled ? PackageAction.Repair : (PackageAction?)null;
                     return instance.IsInstalled ? PackageAction.Remove : (PackageAction?)null;
                 case InstallationActionStateEnum.Lockeddisabled:
@@ -274,11 +273,10 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                 Logger.Instance.LogWarningMessage($"Installation marker '{marker}': {ex.Message}");
             }
 
-            Core.CanUninstallMasterSetupAtFinish = !anyInstalled && complete;
+            // With nothing installed, App removes the release's entry at the end (RemoveReleaseArp).
+            Core.CanUninstallMasterSetupAtFinish = !anyInstalled;
             if (anyInstalled)
                 DsArpRegistry.WriteRelease(config, UninstallString, complete ? null : RunMode.ToString());
-            else
-                DsArpRegistry.RemoveRelease(config);
         }
 
         private string UninstallString => $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "torneTec.MasterSetup.exe")}\" --uninstall";

@@ -43,19 +43,9 @@ namespace torneTec.SetupGen.Logging
             Write("INFO", message);
         }
 
-        public void LogInfoMessage(string format, params object[] args)
-        {
-            Write("INFO", string.Format(format, args));
-        }
-
         public void LogWarningMessage(string message)
         {
             Write("WARN", message);
-        }
-
-        public void LogWarningMessage(string format, params object[] args)
-        {
-            Write("WARN", string.Format(format, args));
         }
 
         public void LogErrorMessage(string message)

@@ -99,8 +99,10 @@ namespace MasterSetup.Tests
             _c.Start();
             Assert.Equal(FinishStateEnum.Successful, _finished);
             Assert.True(MasterSetupSession.Instance.CanUninstallMasterSetupAtFinish);
-            Assert.False(File.Exists(Path.Combine(_temp, "Target", "Core", "bin", "Runtime.dll")));
-            Assert.False(File.Exists(Path.Combine(_temp, "Target", OtherInstallations.InstallationMarkerFile)));
+            // App.OnExit
+            MasterSetupSession.Instance.RemoveReleaseArp();
+            MasterSetupSession.Instance.UninstallMasterSetup();
+            Assert.False(Directory.Exists(Path.Combine(_temp, "Target")));
             Load(InstallStateEnum.Install);
             Assert.Equal(InstallStateEnum.Virgin, MasterSetupSession.Instance.InstallSession.DetectedState);
         }

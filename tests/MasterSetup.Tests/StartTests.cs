@@ -4,6 +4,7 @@ using System.Linq;
 using torneTec.SetupGen.MasterSetup.Core;
 using torneTec.SetupGen.MasterSetup.Core.Entities;
 using torneTec.SetupGen.MasterSetup.Core.Enums;
+using torneTec.SetupGen.MasterSetup.Helper.Errors;
 using torneTec.SetupGen.MasterSetup.Main.Session;
 using Xunit;
 
@@ -106,7 +107,7 @@ namespace MasterSetup.Tests
             Directory.Delete(folder, true);
 
             Assert.True(result < 0 && cancelled);
-            Assert.Contains(error, MasterSetupSession.Instance.ErrorMessage);
+            Assert.Contains(error, DsErrorState.Message);
         }
     }
 }

@@ -1,21 +1,17 @@
 namespace torneTec.SetupGen.MasterSetup.Core.Enums
 {
     /// <summary>
-    /// Run mode of the setup: the install state detected at start, the mode the user chose and the
-    /// state reached at the end.
+    /// Run mode of the setup: the install state detected at start and the mode the user chose.
     /// </summary>
     public enum InstallStateEnum
     {
         Unknown,
-        Undefined,
-        InvalidState,
         Virgin,
         Maintenance,
         ModifyMaintenance,
         UninstallMaintenance,
         ModifyIncomplete,
         UninstallIncomplete,
-        InstallationAborted,
         RunConfigonly,
         InstallByCmd,
         Install,
@@ -28,13 +24,7 @@ namespace torneTec.SetupGen.MasterSetup.Core.Enums
         PrepareUpdate,
         Setup,
         WriteFilesToLog,
-        Cancel,
-        Installed,
-        Modified,
-        Repaired,
-        Removed,
         Normal,
-        NormalInstalling,
         Minimal,
         Custom,
         Admin,

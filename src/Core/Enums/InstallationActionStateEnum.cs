@@ -8,7 +8,6 @@ namespace torneTec.SetupGen.MasterSetup.Core.Enums
     {
         /// <summary>Not selected, nothing to do.</summary>
         DoNotInstall = 0,
-        NoState = 0,
         None = 0,
         NoneAction = 0,
         /// <summary>Selected for installation.</summary>
@@ -17,7 +16,6 @@ namespace torneTec.SetupGen.MasterSetup.Core.Enums
         /// <summary>Installed, left as it is.</summary>
         Leave = 2,
         Installed = 2,
-        Deinstall = 2,
         /// <summary>Selected because a selected set depends on it.</summary>
         Required = 3,
         /// <summary>Installed, marked for repair.</summary>
@@ -31,22 +29,18 @@ namespace torneTec.SetupGen.MasterSetup.Core.Enums
         Reconfigure = 5,
         /// <summary>Locked by the manufacturer (lock message).</summary>
         LockedManufacturer = 6,
-        Blocked = 6,
         /// <summary>
         /// Locked, the selection cannot be changed; without a lock message it is the forced action
         /// of a set the page selects by default (after an aborted run), which NextButtonCommand counts.
         /// </summary>
         Lockeddisabled = 7,
-        Preinstalled = 7,
         UninstallForced = 7,
         /// <summary>Kept because a set that stays depends on it.</summary>
         LockedDependency = 8,
         /// <summary>Update is mandatory.</summary>
         ModifyLocked = 9,
-        Modifying = 9,
         /// <summary>Installed instance that is to be removed.</summary>
         ModifyUninstall = 10,
-        Uninstalling = 10,
         ProductIncomplete = 11,
         Suggested = 12
     }

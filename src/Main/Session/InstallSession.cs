@@ -53,7 +53,6 @@ namespace torneTec.SetupGen.MasterSetup.Main.Session
         /// <summary>Sets every instance's default and current action state for the run mode.</summary>
         public void SetDefaultActionStates(InstallStateEnum runMode)
         {
-            string version = DsReleaseDvd.DsReleaseDvDConfig.Version;
             foreach (DsProductSetInstance instance in ProductSets.SelectMany(s => s.DsProductSetInstances))
             {
                 InstallationActionStateEnum state = InstallationActionStateEnum.DoNotInstall;
@@ -70,9 +69,6 @@ namespace torneTec.SetupGen.MasterSetup.Main.Session
                             break;
                         case InstallStateEnum.Uninstall:
                             state = InstallationActionStateEnum.Uninstall;
-                            break;
-                        case InstallStateEnum.Update:
-                            state = CompareVersions(instance.InstalledVersion, version) < 0 ? InstallationActionStateEnum.Update : InstallationActionStateEnum.Leave;
                             break;
                         default:
                             state = InstallationActionStateEnum.Installed;

@@ -43,8 +43,6 @@ namespace torneTec.SetupGen.MasterSetup.Main.Session
         public bool IsInitialized { get; private set; }
         public InstallSession InstallSession { get; private set; }
         public Dictionary<string, PreSelectionReason> PreSelectedProductSets { get; } = new Dictionary<string, PreSelectionReason>();
-        /// <summary>Why StartUp or MasterSetupMain failed.</summary>
-        public string ErrorMessage { get; private set; }
 
         #region State of the run (kept by DialogConnector)
         public InstallStateEnum RunMode { get; set; }
@@ -139,7 +137,6 @@ namespace torneTec.SetupGen.MasterSetup.Main.Session
         {
             var ini = new UnattendedIni
             {
-                DvdId = InstallSession.DsReleaseDvd.DsReleaseDvDConfig.DvdId,
                 RunMode = RunMode,
                 TargetPath = TargetPath,
                 StartInstallationManager = StartInstallationManager,
@@ -172,23 +169,18 @@ namespace torneTec.SetupGen.MasterSetup.Main.Session
             DsArpRegistry.RemoveRelease(InstallSession.DsReleaseDvd.DsReleaseDvDConfig);
         }
 
-        /// <summary>Deletes the setup's local copy unless the program runs from it.</summary>
+        /// <summary>After everything was removed, the installation folder goes too when it is left empty.</summary>
         public void UninstallMasterSetup()
         {
-            string folder = LocalSetupFolder;
-            if (Directory.Exists(folder) && !AppDomain.CurrentDomain.BaseDirectory.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+            string folder = Environment.ExpandEnvironmentVariables(TargetPath ?? string.Empty);
+            if (Directory.Exists(folder) && !Directory.EnumerateFileSystemEntries(folder).Any())
             {
-                Directory.Delete(folder, true);
+                Directory.Delete(folder);
             }
         }
 
-        /// <summary>Where the run keeps a local copy of the setup for later maintenance.</summary>
-        public string LocalSetupFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-            "torneTec", "MasterSetup", InstallSession.DsReleaseDvd.DsReleaseDvDConfig.DvdId);
-
         private int Fail(string error, int result)
         {
-            ErrorMessage = error;
             DsErrorState.Message = error;
             Logger.Instance.LogErrorMessage(error);
             InstallSessionLoadCancelled?.Invoke(this, EventArgs.Empty);

@@ -7,12 +7,11 @@ using torneTec.SetupGen.MasterSetup.Core.Enums;
 namespace torneTec.SetupGen.MasterSetup.Main.Session
 {
     /// <summary>
-    /// The unattended ini: section [MasterSetup] with DvdId, RunMode, TargetPath, StartInstallationManager,
+    /// The unattended ini: section [MasterSetup] with RunMode, TargetPath, StartInstallationManager,
     /// ShutdownAfterInstallation; section [ProductSets] with one "UiIdent=action state" line per selected instance.
     /// </summary>
     public class UnattendedIni
     {
-        public string DvdId { get; set; }
         public InstallStateEnum RunMode { get; set; }
         public string TargetPath { get; set; }
         public bool StartInstallationManager { get; set; }
@@ -25,7 +24,6 @@ namespace torneTec.SetupGen.MasterSetup.Main.Session
             var lines = new List<string>
             {
                 "[MasterSetup]",
-                "DvdId=" + DvdId,
                 "RunMode=" + RunMode,
                 "TargetPath=" + TargetPath,
                 "StartInstallationManager=" + StartInstallationManager,
@@ -65,7 +63,6 @@ namespace torneTec.SetupGen.MasterSetup.Main.Session
 
                 switch (key)
                 {
-                    case "DvdId": ini.DvdId = value; break;
                     case "RunMode": ini.RunMode = (InstallStateEnum)Enum.Parse(typeof(InstallStateEnum), value); break;
                     case "TargetPath": ini.TargetPath = value; break;
                     case "StartInstallationManager": ini.StartInstallationManager = bool.Parse(value); break;

@@ -36,14 +36,11 @@ namespace FirstFloor.ModernUI.Windows.Controls
             }
         }
 
-        /// <summary>
-        /// False when the current page cancels in OnNavigatingFrom.
-        /// </summary>
-        public bool Navigate(Uri source)
+        public void Navigate(Uri source)
         {
             if (host == null || source?.OriginalString == current?.OriginalString)
             {
-                return true;
+                return;
             }
 
             string fragment;
@@ -56,19 +53,11 @@ namespace FirstFloor.ModernUI.Windows.Controls
                 {
                     (host.Content as IContent)?.OnFragmentNavigation(new FragmentNavigationEventArgs { Fragment = fragment });
                 }
-                return true;
+                return;
             }
 
             var oldPage = host.Content as IContent;
-            if (oldPage != null)
-            {
-                var cancelArgs = new NavigatingCancelEventArgs { Source = source };
-                oldPage.OnNavigatingFrom(cancelArgs);
-                if (cancelArgs.Cancel)
-                {
-                    return false;
-                }
-            }
+            oldPage?.OnNavigatingFrom(new NavigatingCancelEventArgs());
 
             current = source;
             object content = null;
@@ -79,7 +68,7 @@ namespace FirstFloor.ModernUI.Windows.Controls
             }
             host.Content = content;
 
-            var args = new NavigationEventArgs { Source = source, Content = content };
+            var args = new NavigationEventArgs();
             oldPage?.OnNavigatedFrom(args);
             var newPage = content as IContent;
             newPage?.OnNavigatedTo(args);
@@ -87,7 +76,6 @@ namespace FirstFloor.ModernUI.Windows.Controls
             {
                 newPage?.OnFragmentNavigation(new FragmentNavigationEventArgs { Fragment = fragment });
             }
-            return true;
         }
 
         /// <summary>

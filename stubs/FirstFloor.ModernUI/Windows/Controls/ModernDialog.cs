@@ -25,8 +25,6 @@ namespace FirstFloor.ModernUI.Windows.Controls
             CancelButton = CreateButton("Cancel", MessageBoxResult.Cancel, false, true);
             YesButton = CreateButton("Yes", MessageBoxResult.Yes, true, false);
             NoButton = CreateButton("No", MessageBoxResult.No, false, true);
-            CloseButton = CreateButton("Close", MessageBoxResult.None, true, true);
-            Buttons = new[] { CloseButton };
 
             SizeToContent = SizeToContent.WidthAndHeight;
             ResizeMode = ResizeMode.NoResize;
@@ -59,24 +57,18 @@ namespace FirstFloor.ModernUI.Windows.Controls
 
         public Button NoButton { get; private set; }
 
-        public Button CloseButton { get; private set; }
-
         /// <summary>
         /// The result of the clicked button; None when the dialog was closed otherwise.
         /// </summary>
         public MessageBoxResult MessageBoxResult { get; private set; }
 
-        public static MessageBoxResult ShowMessage(string text, string title, MessageBoxButton button, Window owner = null)
+        public static MessageBoxResult ShowMessage(string text, string title, MessageBoxButton button)
         {
             var dialog = new ModernDialog
             {
                 Title = title,
                 Content = new BBCodeBlock { BBCode = text, TextWrapping = TextWrapping.Wrap }
             };
-            if (owner != null)
-            {
-                dialog.Owner = owner;
-            }
             dialog.Buttons = dialog.ButtonsOf(button);
             dialog.ShowDialog();
             return dialog.MessageBoxResult;

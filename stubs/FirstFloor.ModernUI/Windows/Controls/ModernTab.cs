@@ -82,10 +82,10 @@ namespace FirstFloor.ModernUI.Windows.Controls
             // chose another source has navigated there already.
             var tab = (ModernTab)o;
             tab.SelectLink();
-            tab.SelectedSourceChanged?.Invoke(tab, new SourceEventArgs((Uri)e.NewValue));
-            if (tab.SelectedSource == (Uri)e.NewValue && !tab.navigator.Navigate((Uri)e.NewValue))
+            tab.SelectedSourceChanged?.Invoke(tab, new SourceEventArgs());
+            if (tab.SelectedSource == (Uri)e.NewValue)
             {
-                tab.SetCurrentValue(SelectedSourceProperty, e.OldValue);
+                tab.navigator.Navigate((Uri)e.NewValue);
             }
         }
     }

@@ -67,11 +67,7 @@ namespace FirstFloor.ModernUI.Windows.Controls
 
         private static void OnContentSourceChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            var window = (ModernWindow)o;
-            if (!window.navigator.Navigate((Uri)e.NewValue))
-            {
-                window.SetCurrentValue(ContentSourceProperty, e.OldValue);
-            }
+            ((ModernWindow)o).navigator.Navigate((Uri)e.NewValue);
         }
     }
 }

@@ -5,11 +5,5 @@ namespace FirstFloor.ModernUI.Windows.Controls
 {
     public class SourceEventArgs : EventArgs
     {
-        public SourceEventArgs(Uri source)
-        {
-            Source = source;
-        }
-
-        public Uri Source { get; private set; }
     }
 }

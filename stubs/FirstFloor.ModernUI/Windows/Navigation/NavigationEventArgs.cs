@@ -5,19 +5,10 @@ namespace FirstFloor.ModernUI.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        public Uri Source { get; internal set; }
-
-        public object Content { get; internal set; }
     }
 
-    /// <summary>
-    /// Setting <see cref="Cancel"/> keeps the current page.
-    /// </summary>
     public class NavigatingCancelEventArgs : EventArgs
     {
-        public Uri Source { get; internal set; }
-
-        public bool Cancel { get; set; }
     }
 
     /// <summary>
