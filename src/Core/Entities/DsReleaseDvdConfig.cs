@@ -22,7 +22,7 @@ namespace torneTec.SetupGen.MasterSetup.Core.Entities
         public bool PreRelease { get; set; }
         /// <summary>Add/Remove Programs display name that blocks a fresh install while present.</summary>
         public string SetupLock { get; set; }
-        public string ResourcesFolder { get; set; } = "Resources";
+        public string ResourcesFolder { get; set; }
         /// <summary>RTF file name inside the resources folder.</summary>
         public string PreReleaseDisclaimer { get; set; }
         public string DefaultTargetDir { get; set; }

@@ -95,11 +95,6 @@ namespace torneTec.SetupGen.MasterSetup.Helper.Dialog
         public static MessageBoxResult ShowMessage(FileInfo rtfFile, string title, MessageBoxButton button, bool resizable)
         {
             var box = new RichTextBox { IsReadOnly = true, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
-            if (!resizable)
-            {
-                box.Width = 560;
-                box.Height = 400;
-            }
             using (FileStream stream = rtfFile.OpenRead())
             {
                 new TextRange(box.Document.ContentStart, box.Document.ContentEnd).Load(stream, DataFormats.Rtf);
@@ -150,12 +145,9 @@ namespace torneTec.SetupGen.MasterSetup.Helper.Dialog
                 dialog.Height = 600;
             }
 
-            List<Button> buttons = button == MessageBoxButton.OKCancel ? new List<Button> { dialog.OkButton, dialog.CancelButton }
-                : button == MessageBoxButton.YesNo ? new List<Button> { dialog.YesButton, dialog.NoButton }
-                : button == MessageBoxButton.YesNoCancel ? new List<Button> { dialog.YesButton, dialog.NoButton, dialog.CancelButton }
-                : new List<Button> { dialog.OkButton };
+            Button[] buttons = dialog.ButtonsOf(button);
             int defaultIndex = (int)DefaultButton / (int)MessageBoxDefaultButton.Button2;
-            for (int i = 0; i < buttons.Count; i++)
+            for (int i = 0; i < buttons.Length; i++)
             {
                 buttons[i].IsDefault = i == defaultIndex;
             }

@@ -86,7 +86,7 @@ namespace FirstFloor.ModernUI.Windows.Controls
             }
         }
 
-        private Button[] ButtonsOf(MessageBoxButton button)
+        protected Button[] ButtonsOf(MessageBoxButton button)
         {
             switch (button)
             {
@@ -94,8 +94,6 @@ namespace FirstFloor.ModernUI.Windows.Controls
                     return new[] { OkButton, CancelButton };
                 case MessageBoxButton.YesNo:
                     return new[] { YesButton, NoButton };
-                case MessageBoxButton.YesNoCancel:
-                    return new[] { YesButton, NoButton, CancelButton };
                 default:
                     return new[] { OkButton };
             }
