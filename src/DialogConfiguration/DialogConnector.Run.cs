@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Microsoft.Win32;
+using torneTec.SetupGen.Helpers;
 using torneTec.SetupGen.Logging;
 using torneTec.SetupGen.MasterSetup.Base.Enums;
 using torneTec.SetupGen.MasterSetup.Base.Events;
@@ -36,7 +38,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         public event EventHandler<ValueEventArgs> InstallationFinished;
         /// <summary>The run stopped after an abort; raised on the UI thread.</summary>
         public event EventHandler InstallationWaitForShutdown;
-        /// <summary>A package asked for a restart. Raised on the run's thread.</summary>
+        /// <summary>A package asked for a restart, which the setup does on exit (RebootSystemOnAppExit). Raised on the run's thread.</summary>
         public event EventHandler UserWantsReboot;
 
         public bool InstallationStarted { get; private set; }
@@ -58,11 +60,16 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                 InstallationStarted = true;
                 InstallationAborted = false;
                 _abortRequested = false;
+                _rebootRequested = false;
                 _running = true;
             }
 
-            if (MsCmdLineStates.Unattended)
-                PrepareUnattendedRun();
+            if (MsCmdLineStates.Unattended && !PrepareUnattendedRun())
+            {
+                _running = false;
+                return;
+            }
+
             Core.SequenceStartedByUser = true;
             if (HasUi && Thread.CurrentThread == _uiThread)
                 new Thread(RunGuarded) { IsBackground = true, Name = "Installation" }.Start();
@@ -101,7 +108,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         private void Run()
         {
             var steps = ProductSets.SelectMany(s => s.DsProductSetInstances)
-                .Select(i => new { Instance = i, Action = ActionOf(i) })
+                .Select(i => new { Instance = i, Action = ActionOf(i, i.IsInstalled) })
                 .Where(s => s.Action != null)
                 .OrderBy(s => s.Action == PackageAction.Remove ? 0 : s.Action == PackageAction.Install ? 1 : 2)
                 .ThenBy(s => s.Action == PackageAction.Remove ? NeededBy(s.Instance.Parent) : -NeededBy(s.Instance.Parent))
@@ -178,12 +185,12 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
 
             InstallationFinished?.Invoke(this, new ValueEventArgs(FinishState));
             // Raised once the finish page, which shows the restart line, is there.
-            if (_rebootRequested)
+            if (RebootSystemOnAppExit)
                 UserWantsReboot?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>What the instance's action state asks of the packages, null for nothing.</summary>
-        private PackageAction? ActionOf(DsProductSetInstance instance)
+        /// <summary>What the instance's action state asks of the packages (installed or not as given), null for nothing.</summary>
+        private PackageAction? ActionOf(DsProductSetInstance instance, bool installed)
         {
             switch (instance.UiActionState)
             {
@@ -191,23 +198,49 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                 case InstallationActionStateEnum.Required:
                 case InstallationActionStateEnum.ModifyLocked:
                     // In Repair mode the Products page marks an installed instance with this item.
-                    return RunMode == InstallStateEnum.Repair && instance.IsInstalled ? PackageAction.Repair : PackageAction.Install;
+                    return RunMode == InstallStateEnum.Repair && installed ? PackageAction.Repair : PackageAction.Install;
                 case InstallationActionStateEnum.Repair:
-                    return instance.IsInstalled ? PackageAction.Repair : PackageAction.Install;
+                    return installed ? PackageAction.Repair : PackageAction.Install;
                 case InstallationActionStateEnum.Uninstall:
                     // The same combo item repairs in Repair mode (LoadPreSelectionCommand's index 5).
                     if (RunMode == InstallStateEnum.Repair)
-                        return instance.IsInstalled ? PackageAction.Repair : (PackageAction?)null;
-                    return instance.IsInstalled ? PackageAction.Remove : (PackageAction?)null;
+                        return installed ? PackageAction.Repair : (PackageAction?)null;
+                    return installed ? PackageAction.Remove : (PackageAction?)null;
                 case InstallationActionStateEnum.Lockeddisabled:
                     // Forced: the Products page selects every set after an aborted run.
-                    if (!instance.IsInstalled) return null;
+                    if (!installed) return null;
                     return RunMode == InstallStateEnum.Repair ? PackageAction.Repair
                         : RunMode == InstallStateEnum.Uninstall ? PackageAction.Remove : (PackageAction?)null;
                 case InstallationActionStateEnum.ModifyUninstall:
-                    return instance.IsInstalled ? PackageAction.Remove : (PackageAction?)null;
+                    return installed ? PackageAction.Remove : (PackageAction?)null;
                 default:
                     return null;
+            }
+        }
+
+        /// <summary>
+        /// What the run will do, as the Summary page reads it: a [b] heading per action, then an [i] line per
+        /// instance with that action, with [p]N[/p] when its set refers to referenced release N. In config-only
+        /// it is what the recorded selection will ask of the machine that runs it.
+        /// </summary>
+        public string Summary
+        {
+            get
+            {
+                var lines = new List<string>();
+                foreach (var action in ProductSets.SelectMany(s => s.DsProductSetInstances)
+                             .GroupBy(i => ActionOf(i, MsCmdLineStates.Configonly || i.IsInstalled)).Where(g => g.Key != null).OrderBy(g => g.Key))
+                {
+                    lines.Add(action.Key == PackageAction.Install ? "[b]To be installed[/b]"
+                        : action.Key == PackageAction.Repair ? "[b]To be repaired[/b]" : "[b]To be removed[/b]");
+                    foreach (DsProductSetInstance instance in action)
+                    {
+                        int release = ReferencedReleases.IndexOf(instance.Parent.ReferencedRelease) + 1;
+                        lines.Add($"[i]{instance.UiName}[/i]" + (release > 0 ? $"[p]{release}[/p]" : string.Empty));
+                    }
+                }
+
+                return string.Join(Environment.NewLine, lines);
             }
         }
 
@@ -288,6 +321,14 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
             if (!File.Exists(program))
             {
                 Logger.Instance.LogWarningMessage($"Installation Manager '{program}' not found.");
+                return;
+            }
+
+            // With the shutdown box ticked it starts at the next logon, once the machine was down.
+            if (ShutdownAfterInstallation)
+            {
+                using (RegistryKey runOnce = Registry.LocalMachine.CreateSubKey(RebootRequired.RunOnceKey))
+                    runOnce.SetValue("torneTecInstallationManager", $"\"{program}\"");
                 return;
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Threading;
 using Microsoft.Win32;
@@ -12,6 +13,7 @@ using torneTec.SetupGen.MasterSetup.Core;
 using torneTec.SetupGen.MasterSetup.Core.CommandParameters;
 using torneTec.SetupGen.MasterSetup.Core.Entities;
 using torneTec.SetupGen.MasterSetup.Core.Enums;
+using torneTec.SetupGen.MasterSetup.Helper.Errors;
 using torneTec.SetupGen.MasterSetup.Helper.Extensions;
 using torneTec.SetupGen.MasterSetup.Main.Session;
 
@@ -107,7 +109,6 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
         public string ReleaseReferencePathComment => Config.ReleaseReferencePathComment;
         public bool OnlyFixedTargetDirs => Config.OnlyFixedTargetDirs;
         public bool UnchangeableTargetDir => Config.UnchangeableTargetDir;
-        public string Summary => string.Join(Environment.NewLine, Config.SummaryLines);
         public List<string> ReferencedReleases => Config.ReferencedReleases;
         public List<string> SetupsToBeActivated => Config.SetupsToBeActivated;
         public bool ShowEmptyReferenceHint => Config.ShowEmptyReferenceHint;
@@ -361,17 +362,26 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
 
         private static DiskSpaceItem NewItem(string volume, long required, bool system)
         {
+            string remark = system ? "system volume" : "installation volume";
             try
             {
                 var drive = new DriveInfo(volume);
-                return new DiskSpaceItem(volume, drive.Name, drive.TotalSize, drive.AvailableFreeSpace, required,
-                    system ? "system volume" : "installation volume");
+                return new DiskSpaceItem(volume, drive.Name, drive.TotalSize, drive.AvailableFreeSpace, required, remark);
+            }
+            // DriveInfo refuses a share's root (\\server\share), which Windows reads (with a trailing backslash).
+            catch (ArgumentException) when (volume.StartsWith(@"\\") && GetDiskFreeSpaceEx(volume.TrimEnd('\\') + "\\", out long free, out long total, out _))
+            {
+                return new DiskSpaceItem(volume, volume, total, free, required, remark);
             }
             catch (Exception ex) when (ex is IOException || ex is ArgumentException || ex is UnauthorizedAccessException)
             {
                 return new DiskSpaceItem(volume, volume, 0, 0, required, "volume not available: " + ex.Message);
             }
         }
+
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool GetDiskFreeSpaceEx(string directoryName, out long freeBytesAvailable, out long totalNumberOfBytes, out long totalNumberOfFreeBytes);
         #endregion
 
         #region checks
@@ -456,16 +466,23 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
 
         /// <summary>
         /// The unattended run: the action switch, else the recorded run mode; the recorded selection,
-        /// else every set for an install and every installed instance for a repair.
+        /// else every set for an install and every installed instance for a repair. False, with an
+        /// error counted, when the recorded data cannot be read: nothing is to be run.
         /// </summary>
-        private void PrepareUnattendedRun()
+        private bool PrepareUnattendedRun()
         {
             UnattendedIni ini = ReadRecordedData();
+            if (ini == null && !string.IsNullOrEmpty(MsCmdLineStates.LoadFileName))
+            {
+                DsErrorState.IncrementErrorCount();
+                return false;
+            }
+
             RunMode = MsCmdLineStates.Action ?? ini?.RunMode ?? InstallStateEnum.Install;
             if (ini != null)
             {
                 ApplyRecordedData(ini, true);
-                return;
+                return true;
             }
 
             foreach (DsProductSet set in ProductSets)
@@ -475,6 +492,8 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
                 if (RunMode == InstallStateEnum.Repair)
                     set.DsProductSetInstances.Where(i => i.IsInstalled).ToList().ForEach(i => i.UiActionState = InstallationActionStateEnum.Repair);
             }
+
+            return true;
         }
 
         private static UnattendedIni ReadRecordedData()

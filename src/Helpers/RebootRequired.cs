@@ -7,6 +7,9 @@ namespace torneTec.SetupGen.Helpers
     /// </summary>
     public static class RebootRequired
     {
+        /// <summary>The machine's entries run once at the next logon.</summary>
+        public const string RunOnceKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnce";
+
         /// <summary>0: none; 1: restart; 2: restart, then log on as administrator (machine RunOnce entries wait).</summary>
         public static int CheckIsPreviousRebootRequiredEx()
         {
@@ -22,7 +25,7 @@ namespace torneTec.SetupGen.Helpers
                 return 0;
             }
 
-            using (RegistryKey runOnce = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnce"))
+            using (RegistryKey runOnce = Registry.LocalMachine.OpenSubKey(RunOnceKey))
             {
                 return runOnce != null && runOnce.ValueCount > 0 ? 2 : 1;
             }

@@ -1,6 +1,7 @@
 // Stand-in for the machine's shutdown and restart: records the request instead of stopping the machine.
 using System;
 using System.IO;
+using Microsoft.Win32;
 
 namespace WindowsHost
 {
@@ -11,7 +12,16 @@ namespace WindowsHost
 
         public static void Shutdown() => Record("shutdown");
 
-        public static void Reboot() => Record("reboot");
+        /// <summary>Where a restart is marked pending (the file operations it completes), under HKLM.</summary>
+        public const string PendingRenamesKey = @"SYSTEM\CurrentControlSet\Control\Session Manager", PendingRenamesValue = "PendingFileRenameOperations";
+
+        /// <summary>The restart completes what was pending.</summary>
+        public static void Reboot()
+        {
+            Record("reboot");
+            using (RegistryKey pending = Registry.LocalMachine.OpenSubKey(PendingRenamesKey, true))
+                pending?.DeleteValue(PendingRenamesValue, false);
+        }
 
         private static void Record(string request)
         {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Win32;
 
 namespace WindowsHost
 {
@@ -25,7 +26,8 @@ namespace WindowsHost
 
     /// <summary>
     /// A package is a text file: each non-empty line a relative file path it places below the
-    /// product's folder; the line "!reboot" asks for a restart. Installed products are kept as
+    /// product's folder; the line "!reboot" asks for a restart and leaves the machine's pending-restart
+    /// mark (Machine.PendingRenamesKey), as Windows Installer does for files in use. Installed products are kept as
     /// "product/instance|folder|file;file" lines in the state file.
     /// </summary>
     public static class PackageInstaller
@@ -98,9 +100,16 @@ namespace WindowsHost
             var installed = Installed();
             installed[key] = new[] { folder, string.Join(";", files) };
             Save(installed);
-            return lines.Contains(RebootLine)
-                ? new PackageResult(PackageResult.RebootRequired, $"{key} installed, restart required.")
-                : new PackageResult(PackageResult.Success, $"{key} installed.");
+            if (!lines.Contains(RebootLine))
+                return new PackageResult(PackageResult.Success, $"{key} installed.");
+            using (RegistryKey pending = Registry.LocalMachine.CreateSubKey(Machine.PendingRenamesKey))
+            {
+                var renames = (pending.GetValue(Machine.PendingRenamesValue) as string[] ?? new string[0]).ToList();
+                renames.AddRange(files.Select(f => @"\??\" + Path.GetFullPath(Path.Combine(folder, f))));
+                pending.SetValue(Machine.PendingRenamesValue, renames.ToArray(), RegistryValueKind.MultiString);
+            }
+
+            return new PackageResult(PackageResult.RebootRequired, $"{key} installed, restart required.");
         }
 
         private static Dictionary<string, string[]> Installed()

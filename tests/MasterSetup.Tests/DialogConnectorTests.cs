@@ -155,6 +155,35 @@ namespace MasterSetup.Tests
         }
 
         [Fact]
+        public void SummaryListsWhatTheRunWillDo()
+        {
+            // Products page: Designer (2) selected, its dependency marked Required; Simulation refers to referenced release 1.
+            Load(InstallStateEnum.Install);
+            Instance("_Designer_2").UiActionState = InstallationActionStateEnum.Install;
+            Instance("__Core_").UiActionState = InstallationActionStateEnum.Required;
+            Instance("__Simulation_").UiActionState = InstallationActionStateEnum.Install;
+            Assert.Equal(new[] { "[b]To be installed[/b]", "[i]Core components[/i]", "[i]Designer (2)[/i]", "[i]Simulation[/i][p]1[/p]" },
+                _c.Summary.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+
+            // Modify: the installed Simulation removed, a further Designer instance added.
+            var installed = new[] { "__Core_", "_Designer_", "__Simulation_" }.Select(Instance).ToList();
+            try
+            {
+                installed.ForEach(i => DsArpRegistry.WriteInstance(i, "24.1.0", _temp));
+                Load(InstallStateEnum.Modify);
+                Instance("__Simulation_").UiActionState = InstallationActionStateEnum.Remove;
+                Instance("_Designer_2").UiActionState = InstallationActionStateEnum.Install;
+
+                Assert.Equal(new[] { "[b]To be installed[/b]", "[i]Designer (2)[/i]", "[b]To be removed[/b]", "[i]Simulation[/i][p]1[/p]" },
+                    _c.Summary.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+            }
+            finally
+            {
+                installed.ForEach(DsArpRegistry.RemoveInstance);
+            }
+        }
+
+        [Fact]
         public void EulaAcceptanceIsKeptUntilReset()
         {
             Load(InstallStateEnum.Install);

@@ -14,6 +14,8 @@ using torneTec.SetupGen.MasterSetup.Helper.FileSystem;
 using torneTec.SetupGen.MasterSetup.Helper.LogFiles;
 using torneTec.SetupGen.MasterSetup.Helper.ProgressHelper;
 using torneTec.SetupGen.MasterSetup.Main.Session;
+using Microsoft.Win32;
+using torneTec.SetupGen.Helpers;
 using WindowsHost;
 using Xunit;
 using static MasterSetup.Tests.DialogConnectorTests;
@@ -157,10 +159,8 @@ namespace MasterSetup.Tests
             Assert.True(File.Exists(runtime) && Instance("__Core_").IsInstalled);
         }
 
-        [Theory]
-        [InlineData(new[] { "__Simulation_" }, FinishStateEnum.FinishImpacted)]
-        [InlineData(new[] { "__Simulation_", "__Core_" }, FinishStateEnum.PartialEffective)]
-        public void AFailingPackageGivesItsFinishState(string[] install, FinishStateEnum expected)
+        /// <summary>A copy of the sample release to change.</summary>
+        private string CopyRelease()
         {
             string release = Path.Combine(_temp, "Release");
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*", SearchOption.AllDirectories)
@@ -171,6 +171,15 @@ namespace MasterSetup.Tests
                 File.Copy(file, target);
             }
 
+            return release;
+        }
+
+        [Theory]
+        [InlineData(new[] { "__Simulation_" }, FinishStateEnum.FinishImpacted)]
+        [InlineData(new[] { "__Simulation_", "__Core_" }, FinishStateEnum.PartialEffective)]
+        public void AFailingPackageGivesItsFinishState(string[] install, FinishStateEnum expected)
+        {
+            string release = CopyRelease();
             File.Delete(Path.Combine(release, "Packages", "Solver.pkg"));
 
             int errors = DsErrorState.ErrorCount;
@@ -180,6 +189,58 @@ namespace MasterSetup.Tests
             Assert.Equal(errors + 1, DsErrorState.ErrorCount); // exit code 2
             Assert.False(Instance("__Simulation_").IsInstalled);
             Assert.False(_waitForShutdown);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ARestartIsPromisedOnlyWhenTheSetupDoesIt(bool shutdownTicked)
+        {
+            string release = CopyRelease();
+            File.AppendAllText(Path.Combine(release, "Packages", "Runtime.pkg"), Environment.NewLine + "!reboot");
+            bool promised = false;
+            EventHandler onReboot = (s, e) => promised = true;
+            _c.UserWantsReboot += onReboot;
+            try
+            {
+                Load(InstallStateEnum.Install, "/Dvdroot=" + release);
+                _c.PromoteNewTargetDirToCore(Path.Combine(_temp, "Target"));
+                // The Release page's check boxes: shut down after the installation, then the Installation Manager "after the reboot".
+                _c.ShutdownAfterInstallation = shutdownTicked;
+                _c.StartInstallationManager = shutdownTicked;
+                Instance("__Core_").UiActionState = InstallationActionStateEnum.Install;
+                _c.Start();
+
+                Assert.Equal(FinishStateEnum.Successful, _finished);
+                Assert.Equal(shutdownTicked, promised);
+                Assert.Equal(shutdownTicked, _c.RebootSystemOnAppExit);
+                // The pending restart, with the Installation Manager waiting for the next logon when the machine goes down.
+                Assert.Equal(shutdownTicked ? 2 : 1, RebootRequired.CheckIsPreviousRebootRequiredEx());
+                using (RegistryKey runOnce = Registry.LocalMachine.OpenSubKey(RebootRequired.RunOnceKey))
+                    Assert.Equal(shutdownTicked, runOnce?.GetValue("torneTecInstallationManager") is string command && command.EndsWith("InstallationManager.exe\""));
+            }
+            finally
+            {
+                _c.UserWantsReboot -= onReboot;
+                _c.ShutdownAfterInstallation = false;
+                Registry.LocalMachine.CreateSubKey(RebootRequired.RunOnceKey).DeleteValue("torneTecInstallationManager", false);
+                Machine.RequestLog = Path.Combine(_temp, "requests.log");
+                Machine.Reboot();
+            }
+        }
+
+        [Fact]
+        public void AnUnreadableRecordedFileRunsNothing()
+        {
+            int errors = DsErrorState.ErrorCount;
+            // App's task: StartUp, MasterSetupMain, then Start for an unattended run.
+            Load(InstallStateEnum.Install, "--install", "/Unattended", "/LoadFileName=" + Path.Combine(_temp, "missing.ini"));
+            _c.Start();
+
+            Assert.Equal(errors + 1, DsErrorState.ErrorCount); // exit code 2
+            Assert.Null(_finished);
+            Assert.False(File.Exists(PackageInstaller.StateFile));
+            Assert.DoesNotContain(_c.ProductSets.SelectMany(s => s.DsProductSetInstances), i => i.IsInstalled);
         }
     }
 }

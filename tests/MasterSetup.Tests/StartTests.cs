@@ -46,6 +46,9 @@ namespace MasterSetup.Tests
             Assert.Equal(new[] { "Core" }, designer.ProductSetDependencies);
             Assert.All(config.ProductSets.SelectMany(s => s.DsProductSetInstances), i => Assert.Equal(InstallationActionStateEnum.DoNotInstall, i.UiActionDefaultState));
             Assert.Equal("Runtime 24.1.0" + Environment.NewLine + "Licensing 24.1.0", config.ProductSets[0].GetProductList());
+            // The details pane shows the image of a set that has one and hides it for the others.
+            Assert.True(File.Exists(designer.UiImagePath.LocalPath));
+            Assert.True(config.ProductSets[0].UiImagePath.IsFile && !File.Exists(config.ProductSets[0].UiImagePath.LocalPath));
             Assert.Equal(new[] { "torneTec_EULA", "ThirdParty_EULA" }, config.DsEulaConfigurations.Select(e => e.UniqueEulaName));
             string resources = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, config.ResourcesFolder);
             Assert.All(config.DsEulaConfigurations.Select(e => e.LoadFileName).Concat(new[] { config.PreReleaseDisclaimer, "Readme.rtf" }),
@@ -83,6 +86,20 @@ namespace MasterSetup.Tests
 
             Assert.True(session.MasterSetupMain());
             Assert.Equal(InstallStateEnum.Virgin, session.RunMode);
+        }
+
+        [Fact]
+        public void OmittedCommentsReadAsEmptyText()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, DsReleaseDvd.ConfigurationFileName), "<Release />");
+            DsReleaseDvdConfig config = Start("/Dvdroot=" + folder).InstallSession.DsReleaseDvd.DsReleaseDvDConfig;
+            Directory.Delete(folder, true);
+
+            // The Summary page adds both as text.
+            Assert.Equal(string.Empty, config.InstallationPathComment);
+            Assert.Equal(string.Empty, config.ReleaseReferencePathComment);
         }
 
         [Theory]

@@ -21,6 +21,8 @@ namespace torneTec.SetupGen.MasterSetup.Core.Entities
         public string UiProdSetLockMessageDetails { get; set; }
         public string UiProdSetWarnMessage { get; set; }
         public string UiProdSetWarnMessageDetails { get; set; }
+        /// <summary>The referenced release of the release configuration that this set refers to, null for none.</summary>
+        public string ReferencedRelease { get; set; }
         /// <summary>Unique names of the sets this set needs.</summary>
         public List<string> ProductSetDependencies { get; } = new List<string>();
         public List<DsProduct> Products { get; } = new List<DsProduct>();

@@ -71,8 +71,8 @@ namespace torneTec.SetupGen.MasterSetup.Core.Entities
                 ResourcesFolder = Text(r, "ResourcesFolder") ?? "Resources",
                 PreReleaseDisclaimer = Text(r, "PreReleaseDisclaimer"),
                 DefaultTargetDir = Text(r, "DefaultTargetDir"),
-                InstallationPathComment = Text(r, "InstallationPathComment"),
-                ReleaseReferencePathComment = Text(r, "ReleaseReferencePathComment"),
+                InstallationPathComment = Text(r, "InstallationPathComment") ?? string.Empty,
+                ReleaseReferencePathComment = Text(r, "ReleaseReferencePathComment") ?? string.Empty,
                 OnlyFixedTargetDirs = Flag(r, "OnlyFixedTargetDirs"),
                 UnchangeableTargetDir = Flag(r, "UnchangeableTargetDir"),
                 HelpPdfPath = FullPath(folder, Text(r, "HelpPdf")),
@@ -91,7 +91,6 @@ namespace torneTec.SetupGen.MasterSetup.Core.Entities
                 ShutdownAfterInstallation = Flag(r, "ShutdownAfterInstallation"),
                 ShowEmptyReferenceHint = Flag(r, "ShowEmptyReferenceHint")
             };
-            c.SummaryLines.AddRange(r.Elements("SummaryLine").Select(e => e.Value));
             c.ReferencedReleases.AddRange(r.Elements("ReferencedRelease").Select(e => e.Value));
             c.SetupsToBeActivated.AddRange(r.Elements("SetupToBeActivated").Select(e => e.Value));
             c.DsEulaConfigurations.AddRange(r.Elements("Eula").Select(e => new DsEulaConfiguration
@@ -111,19 +110,20 @@ namespace torneTec.SetupGen.MasterSetup.Core.Entities
 
         private static DsProductSet ReadProductSet(XElement e, string folder)
         {
-            string image = Text(e, "Image");
             var set = new DsProductSet
             {
                 UniqueProductSetName = Required(e, "Name"),
                 UiName = Text(e, "UiName") ?? Text(e, "Name"),
                 UiProdSetDescription = Text(e, "Description") ?? string.Empty,
-                UiImagePath = image == null ? null : new Uri(FullPath(folder, image)),
+                // A set without an image gets the release folder's Uri, which names no file: the details pane hides the image.
+                UiImagePath = new Uri(FullPath(folder, Text(e, "Image") ?? string.Empty)),
                 MultiInstance = Flag(e, "MultiInstance"),
                 NotOnMedia = Flag(e, "NotOnMedia"),
                 UiProdSetLockMessage = Text(e, "LockMessage"),
                 UiProdSetLockMessageDetails = Text(e, "LockMessageDetails"),
                 UiProdSetWarnMessage = Text(e, "WarnMessage"),
-                UiProdSetWarnMessageDetails = Text(e, "WarnMessageDetails")
+                UiProdSetWarnMessageDetails = Text(e, "WarnMessageDetails"),
+                ReferencedRelease = Text(e, "ReferencedRelease")
             };
             set.ProductSetDependencies.AddRange(e.Elements("Dependency").Select(d => d.Value.Trim()));
             set.Products.AddRange(e.Elements("Product").Select(p => new DsProduct

@@ -46,7 +46,6 @@ namespace torneTec.SetupGen.MasterSetup.Core.Entities
         public bool OverrideInstallationManagerCheckBoxDefault { get; set; }
         public bool ShutdownAfterInstallation { get; set; }
         public bool ShowEmptyReferenceHint { get; set; }
-        public List<string> SummaryLines { get; } = new List<string>();
         public List<string> ReferencedReleases { get; } = new List<string>();
         public List<string> SetupsToBeActivated { get; } = new List<string>();
         public List<DsEulaConfiguration> DsEulaConfigurations { get; } = new List<DsEulaConfiguration>();
