@@ -224,7 +224,6 @@ namespace MasterSetup.Tests
                 _c.UserWantsReboot -= onReboot;
                 _c.ShutdownAfterInstallation = false;
                 Registry.LocalMachine.CreateSubKey(RebootRequired.RunOnceKey).DeleteValue("torneTecInstallationManager", false);
-                Machine.RequestLog = Path.Combine(_temp, "requests.log");
                 Machine.Reboot();
             }
         }

@@ -47,7 +47,7 @@ namespace MasterSetup.Tests
             Assert.All(config.ProductSets.SelectMany(s => s.DsProductSetInstances), i => Assert.Equal(InstallationActionStateEnum.DoNotInstall, i.UiActionDefaultState));
             Assert.Equal("Runtime 24.1.0" + Environment.NewLine + "Licensing 24.1.0", config.ProductSets[0].GetProductList());
             // The details pane shows the image of a set that has one and hides it for the others.
-            Assert.True(File.Exists(designer.UiImagePath.LocalPath));
+            Assert.True(designer.UiImagePath.IsFile && File.Exists(designer.UiImagePath.LocalPath));
             Assert.True(config.ProductSets[0].UiImagePath.IsFile && !File.Exists(config.ProductSets[0].UiImagePath.LocalPath));
             Assert.Equal(new[] { "torneTec_EULA", "ThirdParty_EULA" }, config.DsEulaConfigurations.Select(e => e.UniqueEulaName));
             string resources = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, config.ResourcesFolder);
