@@ -32,7 +32,7 @@ using torneTec.SetupGen.MasterSetup.ViewModels;
 
 using FirstFloor.ModernUI.Windows.Controls;
 
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using Application = System.Windows.Application;
 using Clipboard = System.Windows.Clipboard;
 using ContextMenu = System.Windows.Forms.ContextMenu;
@@ -178,14 +178,15 @@ namespace torneTec.SetupGen.MasterSetup
 
                         if (Dispatcher.Thread.Equals(Thread.CurrentThread))
                         {
-                            // Shutdown is only queued here; OnStartup keeps running and still
-                            // creates the mutex and starts the session task.
+                            // Shutdown is only queued here, so OnStartup returns before the mutex
+                            // and the session task.
                             Current.Shutdown(2);
                         }
                         else
                         {
                             Dispatcher.Invoke(() => Current.Shutdown(2));
                         }
+                        return;
                     }
                 }
 
@@ -237,6 +238,7 @@ namespace torneTec.SetupGen.MasterSetup
                     {
                         Dispatcher.Invoke(() => Current.Shutdown(2));
                     }
+                    return;
                 }
 
                 // Subscribed before the session task starts so the SessionLoaded event cannot fire
@@ -411,6 +413,25 @@ namespace torneTec.SetupGen.MasterSetup
                      }
                  });
 
+                // A fault of the session task ends the run as a failed start: logged, shown when
+                // interactive, exit code 3.
+                ih.ContinueWith(t =>
+                {
+                    MsExceptions.HandleUnknownException(this, new UnhandledExceptionEventArgs(t.Exception.GetBaseException(), false));
+                    if (!CommandParameters.MsCmdLineStates.Unattended)
+                    {
+                        Dispatcher.Invoke(() =>
+                                {
+                                    Release.ThreadedOnSessionLoadedCancelled(false);
+                                    DsModernDialog.ShowMessage(SetupResources.OnStartup_Errors_ln,
+                                        DsBasicInformation.CurrentLogPath,
+                                        SetupResources.torneTec_Master_Setup, MessageBoxButton.OK);
+                                });
+                    }
+                    MsResult = 3;
+                    Dispatcher.Invoke(() => Current?.Shutdown(3));
+                }, TaskContinuationOptions.OnlyOnFaulted);
+
                 ih.Start();
 
             }
@@ -473,6 +494,7 @@ namespace torneTec.SetupGen.MasterSetup
         /// </summary>
         internal static void SetNotifyIcon()
         {
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException += MsExceptions.HandleUnknownException;
 
             NotifyIcon = new NotifyIcon();
@@ -582,6 +604,7 @@ namespace torneTec.SetupGen.MasterSetup
         private void OnDisableAbort(object sender, ValueEventArgs args)
         {
 
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException += MsExceptions.HandleUnknownException;
 
             if (NotifyIcon?.ContextMenu != null && NotifyIcon.ContextMenu.MenuItems.Count > 0)
@@ -620,6 +643,7 @@ namespace torneTec.SetupGen.MasterSetup
         private void OnNotifyIconAbortClick(object sender, EventArgs eventArgs)
         {
 
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException += MsExceptions.HandleUnknownException;
 
             // Reuses the main window's close command while it is enabled so the tray abort follows
@@ -666,6 +690,7 @@ namespace torneTec.SetupGen.MasterSetup
         private void OnInstallationStepDescriptionChanged(object sender, ValueEventArgs e)
         {
 
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException += MsExceptions.HandleUnknownException;
 
             // An unknown run mode keeps the raw template with its placeholder unfilled.
@@ -729,6 +754,7 @@ namespace torneTec.SetupGen.MasterSetup
         protected void OnInstallationFinished(object sender, ValueEventArgs e)
             {
 
+                AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
                 AppDomain.CurrentDomain.UnhandledException += MsExceptions.HandleUnknownException;
 
                 // Shares ContentBase.LockHandle so FinishState is not changed while content code
@@ -760,11 +786,12 @@ namespace torneTec.SetupGen.MasterSetup
         protected override void OnExit(ExitEventArgs e)
         {
 
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException += MsExceptions.HandleUnknownException;
 
             // Sends a final 100% report (StatusProgressValue 1000) so the tooltip and progress
             // file end complete. This applies only when the user started the sequence.
-            if (ms.SequenceStartedByUser)
+            if (ms != null && ms.SequenceStartedByUser)
             {
                 ProgressHelper.ProgressState state = new ProgressHelper.ProgressState()
                                                      {

@@ -327,6 +327,23 @@ namespace torneTec.SetupGen.MasterSetup
                         ShutdownMs(MsResult);
                     }
                 });
+            // A fault of the session task ends the run as a failed start: logged, shown when
+            // interactive, exit code 3.
+            installTask.ContinueWith(t =>
+            {
+                MsExceptions.HandleUnknownException(this, new UnhandledExceptionEventArgs(t.Exception.GetBaseException(), false));
+                if (!Core.CommandParameters.MsCmdLineStates.Unattended)
+                {
+                    Dispatcher.Invoke(() =>
+                    {
+                        Pages.Release.ThreadedOnSessionLoadedCancelled(false);
+                        DsModernDialog.ShowMessage(MyResources.OnStartup_Errors_ln,
+                            DsBasicInformation.CurrentLogPath, MyResources.torneTec_Master_Setup, MessageBoxButton.OK);
+                    });
+                }
+                MsResult = 3;
+                ShutdownMs(MsResult);
+            }, TaskContinuationOptions.OnlyOnFaulted);
             installTask.Start();
             }
             catch(Exception ex)
@@ -397,6 +414,7 @@ namespace torneTec.SetupGen.MasterSetup
         /// </summary>
         internal static void SetNotifyIcon()
         {
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException +=
                 new UnhandledExceptionEventHandler(MsExceptions.HandleUnknownException);
             NotifyIcon = new Forms.NotifyIcon();
@@ -497,6 +515,7 @@ namespace torneTec.SetupGen.MasterSetup
         /// </summary>
         private void OnDisableAbort(object sender, ValueEventArgs args)
         {
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException +=
                 new UnhandledExceptionEventHandler(MsExceptions.HandleUnknownException);
             if (NotifyIcon?.ContextMenu != null)
@@ -525,6 +544,10 @@ namespace torneTec.SetupGen.MasterSetup
                                               {
                                                   NotifyIcon.ContextMenu.MenuItems[0].Enabled = !((bool)args.Value) &&
                                                                                                 !DialogConnector.Obj.InstallationAborted;
+                                                  if ((bool) args.Value && DsModernDialog.Dialog != null)
+                                                  {
+                                                      DsModernDialog.Dialog.Close();
+                                                  }
                                               }
                                           });                        
                     }
@@ -538,6 +561,7 @@ namespace torneTec.SetupGen.MasterSetup
         /// </summary>
         private void OnNotifyIconAbortClick(object sender, EventArgs eventArgs)
         {
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException +=
                 new UnhandledExceptionEventHandler(MsExceptions.HandleUnknownException);
             if (torneTec.SetupGen.MasterSetup.MainWindow.CloseButton != null && torneTec.SetupGen.MasterSetup.MainWindow.CloseButton.IsEnabled)
@@ -573,6 +597,7 @@ namespace torneTec.SetupGen.MasterSetup
         
         private void OnInstallationStepDescriptionChanged(object sender, ValueEventArgs e)
         {
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException +=
                 new UnhandledExceptionEventHandler(MsExceptions.HandleUnknownException);
             // The text built in each case is used again below as a format string for the
@@ -635,6 +660,7 @@ namespace torneTec.SetupGen.MasterSetup
 
         protected void OnInstallationFinished(object sender, ValueEventArgs e)
         {
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException +=
                 new UnhandledExceptionEventHandler(MsExceptions.HandleUnknownException);
             // FinishState is set under ContentBase.LockHandle, and the tooltip text is built after
@@ -659,6 +685,7 @@ namespace torneTec.SetupGen.MasterSetup
 
         protected override void OnExit(ExitEventArgs e)
         {
+            AppDomain.CurrentDomain.UnhandledException -= MsExceptions.HandleUnknownException;
             AppDomain.CurrentDomain.UnhandledException +=
                 new UnhandledExceptionEventHandler(MsExceptions.HandleUnknownException);
             // if the sequence was started by the user we show a final notification -> status 100 % 

@@ -23,7 +23,7 @@ using torneTec.SetupGen.MasterSetup.Helper.Extensions;
 using torneTec.SetupGen.MasterSetup.Main.Session;
 using torneTec.SetupGen.MasterSetup.Properties;
 using torneTec.SetupGen.MasterSetup.ViewModels;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using Forms = System.Windows.Forms;
 using torneTec.SetupGen.MasterSetup.Helper.Dialog;
 
@@ -414,13 +414,13 @@ namespace torneTec.SetupGen.MasterSetup
       Rectangle workArea = screen.WorkingArea;
       var workAreaWidth = Math.Floor(workArea.Width * dpiX);
       var workAreaHeight = Math.Floor(workArea.Height * dpiX);
-      // Width is scaled by dpiX again here. With a 1280-DIP work area, 1024 width and dpiX 1, Left
-      // is 128 plus the work area offset. Negative results clamp to 0.
-      Left = (workAreaWidth - (Width * dpiX)) / 2 + (workArea.Left * dpiX);
+      // Width is already in DIPs. With a 1280-DIP work area and 1024 width, Left is 128 plus the
+      // work area offset. Negative results clamp to 0.
+      Left = (workAreaWidth - Width) / 2 + (workArea.Left * dpiX);
       if (Left < 0) {
         Left = 0;
       }
-      Top = (workAreaHeight - (Height * dpiX)) / 2 + (workArea.Top * dpiX);
+      Top = (workAreaHeight - Height) / 2 + (workArea.Top * dpiX);
       if (Top < 0) {
         Top = 0;
       }

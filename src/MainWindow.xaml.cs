@@ -577,16 +577,17 @@ namespace torneTec.SetupGen.MasterSetup
 			Rectangle workingRectangle = screen.WorkingArea;
 			int workAreaWidth = (int)Math.Floor(workingRectangle.Width * scalingFactor);
 			int workAreaHeight = (int)Math.Floor(workingRectangle.Height * scalingFactor);
-			// At M11 = 1, a 1920-wide work area at x 0 and Width 1024 give Left = 448. Negative
-			// results are clamped to 0.
-			this.Left = ((workAreaWidth - (this.Width * scalingFactor)) / 2) + (workingRectangle.Left * scalingFactor);
+			// The work area is converted from device pixels by M11; Width and Height are already
+			// device-independent. A 1920-wide work area at x 0 and Width 1024 give Left = 448 at
+			// M11 = 1. Negative results are clamped to 0.
+			this.Left = ((workAreaWidth - this.Width) / 2) + (workingRectangle.Left * scalingFactor);
 
 			if (this.Left < 0)
 			{
 				this.Left = 0;
 			}
 
-			this.Top = ((workAreaHeight - (this.Height * scalingFactor)) / 2) + (workingRectangle.Top * scalingFactor);
+			this.Top = ((workAreaHeight - this.Height) / 2) + (workingRectangle.Top * scalingFactor);
 
 			if (this.Top < 0)
 			{

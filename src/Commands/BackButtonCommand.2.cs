@@ -2,7 +2,7 @@ using torneTec.SetupGen.MasterSetup.Commands.Base;
 using torneTec.SetupGen.MasterSetup.Core.Enums;
 using torneTec.SetupGen.MasterSetup.DialogConfiguration;
 using torneTec.SetupGen.MasterSetup.Pages;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using System;
 using System.Windows.Input;
 

@@ -2,7 +2,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using torneTec.SetupGen.Helpers;
 using torneTec.SetupGen.MasterSetup.Commands.Base;
 using torneTec.SetupGen.MasterSetup.DialogConfiguration;

@@ -15,7 +15,7 @@ using torneTec.SetupGen.MasterSetup.Helper.Dialog;
 using torneTec.SetupGen.MasterSetup.Helper.Extensions;
 using torneTec.SetupGen.MasterSetup.Helper.PreSelection;
 using torneTec.SetupGen.MasterSetup.Properties;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 
 namespace torneTec.SetupGen.MasterSetup.Commands
 {

@@ -13,7 +13,7 @@ using torneTec.SetupGen.MasterSetup.Helper.Other;
 using torneTec.SetupGen.MasterSetup.Pages;
 using torneTec.SetupGen.MasterSetup.Properties;
 using torneTec.SetupGen.MasterSetup.ViewModels;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 
 namespace torneTec.SetupGen.MasterSetup.Commands
 {

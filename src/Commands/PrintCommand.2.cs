@@ -7,7 +7,7 @@ using System.Windows.Input;
 using torneTec.SetupGen.MasterSetup.Commands.Base;
 using torneTec.SetupGen.MasterSetup.Helper.Dialog;
 using torneTec.SetupGen.MasterSetup.Properties;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using Path = System.IO.Path;
 
 namespace torneTec.SetupGen.MasterSetup.Commands

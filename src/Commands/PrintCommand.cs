@@ -126,6 +126,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                             // Waiting keeps the temp file in place until WordPad exits, but it
                             // blocks the calling thread until then.
                             browserProcess.WaitForExit();
+                            browserProcess.Dispose();
                         }
                     }
                 }

@@ -14,7 +14,7 @@ using torneTec.SetupGen.MasterSetup.Properties;
 using torneTec.SetupGen.MasterSetup.Commands.Base;
 using torneTec.SetupGen.MasterSetup.Core.Helpers;
 using torneTec.SetupGen.MasterSetup.ViewModels;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 
 namespace torneTec.SetupGen.MasterSetup.Commands {
     /// <summary>

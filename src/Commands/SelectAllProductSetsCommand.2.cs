@@ -25,7 +25,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands {
                 Product.Obj.BtnSelectAll.IsEnabled = false;
                 string sstore = Product.Obj.BtnSelectAll.Content.ToString();
 
-                Tornetec.SetupGen.Logging.Logger.Instance.LogTraceMessage("---------------------- Item selection: Begin User click '"+sstore+"' ----------------------");
+                torneTec.SetupGen.Logging.Logger.Instance.LogTraceMessage("---------------------- Item selection: Begin User click '"+sstore+"' ----------------------");
 
                 for (int i = 0; i < _listContainer.Children.Count; i++) {
                     var tButton = (ToggleButton)_listContainer.Children[i];
@@ -89,7 +89,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands {
                         break;
                     }
                 }
-                Tornetec.SetupGen.Logging.Logger.Instance.LogTraceMessage("---------------------- Item selection: End User click '" + sstore + "' ----------------------");
+                torneTec.SetupGen.Logging.Logger.Instance.LogTraceMessage("---------------------- Item selection: End User click '" + sstore + "' ----------------------");
 
                 // Re-enabled only after all changes are done, so a second click cannot run during
                 // the loop.

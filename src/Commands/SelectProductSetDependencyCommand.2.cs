@@ -15,7 +15,7 @@ using torneTec.SetupGen.MasterSetup.DialogConfiguration;
 using torneTec.SetupGen.MasterSetup.Helper.Dialog;
 using torneTec.SetupGen.MasterSetup.Properties;
 using torneTec.SetupGen.MasterSetup.ViewModels;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using System.Windows.Controls.Primitives;
 
 namespace torneTec.SetupGen.MasterSetup.Commands

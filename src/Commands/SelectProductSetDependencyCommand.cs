@@ -33,8 +33,8 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         /// </summary>
         private System.Windows.MessageBoxResult mbrStay = System.Windows.MessageBoxResult.None;
         /// <summary>
-        /// Answer to the "may not be installed completely" prompt; a No also decides whether the
-        /// select-all button gets re-evaluated.
+        /// Answer to the "may not be installed completely" prompt in the current click; a No also
+        /// decides whether the select-all button gets re-evaluated.
         /// </summary>
         private System.Windows.MessageBoxResult mbrDisDep = System.Windows.MessageBoxResult.None;
 
@@ -43,6 +43,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         {
             // A user click means the recorded selection data is no longer applied to product sets.
             DialogConnector.Obj.UseRecordedDataProductSetSelection = false;
+            mbrDisDep = MessageBoxResult.None;
             var toggleButton = (ToggleButton)parameter;
             var comboBox = toggleButton.GetChild<ComboBox>();
             var instance = DialogConnector.Obj.GetProductSetInstanceDetailsByUiIdent(toggleButton.Uid);

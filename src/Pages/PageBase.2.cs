@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using torneTec.SetupGen.MasterSetup.DialogConfiguration;
 using torneTec.SetupGen.MasterSetup.Helper.Extensions;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using FirstFloor.ModernUI.Windows.Controls;
 using FirstFloor.ModernUI.Windows.Navigation;
 
@@ -30,6 +30,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         /// page only changes through the helpers below.
         /// </summary>
         internal static Uri CurrentUri;
+        private static EventHandler layoutUpdatedHandler;
 
         private static PageBase _obj;
 
@@ -215,8 +216,9 @@ namespace torneTec.SetupGen.MasterSetup.Pages
                     currentTab.SelectedSource = CurrentUri;
 
                     // Runs on every layout pass, so the check marks follow the selected source.
-                    // Each call attaches one more handler.
-                    currentTab.LayoutUpdated += (sender, args) =>
+                    // The handler of an earlier call is removed first.
+                    currentTab.LayoutUpdated -= layoutUpdatedHandler;
+                    layoutUpdatedHandler = (sender, args) =>
                     {
                         var linkList = DialogConnector.Obj.NavigationConfiguration.ToList();
 
@@ -228,16 +230,17 @@ namespace torneTec.SetupGen.MasterSetup.Pages
 
                         setNavigationIndex(currentTab, i);
                     };
+                    currentTab.LayoutUpdated += layoutUpdatedHandler;
                 }
                 catch (IndexOutOfRangeException e1)
                 {
-                    Tornetec.SetupGen.Logging.Logger.Instance.LogWarningMessage(e1.Message);
+                    torneTec.SetupGen.Logging.Logger.Instance.LogWarningMessage(e1.Message);
                     CurrentUri = oldCurrentUri;
                     currentTab.SelectedSource = CurrentUri;
                 }
                 catch (Exception e2)
                 {
-                    Tornetec.SetupGen.Logging.Logger.Instance.LogErrorException(e2);
+                    torneTec.SetupGen.Logging.Logger.Instance.LogErrorException(e2);
                     CurrentUri = oldCurrentUri;
                     currentTab.SelectedSource = CurrentUri;
                 }
@@ -275,13 +278,13 @@ namespace torneTec.SetupGen.MasterSetup.Pages
                 }
                 catch (IndexOutOfRangeException e1)
                 {
-                    Tornetec.SetupGen.Logging.Logger.Instance.LogWarningMessage(e1.Message);
+                    torneTec.SetupGen.Logging.Logger.Instance.LogWarningMessage(e1.Message);
                     CurrentUri = oldCurrentUri;
                     currentTab.SelectedSource = CurrentUri;
                 }
                 catch (Exception e2)
                 {
-                    Tornetec.SetupGen.Logging.Logger.Instance.LogErrorException(e2);
+                    torneTec.SetupGen.Logging.Logger.Instance.LogErrorException(e2);
                     CurrentUri = oldCurrentUri;
                     currentTab.SelectedSource = CurrentUri;
                 }
@@ -313,13 +316,13 @@ namespace torneTec.SetupGen.MasterSetup.Pages
                 }
                 catch (IndexOutOfRangeException e1)
                 {
-                    Tornetec.SetupGen.Logging.Logger.Instance.LogWarningMessage(e1.Message);
+                    torneTec.SetupGen.Logging.Logger.Instance.LogWarningMessage(e1.Message);
                     CurrentUri = oldCurrentUri;
                     currentTab.SelectedSource = CurrentUri;
                 }
                 catch (Exception e2)
                 {
-                    Tornetec.SetupGen.Logging.Logger.Instance.LogErrorException(e2);
+                    torneTec.SetupGen.Logging.Logger.Instance.LogErrorException(e2);
                     CurrentUri = oldCurrentUri;
                     currentTab.SelectedSource = CurrentUri;
                 }

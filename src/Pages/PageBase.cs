@@ -33,6 +33,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         /// </summary>
         private static PageBase _obj = null;
         internal static Uri CurrentUri;
+        private static EventHandler layoutUpdatedHandler;
 
         protected abstract ModernTab LeftMainNavigationModernTab { get; }
         protected int SelectedIndex { get; set; }
@@ -180,14 +181,16 @@ namespace torneTec.SetupGen.MasterSetup.Pages
                 CurrentUri = source.Source;
                 currentTab.SelectedSource = CurrentUri;
                 // Runs on every layout pass, so the check marks follow whichever source is
-                // selected at that moment.
-                currentTab.LayoutUpdated += (sender, args) =>
+                // selected at that moment. The handler of an earlier call is removed first.
+                currentTab.LayoutUpdated -= layoutUpdatedHandler;
+                layoutUpdatedHandler = (sender, args) =>
                 {
                     var indices = DialogConnector.Obj.NavigationConfiguration.ToList();
                     var currentNavigation = indices.FirstOrDefault(ee => ee.Source == currentTab.SelectedSource);
                     var index = indices.IndexOf(currentNavigation);
                     setNavigationIndex(currentTab, index);
                 };
+                currentTab.LayoutUpdated += layoutUpdatedHandler;
             }
             catch (IndexOutOfRangeException e)
             {

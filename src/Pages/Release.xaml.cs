@@ -462,9 +462,10 @@ namespace torneTec.SetupGen.MasterSetup.Pages
 
         private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
-            // Each visibility change adds another anonymous handler that can never be removed. All
-            // of them run OnRunModeChanged on the next SessionLoaded.
-            DialogConnector.Obj.SessionLoaded += (o, args) => OnRunModeChanged();
+            // Removed first, so repeated visibility changes keep a single handler that runs
+            // OnRunModeChanged on the next SessionLoaded.
+            DialogConnector.Obj.SessionLoaded -= OnRunModeChanged;
+            DialogConnector.Obj.SessionLoaded += OnRunModeChanged;
         }
 
 

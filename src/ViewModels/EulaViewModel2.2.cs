@@ -12,7 +12,7 @@ namespace torneTec.SetupGen.MasterSetup.ViewModels
     using torneTec.SetupGen.MasterSetup.Helper;
     using torneTec.SetupGen.MasterSetup.Helper.Validation;
     using torneTec.SetupGen.MasterSetup.Properties;
-    using Tornetec.SetupGen.Logging;
+    using torneTec.SetupGen.Logging;
 
     /// <summary>
     /// View model of the license page. Set LoadDocumentName before Init, because the commands take

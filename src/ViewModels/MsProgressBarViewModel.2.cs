@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using torneTec.SetupGen.MasterSetup.Helper;
 using torneTec.SetupGen.MasterSetup.Properties;
-using Tornetec.SetupGen.Logging;
+using torneTec.SetupGen.Logging;
 using FirstFloor.ModernUI.Presentation;
 
 namespace torneTec.SetupGen.MasterSetup.ViewModels

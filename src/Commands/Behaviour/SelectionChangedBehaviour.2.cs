@@ -45,9 +45,9 @@ namespace torneTec.SetupGen.MasterSetup.Commands.Behaviour
             var comboBox = (Selector)depObj;
             if (comboBox != null)
             {
-                // Every change of the Command value adds one more handler, and the handler is
-                // never removed here. Setting Command twice runs the command twice per selection
-                // change.
+                // Removed first, so setting Command twice still runs the command once per
+                // selection change.
+                comboBox.SelectionChanged -= SelectionChanged;
                 comboBox.SelectionChanged += SelectionChanged;
             }
         }

@@ -27,6 +27,8 @@ namespace torneTec.SetupGen.MasterSetup.Commands.Behaviour
 
             if (element != null)
             {
+                // Removed first, so a changed Command keeps a single handler.
+                element.SelectionChanged -= SelectionChanged;
                 element.SelectionChanged += SelectionChanged;
             }            
         }

@@ -74,6 +74,8 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
             StopSlideShow();
             timer.Tick -= timer_Tick;
             timer.Stop();
+            DialogConnector.Obj.DisableAbort -= OnDisableAbort;
+            DialogConnector.Obj.InstallationFinished -= OnInstallationFinished;
         }
 
         private void StopSlideShow()
@@ -123,7 +125,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
                 App.NotifyIcon.SetLongText(Properties.Resources.A_torneTec_installation_is_running);
                 DialogConnector.Obj.DisableAbort += OnDisableAbort;
             }
-            // This is added on every visit and is never removed in the code shown.
+            // Both handlers are removed again in OnNavigatedFrom.
             DialogConnector.Obj.InstallationFinished += OnInstallationFinished;
         }
 

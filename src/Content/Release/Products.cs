@@ -323,10 +323,11 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
                 // counting its bottom margin.
                 if (position.Y < 0 || position.Y + button.ActualHeight + button.Margin.Bottom > _obj.ProductSetContainerScrollViewer.ActualHeight)
                 {
-                    // The viewer scrolls to the top first because the position was measured
-                    // relative to the current scroll offset.
+                    // The position was measured relative to the viewport, so the target is the
+                    // current scroll offset plus the position.
+                    var offset = _obj.ProductSetContainerScrollViewer.VerticalOffset + position.Y;
                     _obj.ProductSetContainerScrollViewer.ScrollToTop();
-                    _obj.ProductSetContainerScrollViewer.ScrollToVerticalOffset(position.Y);
+                    _obj.ProductSetContainerScrollViewer.ScrollToVerticalOffset(offset);
                 }
 
                 break;

@@ -56,7 +56,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
         DialogConnector.Obj.RunMode = InstallStateEnum.Cancel;
       }
 
-      DialogConnector.Obj.WelcomeDialogLeft = true;
+      DialogConnector.Obj.WelcomeDialogLeft = false;
       PageBase.SetNavigation(null);
 
       // The CanExecute calls are made only for their side effects; their results are discarded.

@@ -320,8 +320,10 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                     // 450 exceeds 400, so it scrolls.
                     if ((po.Y < 0) || ((po.Y + setToggleButton.ActualHeight + setToggleButton.Margin.Bottom) > (_obj.ProductSetContainerScrollViewer.ActualHeight)))
                     {
+                        // po is relative to the viewport, so the target is the current offset plus po.Y.
+                        double offset = _obj.ProductSetContainerScrollViewer.VerticalOffset + po.Y;
                         _obj.ProductSetContainerScrollViewer.ScrollToTop();
-                        _obj.ProductSetContainerScrollViewer.ScrollToVerticalOffset(po.Y);
+                        _obj.ProductSetContainerScrollViewer.ScrollToVerticalOffset(offset);
                     }
 
                     break;

@@ -206,10 +206,10 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                             line = line.Replace("[/p]", string.Empty);
 
                             // The "[p]" tag was just replaced by '#', so "[i]Text[/i][p]2[/p]"
-                            // becomes "Text#2" and splits into text "Text" and index "2". A line
-                            // that has "[i]" and "[p]" therefore always yields a second element.
-                            var text = line.Split('#')[0];
-                            var index = line.Split('#')[1];
+                            // becomes "Text#2" and splits at its last '#' into text "Text" and
+                            // index "2"; a '#' inside the text stays in the text.
+                            var text = line.Substring(0, line.LastIndexOf('#'));
+                            var index = line.Substring(line.LastIndexOf('#') + 1);
 
                             // This paragraph gets no style, so only the index run is superscript
                             // and the text keeps the default look.

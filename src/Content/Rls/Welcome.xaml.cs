@@ -45,7 +45,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
         // disclaimer.
         DialogConnector.Obj.RunMode = InstallStateEnum.InstallByCmd;
       }
-      DialogConnector.Obj.WelcomeDialogLeft = true;
+      DialogConnector.Obj.WelcomeDialogLeft = false;
       PageBase.SetNavigation(null, true);
       MainWindow.SetNavigationMode();
       ICommand command = new NextButtonCommand();
