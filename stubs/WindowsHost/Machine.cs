@@ -8,7 +8,7 @@ namespace WindowsHost
     public static class Machine
     {
         /// <summary>File the requests are appended to.</summary>
-        public static string RequestLog { get; set; } = Path.Combine(Path.GetTempPath(), "WindowsHost_requests.log");
+        private static readonly string RequestLog = Path.Combine(Path.GetTempPath(), "WindowsHost_requests.log");
 
         public static void Shutdown() => Record("shutdown");
 
