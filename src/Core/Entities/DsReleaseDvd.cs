@@ -52,60 +52,60 @@ namespace torneTec.SetupGen.MasterSetup.Core.Entities
             }
         }
 
-        private static DsReleaseDvdConfig ReadConfig(XElement r, string folder)
+        private static DsReleaseDvdConfig ReadConfig(XElement root, string folder)
         {
-            var c = new DsReleaseDvdConfig
+            var config = new DsReleaseDvdConfig
             {
-                ReleaseLabel = Text(r, "Label"),
-                ReleaseUrl = Text(r, "Url"),
-                ReleaseMappingName = Text(r, "MappingName"),
-                DvdId = Text(r, "DvdId"),
-                Version = Text(r, "Version"),
-                DVDARPName = Text(r, "ArpName"),
-                ItemNameSingular = Text(r, "ItemNameSingular"),
-                ItemNamePlural = Text(r, "ItemNamePlural"),
-                SelectionPageTitle = Text(r, "SelectionPageTitle"),
-                UpdateSetup = Flag(r, "UpdateSetup"),
-                PreRelease = Flag(r, "PreRelease"),
-                SetupLock = Text(r, "SetupLock"),
-                ResourcesFolder = Text(r, "ResourcesFolder") ?? "Resources",
-                PreReleaseDisclaimer = Text(r, "PreReleaseDisclaimer"),
-                DefaultTargetDir = Text(r, "DefaultTargetDir"),
-                InstallationPathComment = Text(r, "InstallationPathComment") ?? string.Empty,
-                ReleaseReferencePathComment = Text(r, "ReleaseReferencePathComment") ?? string.Empty,
-                OnlyFixedTargetDirs = Flag(r, "OnlyFixedTargetDirs"),
-                UnchangeableTargetDir = Flag(r, "UnchangeableTargetDir"),
-                HelpPdfPath = FullPath(folder, Text(r, "HelpPdf")),
-                HelpImagePath = FullPath(folder, Text(r, "HelpImage")),
-                ConfigurationImagePath = FullPath(folder, Text(r, "ConfigurationImage")),
-                SupportRequestUrl = Text(r, "SupportRequestUrl"),
-                ProductSupportCenterUrl = Text(r, "ProductSupportCenterUrl"),
-                KnowledgeBaseUrl = Text(r, "KnowledgeBaseUrl"),
-                UpdatesPatchesUrl = Text(r, "UpdatesPatchesUrl"),
-                VersionCompatibilityInformationUrl = Text(r, "VersionCompatibilityInformationUrl"),
-                TrainingUrl = Text(r, "TrainingUrl"),
-                InstallationManagerPath = Text(r, "InstallationManager"),
-                ShowInstallationManagerCheckBox = Flag(r, "ShowInstallationManagerCheckBox"),
-                RunSessionManagerDefault = Flag(r, "RunInstallationManagerDefault"),
-                OverrideInstallationManagerCheckBoxDefault = Flag(r, "OverrideInstallationManagerCheckBoxDefault"),
-                ShutdownAfterInstallation = Flag(r, "ShutdownAfterInstallation"),
-                ShowEmptyReferenceHint = Flag(r, "ShowEmptyReferenceHint")
+                ReleaseLabel = Text(root, "Label"),
+                ReleaseUrl = Text(root, "Url"),
+                ReleaseMappingName = Text(root, "MappingName"),
+                DvdId = Text(root, "DvdId"),
+                Version = Text(root, "Version"),
+                DVDARPName = Text(root, "ArpName"),
+                ItemNameSingular = Text(root, "ItemNameSingular"),
+                ItemNamePlural = Text(root, "ItemNamePlural"),
+                SelectionPageTitle = Text(root, "SelectionPageTitle"),
+                UpdateSetup = Flag(root, "UpdateSetup"),
+                PreRelease = Flag(root, "PreRelease"),
+                SetupLock = Text(root, "SetupLock"),
+                ResourcesFolder = Text(root, "ResourcesFolder") ?? "Resources",
+                PreReleaseDisclaimer = Text(root, "PreReleaseDisclaimer"),
+                DefaultTargetDir = Text(root, "DefaultTargetDir"),
+                InstallationPathComment = Text(root, "InstallationPathComment") ?? string.Empty,
+                ReleaseReferencePathComment = Text(root, "ReleaseReferencePathComment") ?? string.Empty,
+                OnlyFixedTargetDirs = Flag(root, "OnlyFixedTargetDirs"),
+                UnchangeableTargetDir = Flag(root, "UnchangeableTargetDir"),
+                HelpPdfPath = FullPath(folder, Text(root, "HelpPdf")),
+                HelpImagePath = FullPath(folder, Text(root, "HelpImage")),
+                ConfigurationImagePath = FullPath(folder, Text(root, "ConfigurationImage")),
+                SupportRequestUrl = Text(root, "SupportRequestUrl"),
+                ProductSupportCenterUrl = Text(root, "ProductSupportCenterUrl"),
+                KnowledgeBaseUrl = Text(root, "KnowledgeBaseUrl"),
+                UpdatesPatchesUrl = Text(root, "UpdatesPatchesUrl"),
+                VersionCompatibilityInformationUrl = Text(root, "VersionCompatibilityInformationUrl"),
+                TrainingUrl = Text(root, "TrainingUrl"),
+                InstallationManagerPath = Text(root, "InstallationManager"),
+                ShowInstallationManagerCheckBox = Flag(root, "ShowInstallationManagerCheckBox"),
+                RunSessionManagerDefault = Flag(root, "RunInstallationManagerDefault"),
+                OverrideInstallationManagerCheckBoxDefault = Flag(root, "OverrideInstallationManagerCheckBoxDefault"),
+                ShutdownAfterInstallation = Flag(root, "ShutdownAfterInstallation"),
+                ShowEmptyReferenceHint = Flag(root, "ShowEmptyReferenceHint")
             };
-            c.ReferencedReleases.AddRange(r.Elements("ReferencedRelease").Select(e => e.Value));
-            c.SetupsToBeActivated.AddRange(r.Elements("SetupToBeActivated").Select(e => e.Value));
-            c.DsEulaConfigurations.AddRange(r.Elements("Eula").Select(e => new DsEulaConfiguration
+            config.ReferencedReleases.AddRange(root.Elements("ReferencedRelease").Select(e => e.Value));
+            config.SetupsToBeActivated.AddRange(root.Elements("SetupToBeActivated").Select(e => e.Value));
+            config.DsEulaConfigurations.AddRange(root.Elements("Eula").Select(e => new DsEulaConfiguration
             {
                 UniqueEulaName = Required(e, "Name"),
                 // The page title names the EULA's step (Eula2.xaml#<title>); without one, the name does.
                 DlgTitle = Text(e, "Title") ?? Text(e, "Name"),
                 LoadFileName = Required(e, "File")
             }));
-            foreach (XElement e in r.Elements("ProductSet"))
+            foreach (XElement e in root.Elements("ProductSet"))
             {
-                c.ProductSets.Add(ReadProductSet(e, folder));
+                config.ProductSets.Add(ReadProductSet(e, folder));
             }
 
-            return c;
+            return config;
         }
 
         private static DsProductSet ReadProductSet(XElement e, string folder)
