@@ -152,7 +152,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
 
         public bool WelcomeDialogLeft { get; set; }
         public bool PathDialogLeft { get; set; }
-        public bool StartUpCancled { get; set; }
+        public bool StartUpCancelled { get; set; }
         public bool UseRecordedDataRunIm { get; set; }
         public bool UseRecordedDataProductSetSelection { get; set; }
 

@@ -375,12 +375,12 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         
         /// <summary>
         /// This is static so it can be called without a page instance. It records the cancel in
-        /// SessionLoaded and StartUpCancled before closing the wait dialog.
+        /// SessionLoaded and StartUpCancelled before closing the wait dialog.
         /// </summary>
         internal static void ThreadedOnSessionLoadedCancelled(bool alreadyLoaded = false)
         {
             SessionLoaded = false;
-            DialogConnector.Obj.StartUpCancled = true;
+            DialogConnector.Obj.StartUpCancelled = true;
             DsModernDialog dialog = DsModernDialog.SearchDialog(Properties.Resources.Loading_session);
             if (dialog != null)
             {
