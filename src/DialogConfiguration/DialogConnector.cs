@@ -543,7 +543,7 @@ namespace torneTec.SetupGen.MasterSetup.DialogConfiguration
             return DsEulaConfigurationsDvdConfig.FirstOrDefault(e => e.UniqueEulaName == uniqueEulaName)?.EulaAccepted ?? false;
         }
 
-        public void ResetEulaEulaAcceptedSates()
+        public void ResetEulaEulaAcceptedStates()
         {
             foreach (DsEulaConfiguration eula in DsEulaConfigurationsDvdConfig)
             {

@@ -192,7 +192,7 @@ namespace MasterSetup.Tests
 
             Assert.True(_c.ReadEulaAcceptedStateFromEntities("ThirdParty_EULA"));
             Assert.False(_c.ReadEulaAcceptedStateFromEntities("torneTec_EULA"));
-            _c.ResetEulaEulaAcceptedSates();
+            _c.ResetEulaEulaAcceptedStates();
             Assert.False(_c.ReadEulaAcceptedStateFromEntities("ThirdParty_EULA"));
         }
 

@@ -75,7 +75,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       }
       else
       {
-        DialogConnector.Obj.ResetEulaEulaAcceptedSates();
+        DialogConnector.Obj.ResetEulaEulaAcceptedStates();
       }
       Pages.Release.ResetRunImCheckBox();
       Pages.Release.ResetCheckboxShutdown();
