@@ -257,7 +257,7 @@ namespace torneTec.SetupGen.MasterSetup
                             // the run ends with code 1. For example, 1366 x 720 fails on height
                             // alone.
                             if (this.MainWindow != null && (((MainWindow) this.MainWindow).StartupDesktopHeight < 768
-                                || ((MainWindow) this.MainWindow).StartupDesktoWidth < 1024))
+                                || ((MainWindow) this.MainWindow).StartupDesktopWidth < 1024))
                             {
                                 DsErrorState.IncrementErrorCount();
 

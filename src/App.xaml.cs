@@ -202,7 +202,7 @@ namespace torneTec.SetupGen.MasterSetup
                         // Interactive runs need a desktop of at least 1024 x 768. A desktop of
                         // 1280 x 720 fails the height check and exits with 1.
                         if (MainWindow != null &&
-                            (((MainWindow)MainWindow).StartupDesktopHeight < 768 || ((MainWindow)MainWindow).StartupDesktoWidth < 1024))
+                            (((MainWindow)MainWindow).StartupDesktopHeight < 768 || ((MainWindow)MainWindow).StartupDesktopWidth < 1024))
                         {
                             DsErrorState.IncrementErrorCount();
                             string errMsg = string.Format(MyResources.Screen_resolution_to_small, DialogConnector.Obj.ItemNamePlural);

@@ -36,7 +36,7 @@ namespace torneTec.SetupGen.MasterSetup
     #region Properties
 
     public static MainWindow Obj { get; private set; }
-    public int StartupDesktoWidth { get; private set; }
+    public int StartupDesktopWidth { get; private set; }
     public int StartupDesktopHeight { get; private set; }
     private static ModernButton BackButton { get; set; }
     public static ModernMenu TitleMenu { get; private set; }
@@ -360,9 +360,9 @@ namespace torneTec.SetupGen.MasterSetup
       Rectangle workArea = screen.WorkingArea;
       double workAreaWidth = Math.Floor(workArea.Width * dpiX);
       double workAreaHeight = Math.Floor(workArea.Height * dpiX);
-      StartupDesktoWidth = screen.Bounds.Width;
+      StartupDesktopWidth = screen.Bounds.Width;
       StartupDesktopHeight = screen.Bounds.Height;
-      Logger.Instance.LogTraceMessage($"StartupDesktopResWidth:  {StartupDesktoWidth}");
+      Logger.Instance.LogTraceMessage($"StartupDesktopResWidth:  {StartupDesktopWidth}");
       Logger.Instance.LogTraceMessage($"StartupDesktopResHeight: {StartupDesktopHeight}");
     }
 

@@ -42,7 +42,7 @@ namespace torneTec.SetupGen.MasterSetup
 		/// Instance of mainwindow
 		/// </summary>
 		public static MainWindow Obj { get; private set; }
-		public int StartupDesktoWidth { get; private set; }
+		public int StartupDesktopWidth { get; private set; }
 		public int StartupDesktopHeight { get; private set; }
 
 		private static ModernButton BackButton { get; set; }
@@ -486,10 +486,10 @@ namespace torneTec.SetupGen.MasterSetup
 			int workAreaHeight = (int)Math.Floor(workingRectangle.Height * scalingFactor);
 
 			// Full monitor bounds in device pixels, unscaled and including the taskbar.
-			StartupDesktoWidth = screen.Bounds.Width;
+			StartupDesktopWidth = screen.Bounds.Width;
 			StartupDesktopHeight = screen.Bounds.Height;
 
-			Logger.Instance.LogTraceMessage(string.Format(@"StartupDesktopResWidth:  {0}", StartupDesktoWidth));
+			Logger.Instance.LogTraceMessage(string.Format(@"StartupDesktopResWidth:  {0}", StartupDesktopWidth));
 			Logger.Instance.LogTraceMessage(string.Format(@"StartupDesktopResHeight: {0}", StartupDesktopHeight));
 		}
 
