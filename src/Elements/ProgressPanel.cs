@@ -11,13 +11,13 @@ namespace torneTec.SetupGen.MasterSetup.Elements
 		/// <summary>
 		/// Class for modifying accessibility behavior.
 		/// </summary>
-		public class ProgessPanelAutomationPeer : FrameworkElementAutomationPeer
+		public class ProgressPanelAutomationPeer : FrameworkElementAutomationPeer
 		{
 			/// <summary>
-			/// Initializes a new instance of the <see cref="ProgessPanelAutomationPeer"/> class.
+			/// Initializes a new instance of the <see cref="ProgressPanelAutomationPeer"/> class.
 			/// </summary>
 			/// <param name="element">Dependency object.</param>
-			public ProgessPanelAutomationPeer(StackPanel element)
+			public ProgressPanelAutomationPeer(StackPanel element)
 				: base(element)
 			{
 			}
@@ -45,7 +45,7 @@ namespace torneTec.SetupGen.MasterSetup.Elements
 		{
 			// Gives the panel the peer above instead of the default behavior, so the panel itself
 			// appears to UI automation and not just its children.
-			return new ProgessPanelAutomationPeer(this);
+			return new ProgressPanelAutomationPeer(this);
 		}
 	}
 }
