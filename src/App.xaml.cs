@@ -92,14 +92,14 @@ namespace torneTec.SetupGen.MasterSetup
             // This must come after CurrentLogPath is set, because the log file path is built from
             // it.
             Helper.LogFiles.DsLogFile.InitLogfile(System.IO.Path.Combine(DsBasicInformation.CurrentLogPath, "torneTec_MainSetup.log"));
-            bool cascaded = false;
+            bool calledFromSetupCmd = false;
             // A parent whose name contains "torneTec.MasterSetup" marks a nested run
             // (CascadedCall). A parent whose name contains "SetupCmd" marks a command-line run.
             // With no parent information, neither is set.
             if ( Helpers.Processes.DsParentProcess.CurrentParentProcess != null )
             {
                 CascadedCall = Helpers.Processes.DsParentProcess.CurrentParentProcess.ProcessName.Contains("torneTec.MasterSetup");
-                cascaded =  Helpers.Processes.DsParentProcess.CurrentParentProcess.ProcessName.Contains("SetupCmd");
+                calledFromSetupCmd =  Helpers.Processes.DsParentProcess.CurrentParentProcess.ProcessName.Contains("SetupCmd");
             }
             else
             {
@@ -111,7 +111,7 @@ namespace torneTec.SetupGen.MasterSetup
                 // A run started from SetupCmd needs one of the four action switches. Without one
                 // it exits with 2 before the mutex is created, so HasHandle stays false and OnExit
                 // releases nothing.
-                if (cascaded && 
+                if (calledFromSetupCmd && 
                     !e.Args.Contains("--install") &&
                     !e.Args.Contains("--modify") &&
                     !e.Args.Contains("--repair") && 
@@ -119,15 +119,15 @@ namespace torneTec.SetupGen.MasterSetup
                 {
                     string message =
                         "SetupCmd.exe can only be used for unattended actions. Use one of the commandline arguments: --install, --modify, --repair, --uninstall";
-                    string message1 = "Currently used commandline arguments: <" + string.Join(" ", e.Args)+ ">";
+                    string argumentsMessage = "Currently used commandline arguments: <" + string.Join(" ", e.Args)+ ">";
 
                     DsErrorState.IncrementErrorCount();
                     Logger.Instance.LogErrorMessage(message);
-                    Logger.Instance.LogInfoMessage(message1);
+                    Logger.Instance.LogInfoMessage(argumentsMessage);
                     Logger.Instance.LogErrorMessage(MyResources.torneTec_Setup_aborts);
                     
                     Console.Error.WriteLine(message);
-                    Console.WriteLine(message1);
+                    Console.WriteLine(argumentsMessage);
                     Console.Error.WriteLine(message + " " + MyResources.torneTec_Setup_aborts);
                     if (Dispatcher.Thread.Equals(Thread.CurrentThread))
                     {
@@ -254,10 +254,10 @@ namespace torneTec.SetupGen.MasterSetup
                 // goes through Dispatcher.Invoke, and shutdown goes through ShutdownMs.
                 Task installTask = new Task(() =>
                 {
-                    int ret = MasterSetupSession.StartUp();
+                    int startUpResult = MasterSetupSession.StartUp();
                     // A negative StartUp result or a false MasterSetupMain counts as an error, and
                     // SessionLoaded is raised only when both succeed.
-                    if( ret > -1 && MasterSetupSession.MasterSetupMain())
+                    if( startUpResult > -1 && MasterSetupSession.MasterSetupMain())
                     {
                         MasterSetupSession.TriggerRaiseInstallSessionLoaded();
                     }
@@ -270,12 +270,12 @@ namespace torneTec.SetupGen.MasterSetup
                     {
                         Dispatcher.Invoke(() =>
                         {
-                            MessageBoxResult dres = Helper.Dialog.DsPendingRebootDialog.ShowMessage(
+                            MessageBoxResult dialogResult = Helper.Dialog.DsPendingRebootDialog.ShowMessage(
                                 PResources.Pending_reboot_was_detected,
                                 MyResources.torneTec_Master_Setup, MessageBoxButton.OKCancel, false);
                             // Any answer other than OK continues the setup with pending reboots
                             // ignored. OK ends the application with exit code 0.
-                            if (dres != MessageBoxResult.OK)
+                            if (dialogResult != MessageBoxResult.OK)
                             {
                                 Core.CommandParameters.MsCmdLineStates.Ignorependingreboot = true;
                                 Logger.Instance.LogInfoMessage(MyResources.User_Ignores_Pending_Restart);
@@ -691,7 +691,7 @@ namespace torneTec.SetupGen.MasterSetup
             // if the sequence was started by the user we show a final notification -> status 100 % 
             if (MasterSetupSession != null && MasterSetupSession.SequenceStartedByUser)
             {
-                var mp = new ProgressState()
+                var finalProgress = new ProgressState()
                 {
                     StatusPercentText = "100",
                     StatusProgressValue = 1000,
@@ -701,7 +701,7 @@ namespace torneTec.SetupGen.MasterSetup
                 // The final 100 % state goes through the same handler as every step, so both the
                 // tooltip and the progress file receive it.
                 OnInstallationStepDescriptionChanged(this,
-                    new ValueEventArgs(mp));
+                    new ValueEventArgs(finalProgress));
             }
             Console.WriteLine("{0:HH:mm:ss}: {1}", DateTime.Now, MyResources.Finishing_torneTec_Master_Setup);
 
@@ -747,14 +747,14 @@ namespace torneTec.SetupGen.MasterSetup
             
             Logger.Instance.LogInfoMessage(MyResources.Decrypt_Your_Software_Hint);
 
-            var m = String.Format(MyResources.GlobalReturn, MsResult);
+            var returnMessage = String.Format(MyResources.GlobalReturn, MsResult);
             if (MsResult !=0)
             {
-                Logger.Instance.LogErrorMessage(m);
+                Logger.Instance.LogErrorMessage(returnMessage);
             }
             else
             {
-                Logger.Instance.LogTraceMessage(m);
+                Logger.Instance.LogTraceMessage(returnMessage);
             }
 
             Helper.LogFiles.DsLogFile.AddLogfiles();
@@ -763,7 +763,7 @@ namespace torneTec.SetupGen.MasterSetup
             if (e.ApplicationExitCode == 0)
             {
                 Console.WriteLine("{0:HH:mm:ss}: 100%", DateTime.Now);
-                Console.WriteLine("{0:HH:mm:ss}: {1}", DateTime.Now, m);
+                Console.WriteLine("{0:HH:mm:ss}: {1}", DateTime.Now, returnMessage);
             }
             Console.WriteLine();
             Application.Current?.Shutdown(MsResult);
