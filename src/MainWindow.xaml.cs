@@ -96,25 +96,25 @@ namespace torneTec.SetupGen.MasterSetup
 				var gridIndex = 0;
 				foreach (Grid grid in grids)
 				{
-					foreach (object obj in grid.Children)
+					foreach (object child in grid.Children)
 					{
-						Type type = obj.GetType();
+						Type type = child.GetType();
 						if (type == typeof(ModernButton))
 						{
-							BackButton = obj as ModernButton;
+							BackButton = child as ModernButton;
 							BackButton.Visibility = Visibility.Hidden;
 							BackButton.IsEnabled = false;
 							grid.Height = 0;
 						}
 						if (type == typeof(ModernMenu))
 						{
-							TitleMenu = (ModernMenu)obj;
+							TitleMenu = (ModernMenu)child;
 							TitleMenu.Visibility = Visibility.Hidden;
 							TitleMenu.IsEnabled = false;
 						}
 						if (type == typeof(TextBlock))
 						{
-							TextBlock txtBlock = (TextBlock)obj;
+							TextBlock txtBlock = (TextBlock)child;
 							txtBlock.Visibility = Visibility.Visible;
 							txtBlock.Style = System.Windows.Application.Current.Resources[@"LeftWindowTitleVertical"] as Style;
 							txtBlock.IsEnabled = true;
@@ -129,7 +129,7 @@ namespace torneTec.SetupGen.MasterSetup
 
 						if (type == typeof(ItemsControl))
 						{
-							ItemsControl itemsControl = (ItemsControl)obj;
+							ItemsControl itemsControl = (ItemsControl)child;
 							// The help button is looked up on Loaded, once the ItemsControl has
 							// generated its children.
 							itemsControl.Loaded += (sender, args) =>

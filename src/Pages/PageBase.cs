@@ -145,11 +145,11 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         {
             // Reads the private "linkList" field of ModernTab by reflection; if the field is not
             // found, no check mark changes.
-            var dataMIcoFieldInfo = typeof(ModernTab).GetField("linkList",
+            var linkListField = typeof(ModernTab).GetField("linkList",
                 BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
-            if (dataMIcoFieldInfo != null)
+            if (linkListField != null)
             {
-                var linkList = dataMIcoFieldInfo.GetValue(modernTab) as ListBox;
+                var linkList = linkListField.GetValue(modernTab) as ListBox;
                 var checkboxes = linkList.GetAllChilds<CheckBox>();
                 for (var i = 0; i < checkboxes.Count; i++)
                 {
@@ -185,9 +185,9 @@ namespace torneTec.SetupGen.MasterSetup.Pages
                 currentTab.LayoutUpdated -= layoutUpdatedHandler;
                 layoutUpdatedHandler = (sender, args) =>
                 {
-                    var indices = DialogConnector.Obj.NavigationConfiguration.ToList();
-                    var currentNavigation = indices.FirstOrDefault(ee => ee.Source == currentTab.SelectedSource);
-                    var index = indices.IndexOf(currentNavigation);
+                    var navigationLinks = DialogConnector.Obj.NavigationConfiguration.ToList();
+                    var currentNavigation = navigationLinks.FirstOrDefault(ee => ee.Source == currentTab.SelectedSource);
+                    var index = navigationLinks.IndexOf(currentNavigation);
                     setNavigationIndex(currentTab, index);
                 };
                 currentTab.LayoutUpdated += layoutUpdatedHandler;
