@@ -123,8 +123,7 @@ namespace torneTec.SetupGen.MasterSetup
 							txtBlock.Name = @"LeftBarLabel";
 							txtBlock.Text = mvm.__LeftBarTitle;
 							txtBlock.Margin = new Thickness(0, 90, 0, 0);
-							RotateTransform rotateTransform1 = new RotateTransform(-90);
-							txtBlock.RenderTransform = rotateTransform1;
+							txtBlock.RenderTransform = new RotateTransform(-90);
 						}
 
 						if (type == typeof(ItemsControl))

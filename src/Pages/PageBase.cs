@@ -61,10 +61,9 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         public static void OnNavigatedToSelectedSourceChanged(object sender,
             SourceEventArgs e)
         {
-            var obj = (ModernTab)sender;
             // Forces the selection back to CurrentUri, so clicking a link in the side list cannot
             // change the step; only the Goto and Set methods move CurrentUri.
-            obj.SelectedSource = CurrentUri;
+            ((ModernTab)sender).SelectedSource = CurrentUri;
         }
 
         protected PageBase()
