@@ -42,7 +42,7 @@ namespace torneTec.SetupGen.MasterSetup
 		/// Instance of mainwindow
 		/// </summary>
 		public static MainWindow Obj { get; private set; }
-		public int StartupDesktoWidth { get; private set; }
+		public int StartupDesktopWidth { get; private set; }
 		public int StartupDesktopHeight { get; private set; }
 
 		private static ModernButton BackButton { get; set; }
@@ -96,25 +96,25 @@ namespace torneTec.SetupGen.MasterSetup
 				var gridIndex = 0;
 				foreach (Grid grid in grids)
 				{
-					foreach (object obj in grid.Children)
+					foreach (object child in grid.Children)
 					{
-						Type type = obj.GetType();
+						Type type = child.GetType();
 						if (type == typeof(ModernButton))
 						{
-							BackButton = obj as ModernButton;
+							BackButton = child as ModernButton;
 							BackButton.Visibility = Visibility.Hidden;
 							BackButton.IsEnabled = false;
 							grid.Height = 0;
 						}
 						if (type == typeof(ModernMenu))
 						{
-							TitleMenu = (ModernMenu)obj;
+							TitleMenu = (ModernMenu)child;
 							TitleMenu.Visibility = Visibility.Hidden;
 							TitleMenu.IsEnabled = false;
 						}
 						if (type == typeof(TextBlock))
 						{
-							TextBlock txtBlock = (TextBlock)obj;
+							TextBlock txtBlock = (TextBlock)child;
 							txtBlock.Visibility = Visibility.Visible;
 							txtBlock.Style = System.Windows.Application.Current.Resources[@"LeftWindowTitleVertical"] as Style;
 							txtBlock.IsEnabled = true;
@@ -123,13 +123,12 @@ namespace torneTec.SetupGen.MasterSetup
 							txtBlock.Name = @"LeftBarLabel";
 							txtBlock.Text = mvm.__LeftBarTitle;
 							txtBlock.Margin = new Thickness(0, 90, 0, 0);
-							RotateTransform rotateTransform1 = new RotateTransform(-90);
-							txtBlock.RenderTransform = rotateTransform1;
+							txtBlock.RenderTransform = new RotateTransform(-90);
 						}
 
 						if (type == typeof(ItemsControl))
 						{
-							ItemsControl itemsControl = (ItemsControl)obj;
+							ItemsControl itemsControl = (ItemsControl)child;
 							// The help button is looked up on Loaded, once the ItemsControl has
 							// generated its children.
 							itemsControl.Loaded += (sender, args) =>
@@ -486,10 +485,10 @@ namespace torneTec.SetupGen.MasterSetup
 			int workAreaHeight = (int)Math.Floor(workingRectangle.Height * scalingFactor);
 
 			// Full monitor bounds in device pixels, unscaled and including the taskbar.
-			StartupDesktoWidth = screen.Bounds.Width;
+			StartupDesktopWidth = screen.Bounds.Width;
 			StartupDesktopHeight = screen.Bounds.Height;
 
-			Logger.Instance.LogTraceMessage(string.Format(@"StartupDesktopResWidth:  {0}", StartupDesktoWidth));
+			Logger.Instance.LogTraceMessage(string.Format(@"StartupDesktopResWidth:  {0}", StartupDesktopWidth));
 			Logger.Instance.LogTraceMessage(string.Format(@"StartupDesktopResHeight: {0}", StartupDesktopHeight));
 		}
 

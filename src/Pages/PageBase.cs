@@ -61,10 +61,9 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         public static void OnNavigatedToSelectedSourceChanged(object sender,
             SourceEventArgs e)
         {
-            var obj = (ModernTab)sender;
             // Forces the selection back to CurrentUri, so clicking a link in the side list cannot
             // change the step; only the Goto and Set methods move CurrentUri.
-            obj.SelectedSource = CurrentUri;
+            ((ModernTab)sender).SelectedSource = CurrentUri;
         }
 
         protected PageBase()
@@ -145,11 +144,11 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         {
             // Reads the private "linkList" field of ModernTab by reflection; if the field is not
             // found, no check mark changes.
-            var dataMIcoFieldInfo = typeof(ModernTab).GetField("linkList",
+            var linkListField = typeof(ModernTab).GetField("linkList",
                 BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
-            if (dataMIcoFieldInfo != null)
+            if (linkListField != null)
             {
-                var linkList = dataMIcoFieldInfo.GetValue(modernTab) as ListBox;
+                var linkList = linkListField.GetValue(modernTab) as ListBox;
                 var checkboxes = linkList.GetAllChilds<CheckBox>();
                 for (var i = 0; i < checkboxes.Count; i++)
                 {
@@ -185,9 +184,9 @@ namespace torneTec.SetupGen.MasterSetup.Pages
                 currentTab.LayoutUpdated -= layoutUpdatedHandler;
                 layoutUpdatedHandler = (sender, args) =>
                 {
-                    var indices = DialogConnector.Obj.NavigationConfiguration.ToList();
-                    var currentNavigation = indices.FirstOrDefault(ee => ee.Source == currentTab.SelectedSource);
-                    var index = indices.IndexOf(currentNavigation);
+                    var navigationLinks = DialogConnector.Obj.NavigationConfiguration.ToList();
+                    var currentNavigation = navigationLinks.FirstOrDefault(ee => ee.Source == currentTab.SelectedSource);
+                    var index = navigationLinks.IndexOf(currentNavigation);
                     setNavigationIndex(currentTab, index);
                 };
                 currentTab.LayoutUpdated += layoutUpdatedHandler;
