@@ -232,20 +232,20 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
 
                         // The first image loaded fixes the reference size; later images of another
                         // size are only logged, not rejected.
-                        if (_imageHight == 0 || _imageWidth == 0)
+                        if (_imageHeight == 0 || _imageWidth == 0)
                         {
-                            _imageHight = img.PixelHeight;
+                            _imageHeight = img.PixelHeight;
                             _imageWidth = img.PixelWidth;
                         }
 
-                        if (_imageHight != img.PixelHeight ||
+                        if (_imageHeight != img.PixelHeight ||
                             _imageWidth != img.PixelWidth)
                         {
                             Logger.Instance.LogWarningMessage(
                                 "Image size on slide show differs in relation to the first one shown.");
                             Logger.Instance.LogWarningMessage(
                                 string.Format("First Picture: Height:{0} px, Width:{1} px.",
-                                    _imageHight, _imageWidth));
+                                    _imageHeight, _imageWidth));
                             Logger.Instance.LogWarningMessage(
                                 "Picture: " + imageInfos[imageCounter].Name);
                             Logger.Instance.LogWarningMessage(
@@ -315,7 +315,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
         private int ctr;
         private readonly FileInfo[] imageInfos;
         private DispatcherTimer timer;
-        private int _imageHight;
+        private int _imageHeight;
         private int _imageWidth;
 
         #endregion
