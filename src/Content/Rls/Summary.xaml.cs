@@ -161,17 +161,17 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                     RtfFlow.Blocks.Add(permanentPara6);
 
 
-                    var noOfActivations = new Paragraph { Style = Application.Current.Resources["SummaryBold"] as Style };
-                    noOfActivations.Margin = new Thickness(12, 2, 0, 10);
+                    var activationsPara = new Paragraph { Style = Application.Current.Resources["SummaryBold"] as Style };
+                    activationsPara.Margin = new Thickness(12, 2, 0, 10);
 
                     foreach (var activation in setupsToBeActivated)
                     {
                         // Every activation, including the last, ends with "\n", giving one line
                         // per setup inside a single paragraph.
-                        noOfActivations.Inlines.Add(activation + "\n");
+                        activationsPara.Inlines.Add(activation + "\n");
                     }
 
-                    RtfFlow.Blocks.Add(noOfActivations);
+                    RtfFlow.Blocks.Add(activationsPara);
                 }
             }
 
