@@ -19,7 +19,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Help
         public void OnNavigatedTo(NavigationEventArgs e)
         {
             base.OnNavigatedTo(e);
-            MainWindowViewModel mainViewModel = (MainWindowViewModel)((FrameworkElement)MainWindow.Obj).DataContext;
+            MainWindowViewModel mainViewModel = (MainWindowViewModel)MainWindow.Obj.DataContext;
             mainViewModel.__ReleaseMode = InstallModeEnum.Help.ToString();
 
             // Captured before hiding, so leaving the page restores the search box's earlier state

@@ -182,7 +182,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
 
             var searchTerm = MainWindow.SearchBox.GetChild<TextBox>();
             var searchOption = MainWindow.SearchBox.GetChild<ComboBox>();
-            var searchResults = ((SearchBoxStepCommand)((MainWindowViewModel)((FrameworkElement)MainWindow.Obj).DataContext).__SearchBoxStepCommand).SearchResultCollection;
+            var searchResults = ((SearchBoxStepCommand)((MainWindowViewModel)MainWindow.Obj.DataContext).__SearchBoxStepCommand).SearchResultCollection;
 
             var searchTexts = new[] { detailSet.UiProdSetDescription, detailSet.GetProductList(), viewModel.__DetailProductDependencyList };
             var searchResult = searchTexts.TryHighlightSearchTerm(searchTerm.Text);
@@ -837,7 +837,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
         public void OnNavigatedFrom(NavigationEventArgs e)
         {
             base.OnNavigatedFrom(e);
-            ((MainWindowViewModel)((FrameworkElement)MainWindow.Obj).DataContext).__SearchBoxEmptyCommand.Execute(null);
+            ((MainWindowViewModel)MainWindow.Obj.DataContext).__SearchBoxEmptyCommand.Execute(null);
             Pages.Release.ShowLeftDiskSpaceItem(false);
             MainWindow.SearchBox.Visibility = Visibility.Hidden;
         }

@@ -33,7 +33,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
 
 			// Throws if MainWindow.Obj is not set yet or its DataContext is not a
 			// MainWindowViewModel.
-			MainWindowViewModel viewModel = (MainWindowViewModel)((FrameworkElement)MainWindow.Obj).DataContext;
+			MainWindowViewModel viewModel = (MainWindowViewModel)MainWindow.Obj.DataContext;
 			viewModel.TornetecEulaViewModel = (EulaViewModel)this.DataContext;
 		}
 
