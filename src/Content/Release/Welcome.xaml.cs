@@ -30,7 +30,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
     /// Static, so the disclaimer answer outlives this page instance; once it is OK or Cancel the
     /// dialog is never shown again in this process.
     /// </summary>
-    private static MessageBoxResult _preReleaseDisclaimerMessageBosResult;
+    private static MessageBoxResult _preReleaseDisclaimerMessageBoxResult;
     /// <summary>
     /// Guards the newer-version check so it is queued at most once per page instance.
     /// </summary>
@@ -369,7 +369,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
       // Shown only once per process: a None result means the user has not answered yet.
       if ((DialogConnector.Obj.RunMode != InstallStateEnum.Cancel) &&
                      (DialogConnector.Obj.PreRelease == true) &&
-                     (_preReleaseDisclaimerMessageBosResult == MessageBoxResult.None))
+                     (_preReleaseDisclaimerMessageBoxResult == MessageBoxResult.None))
       {
         // BaseDirectory normally ends with a separator, so this path contains a doubled backslash,
         // which Windows accepts.
@@ -383,12 +383,12 @@ namespace torneTec.SetupGen.MasterSetup.Content.Release
             throw new FileNotFoundException(fileName.FullName);
           }
           Logger.Instance.LogTraceMessage("Showing the pre release disclaimer dialog");
-          _preReleaseDisclaimerMessageBosResult = Helper.Dialog.DsModernDialog.ShowMessage(fileName,
+          _preReleaseDisclaimerMessageBoxResult = Helper.Dialog.DsModernDialog.ShowMessage(fileName,
                                                                                                        Properties.Resources.Prerelease_Disclaimer,
                                                                                                        MessageBoxButton.OKCancel,
                                                                                                        true);
-          Logger.Instance.LogTraceMessage(string.Format("User clicked <{0}> button in pre release disclaimer dialog", _preReleaseDisclaimerMessageBosResult));
-          if (_preReleaseDisclaimerMessageBosResult == MessageBoxResult.OK)
+          Logger.Instance.LogTraceMessage(string.Format("User clicked <{0}> button in pre release disclaimer dialog", _preReleaseDisclaimerMessageBoxResult));
+          if (_preReleaseDisclaimerMessageBoxResult == MessageBoxResult.OK)
           {
             // After OK, PreRelease is cleared so later checks do not show the disclaimer again.
             DialogConnector.Obj.PreRelease = false;

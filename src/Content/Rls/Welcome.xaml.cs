@@ -29,7 +29,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
     /// Static, so it outlives this page instance. Once the disclaimer has been answered, the value
     /// is no longer None and the disclaimer is not shown again for the rest of the process.
     /// </summary>
-    private static MessageBoxResult preReleaseDisclaimerMessageBosResult;
+    private static MessageBoxResult preReleaseDisclaimerMessageBoxResult;
     private bool grVersionCheckDone;
     private bool setNavDone;
 
@@ -340,7 +340,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
         return;
       // The disclaimer is shown only while PreRelease is set and it has not been answered yet.
       // Accepting it clears PreRelease.
-      if (!DialogConnector.Obj.PreRelease || preReleaseDisclaimerMessageBosResult != MessageBoxResult.None)
+      if (!DialogConnector.Obj.PreRelease || preReleaseDisclaimerMessageBoxResult != MessageBoxResult.None)
         return;
       // The path is resolved under the application base directory, inside the configured resources
       // folder.
@@ -354,9 +354,9 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
         if (!fi.Exists)
           throw new FileNotFoundException(fi.FullName);
         Logger.Instance.LogTraceMessage("Showing the pre release disclaimer dialog");
-        Welcome.preReleaseDisclaimerMessageBosResult = DsModernDialog.ShowMessage(fi, Properties.Resources.Prerelease_Disclaimer, MessageBoxButton.OKCancel, true);
-        Logger.Instance.LogTraceMessage(string.Format("User clicked <{0}> button in pre release disclaimer dialog", (object) Welcome.preReleaseDisclaimerMessageBosResult));
-        if (Welcome.preReleaseDisclaimerMessageBosResult == MessageBoxResult.OK)
+        Welcome.preReleaseDisclaimerMessageBoxResult = DsModernDialog.ShowMessage(fi, Properties.Resources.Prerelease_Disclaimer, MessageBoxButton.OKCancel, true);
+        Logger.Instance.LogTraceMessage(string.Format("User clicked <{0}> button in pre release disclaimer dialog", (object) Welcome.preReleaseDisclaimerMessageBoxResult));
+        if (Welcome.preReleaseDisclaimerMessageBoxResult == MessageBoxResult.OK)
         {
           // Clearing PreRelease also stops any later call from showing the disclaimer again.
           DialogConnector.Obj.PreRelease = false;
