@@ -355,7 +355,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
           throw new FileNotFoundException(fi.FullName);
         Logger.Instance.LogTraceMessage("Showing the pre release disclaimer dialog");
         Welcome.preReleaseDisclaimerMessageBoxResult = DsModernDialog.ShowMessage(fi, Properties.Resources.Prerelease_Disclaimer, MessageBoxButton.OKCancel, true);
-        Logger.Instance.LogTraceMessage(string.Format("User clicked <{0}> button in pre release disclaimer dialog", (object) Welcome.preReleaseDisclaimerMessageBoxResult));
+        Logger.Instance.LogTraceMessage(string.Format("User clicked <{0}> button in pre release disclaimer dialog", Welcome.preReleaseDisclaimerMessageBoxResult));
         if (Welcome.preReleaseDisclaimerMessageBoxResult == MessageBoxResult.OK)
         {
           // Clearing PreRelease also stops any later call from showing the disclaimer again.
@@ -371,7 +371,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
       }
       catch (FileNotFoundException)
       {
-        Logger.Instance.LogErrorMessage(Properties.Resources.File_not_found, (object) fi.FullName);
+        Logger.Instance.LogErrorMessage(Properties.Resources.File_not_found, fi.FullName);
         MessageBoxResult messageBoxResult = DsModernDialog.ShowMessage(Properties.Resources.OnStartup_Errors_ln, DsBasicInformation.CurrentLogPath, Properties.Resources.torneTec_Master_Setup, MessageBoxButton.OK);
         // Only an OK answer ends the application. Any other result lets setup continue.
         if (messageBoxResult != MessageBoxResult.OK)
