@@ -314,14 +314,14 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                 {
                     // Get element pos to scroll to
                     GeneralTransform generalTransform = setToggleButton.TransformToVisual(_obj.ProductSetContainerScrollViewer);
-                    Point po = generalTransform.Transform(new Point(0d, 0d));
+                    Point position = generalTransform.Transform(new Point(0d, 0d));
                     // Scrolls only when the button lies partly outside the viewport. For example,
                     // with Y 420, height 30, bottom margin 0 and viewport height 400, the total of
                     // 450 exceeds 400, so it scrolls.
-                    if ((po.Y < 0) || ((po.Y + setToggleButton.ActualHeight + setToggleButton.Margin.Bottom) > (_obj.ProductSetContainerScrollViewer.ActualHeight)))
+                    if ((position.Y < 0) || ((position.Y + setToggleButton.ActualHeight + setToggleButton.Margin.Bottom) > (_obj.ProductSetContainerScrollViewer.ActualHeight)))
                     {
-                        // po is relative to the viewport, so the target is the current offset plus po.Y.
-                        double offset = _obj.ProductSetContainerScrollViewer.VerticalOffset + po.Y;
+                        // position is relative to the viewport, so the target is the current offset plus position.Y.
+                        double offset = _obj.ProductSetContainerScrollViewer.VerticalOffset + position.Y;
                         _obj.ProductSetContainerScrollViewer.ScrollToTop();
                         _obj.ProductSetContainerScrollViewer.ScrollToVerticalOffset(offset);
                     }
