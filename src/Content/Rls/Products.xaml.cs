@@ -559,7 +559,7 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                     buttonComboBox.IsEnabled = false;
                     // Index 7 is used without a lock message and index 6 with one; the
                     // manufacturer lock branch below uses the same two indices.
-                    buttonComboBox.SelectedIndex = string.IsNullOrEmpty(instance.Parent.UiProdSetLockMessage) ? 7 : 6;
+                    buttonComboBox.SelectedIndex = string.IsNullOrEmpty(instance.Parent.UiProdSetLockMessage) ? (int)InstallationActionStateEnum.Lockeddisabled : (int)InstallationActionStateEnum.LockedManufacturer;
                 }
 
                 if (instance.UiActionState == InstallationActionStateEnum.LockedDependency || instance.UiActionState == InstallationActionStateEnum.ModifyLocked)
@@ -587,20 +587,20 @@ namespace torneTec.SetupGen.MasterSetup.Content.Rls
                         {
                             instance.UiActionState = InstallationActionStateEnum.Lockeddisabled;
                             buttonComboBox.IsEnabled = false;
-                            buttonComboBox.SelectedIndex = 7;
+                            buttonComboBox.SelectedIndex = (int)InstallationActionStateEnum.Lockeddisabled;
                         }
                         else
                         {
                             instance.UiActionState = InstallationActionStateEnum.LockedManufacturer;
                             buttonComboBox.IsEnabled = false;
-                            buttonComboBox.SelectedIndex = 6;
+                            buttonComboBox.SelectedIndex = (int)InstallationActionStateEnum.LockedManufacturer;
                         }
                     }
                     else
                     {
                         instance.UiActionState = InstallationActionStateEnum.LockedManufacturer;
                         buttonComboBox.IsEnabled = false;
-                        buttonComboBox.SelectedIndex = 6;
+                        buttonComboBox.SelectedIndex = (int)InstallationActionStateEnum.LockedManufacturer;
                     }
                 }
                 else if (!string.IsNullOrEmpty(instance.Parent.UiProdSetWarnMessage))
