@@ -29,7 +29,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
       // and navigate.
       lock (_lock)
       {
-        if (Executeable == false)
+        if (Executable == false)
         {
           return;
         }

@@ -44,7 +44,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         {
             lock (lockHandle)
             {
-                if (!Executeable)
+                if (!Executable)
                     return;
                 Logger.Instance.LogTraceMessage("User pressed 'Back' button.");
 

@@ -37,7 +37,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands {
             // shutdown handler twice, but only for clicks on other threads, since a click on the
             // same thread re-enters the lock.
             lock (_lock) {
-                if (!Executeable)
+                if (!Executable)
                     return;
 
                 Logger.Instance.LogTraceMessage("User pressed 'Close' button.");

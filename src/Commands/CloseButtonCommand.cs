@@ -46,7 +46,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         {
             lock (_lock)
             {
-                if (!Executeable)
+                if (!Executable)
                     return;
 
                 Logger.Instance.LogTraceMessage("User pressed 'Close' button.");

@@ -36,7 +36,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             {
                 // A second call queued behind the lock returns here if the first one disabled the
                 // command.
-                if (!Executeable) return;
+                if (!Executable) return;
 
                 // Null means a plain Next; "Start", "Validate" and install state names are handled
                 // below.

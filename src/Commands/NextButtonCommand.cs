@@ -51,7 +51,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             // Lock whole method (thread safety, multiple events fired)
             lock (lockHandle)
             {
-                if (!Executeable)
+                if (!Executable)
                 {
                     // Single call of next command
                     return;

@@ -12,11 +12,11 @@ namespace torneTec.SetupGen.MasterSetup.Commands.Base
         /// <inheritdoc/>
         public bool CanExecute(object parameter)
         {
-            // A bool parameter is stored as the Executeable flag, but CanExecute always returns
+            // A bool parameter is stored as the Executable flag, but CanExecute always returns
             // true.
             if (parameter is bool canExecute)
             {
-                this.executeable = canExecute;
+                this.executable = canExecute;
             }
 
             return true;
@@ -44,17 +44,17 @@ namespace torneTec.SetupGen.MasterSetup.Commands.Base
         /// <summary>
         /// Gets whether command is executable
         /// </summary>
-        protected bool Executeable
+        protected bool Executable
         {
             get
             {
-                return this.executeable;
+                return this.executable;
             }
         }
 
         /// <summary>
         /// This stays true until a bool parameter reaches CanExecute.
         /// </summary>
-        private bool executeable = true;
+        private bool executable = true;
     }
 }

@@ -12,13 +12,13 @@ namespace torneTec.SetupGen.MasterSetup.Commands.Base
         /// <summary>
         /// True until CanExecute receives a bool.
         /// </summary>
-        private bool executeable = true;
+        private bool executable = true;
 
-        protected bool Executeable
+        protected bool Executable
         {
             get
             {
-                return this.executeable;
+                return this.executable;
             }
         }
 
@@ -27,9 +27,9 @@ namespace torneTec.SetupGen.MasterSetup.Commands.Base
             // A bool parameter replaces the stored state; null or any other type leaves it
             // unchanged.
             if (parameter is bool)
-                this.executeable = (bool)parameter;
+                this.executable = (bool)parameter;
 
-            // Always true; the stored state is read only through Executeable.
+            // Always true; the stored state is read only through Executable.
             return true;
         }
 
