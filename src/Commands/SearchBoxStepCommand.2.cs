@@ -28,7 +28,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands {
         /// <summary>
         /// The last search term, shared by all instances; a changed text starts a new search.
         /// </summary>
-        public static string actual;
+        public static string LastSearchText;
         public void Execute(object parameter) {
 
             var combobox = MainWindow.SearchBox.GetChild<ComboBox>();
@@ -37,10 +37,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands {
                 return;
 
             // A new search always starts at the first hit, whatever direction was asked for.
-            if (SearchResultCollection == null || parameter.ToString() == "First" || combobox.Text != actual) {
+            if (SearchResultCollection == null || parameter.ToString() == "First" || combobox.Text != LastSearchText) {
                 SearchResultCollection = DialogConnector.Obj.GetProductSetDetailsSearchResult((string)combobox.Text);
                 parameter = "First";
-                actual = combobox.Text;
+                LastSearchText = combobox.Text;
             }
 
             if (SearchResultCollection.Count > 0) {

@@ -28,7 +28,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         /// Static, so it is shared by all instances. It holds the text of the last search and
         /// triggers a new search when the box text differs.
         /// </summary>
-        public static string actual; // SearchBoxStepCommand is singelton. If last search pattern is equal current searchpattern then the serach result is equal.
+        public static string LastSearchText; // SearchBoxStepCommand is singelton. If last search pattern is equal current searchpattern then the serach result is equal.
 
         /// <summary>
         /// The parameter must be "Prev", "Next" or "First". Once results exist, null throws and any
@@ -43,13 +43,13 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 return;
             }
             //first do a new search, or get a new result collection, mybe search text changed
-            if (SearchResultCollection == null || parameter.ToString() == "First" || cb.Text != actual)
+            if (SearchResultCollection == null || parameter.ToString() == "First" || cb.Text != LastSearchText)
             {
                 //search and get collection
                 SearchResultCollection = DialogConnector.Obj.GetProductSetDetailsSearchResult(cb.Text);
                 // A new search always starts at the first hit, whatever direction was requested.
                 parameter = "First";
-                actual = cb.Text;
+                LastSearchText = cb.Text;
             }
 
             if (SearchResultCollection.Count > 0)
