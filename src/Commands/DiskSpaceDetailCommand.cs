@@ -40,19 +40,19 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         /// <param name="parameter"></param>
         public void Execute(object parameter)
         {
-            DiskSpaceDetail Detail = new DiskSpaceDetail();
+            DiskSpaceDetail detail = new DiskSpaceDetail();
             Logger.Instance.LogTraceMessage("User opens the 'configuration details dialog' to configure the global installation path");
             // Only the exact string "true" selects the short item list. Anything else shows the
             // long one.
             if (parameter.ToString() == "true")
             {
-                ((DiskSpaceDetailViewModel)Detail.DataContext).__DiskSpaceItemsShortVisible = Visibility.Visible;
-                ((DiskSpaceDetailViewModel)Detail.DataContext).__DiskSpaceItemsLongVisible = Visibility.Collapsed;
+                ((DiskSpaceDetailViewModel)detail.DataContext).__DiskSpaceItemsShortVisible = Visibility.Visible;
+                ((DiskSpaceDetailViewModel)detail.DataContext).__DiskSpaceItemsLongVisible = Visibility.Collapsed;
             }
             else
             {
-                ((DiskSpaceDetailViewModel)Detail.DataContext).__DiskSpaceItemsShortVisible = Visibility.Collapsed;
-                ((DiskSpaceDetailViewModel)Detail.DataContext).__DiskSpaceItemsLongVisible = Visibility.Visible;
+                ((DiskSpaceDetailViewModel)detail.DataContext).__DiskSpaceItemsShortVisible = Visibility.Collapsed;
+                ((DiskSpaceDetailViewModel)detail.DataContext).__DiskSpaceItemsLongVisible = Visibility.Visible;
             }
 
             //models need a validation - for loading config files or you edit files on your side -
@@ -62,7 +62,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             // Makes the first button, OK, the default.
             DsModernDialog.DefaultButton = System.Windows.Forms.MessageBoxDefaultButton.Button1;
 
-            MessageBoxResult result = DsModernDialog.ShowMessage(Detail, Properties.Resources.Details_of_Global_Settings, MessageBoxButton.OKCancel,
+            MessageBoxResult result = DsModernDialog.ShowMessage(detail, Properties.Resources.Details_of_Global_Settings, MessageBoxButton.OKCancel,
             // validation
             delegate
             {
@@ -70,7 +70,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 // shown in BtnMessage and logged. The checks go reparse point,
                 // IsValidGlobalInstallPath, write access, then other installation, and the first
                 // failure wins.
-                currentPath = PathTransform.GetTransformedPath(((DiskSpaceDetailViewModel)Detail.DataContext).__GlobalInstallationPath);
+                currentPath = PathTransform.GetTransformedPath(((DiskSpaceDetailViewModel)detail.DataContext).__GlobalInstallationPath);
 
                 // the path cannot be a reparse point
                 if (PathTransform.GetIsReparsePoint(currentPath))
@@ -117,7 +117,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             {
                 // Transformed the same way as in the validator, then passed through
                 // GetPathCaseSensitive before it is stored.
-                Path = PathTransform.GetTransformedPath(((DiskSpaceDetailViewModel)Detail.DataContext).__GlobalInstallationPath);
+                Path = PathTransform.GetTransformedPath(((DiskSpaceDetailViewModel)detail.DataContext).__GlobalInstallationPath);
                 Path = FoldersCaseSensitive.GetPathCaseSensitive(Path);
 
                 DialogConnector.Obj.GlobalInstallationPath = Path;

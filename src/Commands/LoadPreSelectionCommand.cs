@@ -41,41 +41,41 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             // The file dialog gets a FileInfo built on the user's Personal folder path.
             var dirPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
-            var productSetnames = new List<string>();
+            var productSetNames = new List<string>();
             var fileInfo = new FileInfo(dirPath);
 
             var filenames = fileInfo.OpenFileDialogMultiselect("PreConfiguration file (*.xml)|*.xml");
             // A null result leaves the current selection untouched and shows no message.
             if (filenames != null)
             {
-                var pReasonList = new List<string>();
+                var reasons = new List<string>();
                 // The reason is passed by ref and never cleared between files, so whatever it
                 // holds after each file is added to the list.
-                var preason = string.Empty;
+                var reason = string.Empty;
                 foreach (var filename in filenames)
                 {
                     Logger.Instance.LogTraceMessage("Loading: <" + filename + ">");
-                    productSetnames.AddRange(PreSelectionXml.GetProductSetNamesFromVeProFile(filename, DialogConnector.Obj.ReleaseMappingName, ref preason));
-                    if( !string.IsNullOrEmpty( preason ) )
+                    productSetNames.AddRange(PreSelectionXml.GetProductSetNamesFromVeProFile(filename, DialogConnector.Obj.ReleaseMappingName, ref reason));
+                    if( !string.IsNullOrEmpty( reason ) )
                     {
-                        pReasonList.Add( preason ?? "" );
+                        reasons.Add( reason ?? "" );
                     }
                 }
                 // Any reason discards the whole preselection, even if other files returned names,
                 // and SelectPs is not called.
-                if( pReasonList.Count > 0 )
+                if( reasons.Count > 0 )
                 {
                     var sb = new System.Text.StringBuilder();
                     sb.AppendLine( "No " + DialogConnector.Obj.ItemNamePlural.ToLower() + " found in preselection file(s) that can be selected." );
                     sb.AppendLine( "Reason:" );
                     sb.AppendLine();
-                    sb.AppendLine( string.Join( "\n\n", pReasonList.ToArray() ) );
+                    sb.AppendLine( string.Join( "\n\n", reasons.ToArray() ) );
                     sb.AppendLine();
                     sb.AppendLine( "Preselection was discarded!" );
                     Logger.Instance.LogWarningMessage( sb.ToString() );
                     DsModernDialog.ShowMessageScrollable( sb.ToString(), "Preselection");
                 }
-                else if (productSetnames.Count == 0)
+                else if (productSetNames.Count == 0)
                 {
                     // Reached only when no file gave a reason but none of them named a product
                     // set.
@@ -87,8 +87,8 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 {
                     // The same product set may be named in several files; duplicates are dropped
                     // before matching.
-                    var productSetnamesDistinct = productSetnames.Distinct().ToList();
-                    SelectPs( productSetnamesDistinct );
+                    var productSetNamesDistinct = productSetNames.Distinct().ToList();
+                    SelectPs( productSetNamesDistinct );
                 }
             }
         }
@@ -101,7 +101,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         {
             // Collects matched rows that stay locked at index 6, so they can be listed with their
             // lock message.
-            var psMessage = new List<DsProductSetInstance>();
+            var lockedInstances = new List<DsProductSetInstance>();
 
             var psPresent = false;
             // Without a load button nothing is selected and no message is shown. The button stays
@@ -114,38 +114,38 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 {
                     // Every child of the container must be a ToggleButton; any other child makes
                     // this cast throw.
-                    var checkbox = (ToggleButton)_listContainer.Children[i];
+                    var toggleButton = (ToggleButton)_listContainer.Children[i];
                     // The tag is overwritten with the content text on every row, whether it
                     // matches or not.
-                    checkbox.Tag = checkbox.Content.ToString();
-                    var iccb = checkbox.GetChild<ComboBox>();
+                    toggleButton.Tag = toggleButton.Content.ToString();
+                    var actionCombo = toggleButton.GetChild<ComboBox>();
                     // The row is resolved to its instance through its Uid, and matched by the
                     // parent's unique product set name.
-                    var productCheckbox = DialogConnector.Obj.GetProductSetInstanceDetailsByUiIdent(checkbox.Uid);
+                    var instance = DialogConnector.Obj.GetProductSetInstanceDetailsByUiIdent(toggleButton.Uid);
 
-                    if (psNames.Contains(productCheckbox.Parent.UniqueProductSetName))
+                    if (psNames.Contains(instance.Parent.UniqueProductSetName))
                     {
                         psPresent = true;
                         // Rows that are not on the media still count as present and still pass the
                         // combo box logic below. The list keeps each UiName once.
-                        if (productCheckbox.Parent.NotOnMedia)
+                        if (instance.Parent.NotOnMedia)
                         {
-                            Logger.Instance.LogInfoMessage("The " + DialogConnector.Obj.ItemNameSingular.ToLower() + " with UiName <" + productCheckbox.Parent.UiName +
-                                                            "> (UniqueName: " + productCheckbox.Parent.UniqueProductSetName +
+                            Logger.Instance.LogInfoMessage("The " + DialogConnector.Obj.ItemNameSingular.ToLower() + " with UiName <" + instance.Parent.UiName +
+                                                            "> (UniqueName: " + instance.Parent.UniqueProductSetName +
                                                             ") can not be selected by preselection file and must be installed from other media.");
 
                             Logger.Instance.LogInfoMessage("After installing all " + DialogConnector.Obj.ItemNamePlural.ToLower() + " from this media, start maintenance setup with next media.");
 
-                            if (!notOnMediaList.Contains(productCheckbox.Parent.UiName)) notOnMediaList.Add(productCheckbox.Parent.UiName);
+                            if (!notOnMediaList.Contains(instance.Parent.UiName)) notOnMediaList.Add(instance.Parent.UiName);
                         }
 
                         // Rows at index 6 or 7, or with a lock message, keep their current index.
                         // Only on-media rows at index 6 are reported.
-                        if (iccb.SelectedIndex == 6 || iccb.SelectedIndex == 7 || !string.IsNullOrEmpty(productCheckbox.Parent.UiProdSetLockMessage))
+                        if (actionCombo.SelectedIndex == 6 || actionCombo.SelectedIndex == 7 || !string.IsNullOrEmpty(instance.Parent.UiProdSetLockMessage))
                         {
-                            if (productCheckbox.Parent.NotOnMedia == false && iccb.SelectedIndex == 6)
+                            if (instance.Parent.NotOnMedia == false && actionCombo.SelectedIndex == 6)
                             {
-                                psMessage.Add(productCheckbox);
+                                lockedInstances.Add(instance);
                             }
                         }
                         else
@@ -156,22 +156,22 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                             switch (DialogConnector.Obj.RunMode)
                             {
                                 case InstallStateEnum.Install:
-                                    if (iccb.SelectedIndex == 3)
+                                    if (actionCombo.SelectedIndex == 3)
                                         break;
 
-                                    iccb.SelectedIndex = 1;
+                                    actionCombo.SelectedIndex = 1;
                                     break;
                                 case InstallStateEnum.Repair:
-                                    if (iccb.SelectedIndex == 3)
+                                    if (actionCombo.SelectedIndex == 3)
                                         break;
 
-                                    iccb.SelectedIndex = 5;
+                                    actionCombo.SelectedIndex = 5;
                                     break;
                                 case InstallStateEnum.Update:
-                                    iccb.SelectedIndex = (int)productCheckbox.UiActionDefaultState;
+                                    actionCombo.SelectedIndex = (int)instance.UiActionDefaultState;
                                     break;
                                 default:
-                                    iccb.SelectedIndex = 0;
+                                    actionCombo.SelectedIndex = 0;
                                     break;
                             }
                         }
@@ -180,7 +180,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                 var errortext = string.Empty;
 
-                // When nothing matched, psMessage is also empty, so this is the only dialog shown.
+                // When nothing matched, lockedInstances is also empty, so this is the only dialog shown.
                 if (psPresent == false)
                 {
                     Logger.Instance.LogInfoMessage("No matching " + DialogConnector.Obj.ItemNamePlural.ToLower() + " in preselection file(s)");
@@ -201,10 +201,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                 // Lock messages are appended after the not-on-media text, so both appear in one
                 // dialog.
-                if (psMessage.Count > 0)
+                if (lockedInstances.Count > 0)
                 {
                     var strBuilder = new System.Text.StringBuilder();
-                    foreach (var product in psMessage)
+                    foreach (var product in lockedInstances)
                     {
                         // The resource format gets four arguments: the item noun, UiName, unique
                         // name and lock message.

@@ -274,14 +274,14 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             // runs.
             if (productSetTmp.Any() || MsCmdLineStates.Configonly)
             {
-                var dirAlreadyExistangPath = DialogConnector.Obj.FindBlockedPathsBySelection(DialogConnector.Obj.ProductSets);
+                var blockedPaths = DialogConnector.Obj.FindBlockedPathsBySelection(DialogConnector.Obj.ProductSets);
 
-                if (dirAlreadyExistangPath.Any())
+                if (blockedPaths.Any())
                 {
                     var paths = new System.Text.StringBuilder();
                     // Each key is written as a heading line, followed by its paths, one quoted
                     // path per line.
-                    foreach (var pathlist in dirAlreadyExistangPath)
+                    foreach (var pathlist in blockedPaths)
                     {
                         paths.AppendLine();
                         paths.AppendLine(pathlist.Key + ":");

@@ -59,9 +59,9 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             {
                 // The name is unique to the second. A second print in the same second reuses it,
                 // which is why an existing file is deleted first.
-                var currentTime = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + "_temp_SummaryPrint_torneTec_Setup.rtf";
+                var tempFileName = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + "_temp_SummaryPrint_torneTec_Setup.rtf";
                 var tempPath = Path.GetTempPath();
-                var printFile = Path.Combine(tempPath, currentTime);
+                var printFile = Path.Combine(tempPath, tempFileName);
                 #region Dynamic Content creation
                 if (string.IsNullOrEmpty(this.Src))
                 {
@@ -106,11 +106,11 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                     var systemSoftwarePath = Environment.GetEnvironmentVariable("ProgramW6432");
                     if (systemSoftwarePath != null)
                     {
-                        var browserPath = Path.Combine(systemSoftwarePath, "Windows NT", "Accessories", "wordpad.exe");
+                        var wordpadPath = Path.Combine(systemSoftwarePath, "Windows NT", "Accessories", "wordpad.exe");
 
-                        if (!string.IsNullOrEmpty(browserPath) && File.Exists(browserPath))
+                        if (!string.IsNullOrEmpty(wordpadPath) && File.Exists(wordpadPath))
                         {
-                            var browserProcess = new Process();
+                            var wordpadProcess = new Process();
                             var destPath = this.Src;
                             // Paths with spaces are quoted so WordPad gets a single argument. The
                             // /p switch prints to the default printer.
@@ -119,14 +119,14 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                 destPath = "\"" + destPath + "\"";
                             }
 
-                            browserProcess.StartInfo.FileName = browserPath;
-                            browserProcess.StartInfo.Arguments = "/p " + destPath;
-                            browserProcess.StartInfo.CreateNoWindow = false;
-                            browserProcess.Start();
+                            wordpadProcess.StartInfo.FileName = wordpadPath;
+                            wordpadProcess.StartInfo.Arguments = "/p " + destPath;
+                            wordpadProcess.StartInfo.CreateNoWindow = false;
+                            wordpadProcess.Start();
                             // Waiting keeps the temp file in place until WordPad exits, but it
                             // blocks the calling thread until then.
-                            browserProcess.WaitForExit();
-                            browserProcess.Dispose();
+                            wordpadProcess.WaitForExit();
+                            wordpadProcess.Dispose();
                         }
                     }
                 }

@@ -36,8 +36,8 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             if (DialogConnector.Obj.RunMode == InstallStateEnum.Uninstall) {
 				//Modify the list so that it only contains DsProductSets that have at least one entry which has UiActionDefaultState = Uninstall
 				searchResult = DialogConnector.Obj.ProductSets
-					.Where(ee => ee.DsProductSetInstances
-						.Any(ff => ff.UiActionDefaultState == InstallationActionStateEnum.Uninstall))
+					.Where(e => e.DsProductSetInstances
+						.Any(i => i.UiActionDefaultState == InstallationActionStateEnum.Uninstall))
 					.ToList();
 			}
 

@@ -54,7 +54,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
             if (SearchResultCollection.Count > 0)
             {
-                DsProductSet ds;
+                DsProductSet productSet;
                 // Each term is added to the dropdown history only once.
                 if (!cb.Items.Contains(cb.Text))
                 {
@@ -63,19 +63,19 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 switch (parameter.ToString())
                 {
                     case "Prev":
-                        ds = SearchResultCollection.GetPrevious();
+                        productSet = SearchResultCollection.GetPrevious();
                         break;
                     case "Next":
-                        ds = SearchResultCollection.GetNext();
+                        productSet = SearchResultCollection.GetNext();
                         break;
                     case "First":
-                        ds = SearchResultCollection.GetFirst();
+                        productSet = SearchResultCollection.GetFirst();
                         break;
                     default:
                         throw new Exception("Step command direction not defined. Set 'Prev' or 'Next' as CommandParameter!");
                 }
                 //get instance of current step property (1..n)
-                MainWindow.SearchBoxResultMarked = SearchResultCollection.Index + ds.UiSearchIndex;
+                MainWindow.SearchBoxResultMarked = SearchResultCollection.Index + productSet.UiSearchIndex;
                 //count result items of every string position
                 MainWindow.SearchBoxResultTotal = SearchResultCollection.Sum(e => e.UiSearchCount);
                 // Hands the result to the product view. The empty-result branch clears it.
@@ -84,7 +84,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 //read product list items
                 var products = (ProductsViewModel)Content.Rls.Product.Obj.DataContext;
                 //select found product
-                products.__SelectProductSetCommand.Execute(ds.UiName);
+                products.__SelectProductSetCommand.Execute(productSet.UiName);
             }
             else //show empty search result
             {
@@ -99,15 +99,15 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 Content.Rls.Product.SearchProductSetDetails = null;
 
                 // First() throws if ProductSets is empty.
-                var orderedProducts = DialogConnector.Obj.ProductSets.First();
+                var productSet = DialogConnector.Obj.ProductSets.First();
                 // In uninstall mode, unless Configonly is set, the first set with an instance
                 // defaulting to Uninstall is shown. First() throws if no set has one.
                 if (DialogConnector.Obj.RunMode == InstallStateEnum.Uninstall && !MsCmdLineStates.Configonly)
                 {
-                    orderedProducts = DialogConnector.Obj.ProductSets.First(e => e.DsProductSetInstances.Any(i => i.UiActionDefaultState == InstallationActionStateEnum.Uninstall));
+                    productSet = DialogConnector.Obj.ProductSets.First(e => e.DsProductSetInstances.Any(i => i.UiActionDefaultState == InstallationActionStateEnum.Uninstall));
                 }
                 var products = (ProductsViewModel)Content.Rls.Product.Obj.DataContext;
-                products.__SelectProductSetCommand.Execute(orderedProducts.UiName);
+                products.__SelectProductSetCommand.Execute(productSet.UiName);
 
                 //restore text to show search content even if empty search content is received
                 cb.Text = savedText;

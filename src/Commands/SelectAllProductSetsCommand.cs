@@ -45,10 +45,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                     // ToggleButton by its Tag.
                     child.Tag = child.Content.ToString();
                     var actionCombo = child.GetChild<ComboBox>();
-                    var dpDsProductSetInstance = DialogConnector.Obj.GetProductSetInstanceDetailsByUiIdent(child.Uid);
+                    var instance = DialogConnector.Obj.GetProductSetInstanceDetailsByUiIdent(child.Uid);
                     // Rows with a disabled action combo, or whose product set has a lock message,
                     // are left unchanged.
-                    if (actionCombo.IsEnabled && string.IsNullOrEmpty(dpDsProductSetInstance.Parent.UiProdSetLockMessage))
+                    if (actionCombo.IsEnabled && string.IsNullOrEmpty(instance.Parent.UiProdSetLockMessage))
                     {
                         // The button was disabled above, so this normally holds. In Repair mode it
                         // applies regardless.
@@ -86,7 +86,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                     // Repair resets each row to its default state and uses the
                                     // enum value as the combo index. The enum order must match the
                                     // combo item order.
-                                    actionCombo.SelectedIndex = (int)dpDsProductSetInstance.UiActionDefaultState;
+                                    actionCombo.SelectedIndex = (int)instance.UiActionDefaultState;
                                     break;
 
                                 default:
@@ -98,14 +98,14 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 }
 
                 //disable product selection result handler while deselect all products
-                var selectToggleBtn = new SelectProductsSetCommand(_listContainer);
+                var selectCommand = new SelectProductsSetCommand(_listContainer);
                 // Re-highlights the first row whose Uid contains the stored selection. Every child
                 // must be a ToggleButton, or the cast throws.
                 foreach (ToggleButton toggleButton in _listContainer.Children)
                 {
                     if (toggleButton.Uid.Contains(Content.Rls.Product.SelectedProductSetUid))
                     {
-                        selectToggleBtn.Execute(toggleButton);
+                        selectCommand.Execute(toggleButton);
                         break;
                     }
                 }

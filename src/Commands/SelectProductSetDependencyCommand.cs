@@ -366,10 +366,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 // character.
                 if (btnMaster.Uid.Contains("__") && comboBoxMaster.SelectedIndex == (int)InstallationActionStateEnum.Remove)
                 {
-                    string currentToggleButtonXXSubstring = btnMaster.Uid.Substring(1, btnMaster.Uid.Length - 1);
-                    string currentChildToggleButtonXXSubstring = childToggleButton.Uid.Substring(0, childToggleButton.Uid.Length - 1);
+                    string masterUidPart = btnMaster.Uid.Substring(1, btnMaster.Uid.Length - 1);
+                    string childUidPart = childToggleButton.Uid.Substring(0, childToggleButton.Uid.Length - 1);
 
-                    if (currentToggleButtonXXSubstring == currentChildToggleButtonXXSubstring)
+                    if (masterUidPart == childUidPart)
                     {
                         if (comboBoxSub.SelectedIndex == (int)InstallationActionStateEnum.Install)
                         {
@@ -385,10 +385,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 // are Required.
                 if (!btnMaster.Uid.Contains("__") && comboBoxMaster.SelectedIndex == (int)InstallationActionStateEnum.Install)
                 {
-                    string currentToggleButtonXXSubstring = btnMaster.Uid.Substring(0, btnMaster.Uid.Length - 1);
-                    string currentChildToggleButtonXXSubstring = childToggleButton.Uid.Substring(1, childToggleButton.Uid.Length - 1);
+                    string masterUidPart = btnMaster.Uid.Substring(0, btnMaster.Uid.Length - 1);
+                    string childUidPart = childToggleButton.Uid.Substring(1, childToggleButton.Uid.Length - 1);
 
-                    if (childToggleButton.Uid.Contains("__") && currentToggleButtonXXSubstring == currentChildToggleButtonXXSubstring && comboBoxSub.SelectedIndex != (int)InstallationActionStateEnum.Required)
+                    if (childToggleButton.Uid.Contains("__") && masterUidPart == childUidPart && comboBoxSub.SelectedIndex != (int)InstallationActionStateEnum.Required)
                     {
                         comboBoxSub.SelectedIndex = (int)InstallationActionStateEnum.Install;
                     }
@@ -415,7 +415,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                     (ToggleButton)Product.Obj.ProductSetContainer.Children[0];
             }
 
-            var comboBoxesInstallButNotDefault = new List<ComboBox>();
+            var enabledComboBoxes = new List<ComboBox>();
 
             foreach (var toggle in Product.Obj.ProductSetContainer.Children)
             {
@@ -427,7 +427,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 // state.
                 if (combobox != null && combobox.IsEnabled)
                 {
-                    comboBoxesInstallButNotDefault.Add(combobox);
+                    enabledComboBoxes.Add(combobox);
                 }
             }
 
@@ -436,7 +436,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             Product.SetProductSetDetails(instance.Parent, null);
             var pvm = (ProductsViewModel)Product.Obj.DataContext;
 
-            if (!comboBoxesInstallButNotDefault.Any())
+            if (!enabledComboBoxes.Any())
             {
                 return;
             }
@@ -447,19 +447,19 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                     // All unselected or all at index 0 offers Select all; all at index 1 offers
                     // Select none. A mixed selection leaves the label unchanged.
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == -1))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == -1))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectAll, SelectAllProductSetsCommand.SelectAllTooltip);
                         return;
                     }
 
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == 1))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == 1))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectNone, SelectAllProductSetsCommand.SelectNoneTooltip);
                         return;
                     }
 
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == 0))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == 0))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectAll, SelectAllProductSetsCommand.SelectAllTooltip);
                         return;
@@ -469,20 +469,20 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                 case InstallStateEnum.Configure:
 
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == -1))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == -1))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectAll, SelectAllProductSetsCommand.SelectAllTooltip);
                         return;
                     }
 
                     // Configure mode uses index 5 instead of 1 for "everything selected".
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == 5))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == 5))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectNone, SelectAllProductSetsCommand.SelectNoneTooltip);
                         return;
                     }
 
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == 0))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == 0))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectAll, SelectAllProductSetsCommand.SelectAllTooltip);
                         return;

@@ -38,10 +38,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 var child = (ToggleButton)listContainer.Children[i];
 
                 // The row's button is hidden on every row and shown again only on matching rows.
-                var combo = child.GetChild<Button>();
-                if (combo != null && combo.Visibility == Visibility.Visible)
+                var button = child.GetChild<Button>();
+                if (button != null && button.Visibility == Visibility.Visible)
                 {
-                    combo.Visibility = Visibility.Hidden;
+                    button.Visibility = Visibility.Hidden;
                 }
 
                 if (child.Content.ToString() == value)
@@ -52,9 +52,9 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                     // the previous value stays.
                     Content.Rls.Product.SelectedProductSetUid = child.Uid;
 
-                    if (combo != null && combo.Visibility == Visibility.Hidden)
+                    if (button != null && button.Visibility == Visibility.Hidden)
                     {
-                        combo.Visibility = Visibility.Visible;
+                        button.Visibility = Visibility.Visible;
                     }
                 }
             }
