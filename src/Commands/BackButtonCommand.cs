@@ -30,8 +30,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             // Declared with new but still reached through ICommand, because the class re-lists
             // ICommand and this public method then implements it. Back is refused once the
             // installation has started.
-            bool blReturn = base.CanExecute(parameter);
-            return blReturn && !DialogConnector.Obj.InstallationStarted;
+            return base.CanExecute(parameter) && !DialogConnector.Obj.InstallationStarted;
         }
 
 

@@ -59,7 +59,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 {
                     if (MasterSetupSession.Instance.WriteMasterSetupUnattendedIniFile(saveFile.FullName))
                     {
-                        MessageBoxResult result = DsModernDialog.ShowMessage(
+                        DsModernDialog.ShowMessage(
                             string.Format(Resources.File_saved, saveFile.Name),
                             Resources.File_successful_saved, MessageBoxButton.OK, false);
                     }

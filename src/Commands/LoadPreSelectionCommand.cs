@@ -87,8 +87,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 {
                     // The same product set may be named in several files; duplicates are dropped
                     // before matching.
-                    var productSetNamesDistinct = productSetNames.Distinct().ToList();
-                    SelectPs( productSetNamesDistinct );
+                    SelectPs( productSetNames.Distinct().ToList() );
                 }
             }
         }

@@ -18,10 +18,9 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         {
             // A parameter that is not a string gives a bare "mailto:", because concatenating null
             // adds nothing.
-            var e = parameter as string;
-            var s = "mailto:" + e;
+            var mailAddress = parameter as string;
             // The shell hands the URI to the default mail handler.
-            Process.Start(s);
+            Process.Start("mailto:" + mailAddress);
         }
     }
 }

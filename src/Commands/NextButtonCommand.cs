@@ -36,8 +36,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         {
             // Because the class lists ICommand again, interface calls from WPF map to this method.
             // Calls through a BaseCommand reference still reach the base version.
-            var baseCanExecute = base.CanExecute(parameter);
-            return baseCanExecute && !DialogConnector.Obj.InstallationStarted;
+            return base.CanExecute(parameter) && !DialogConnector.Obj.InstallationStarted;
         }
 
         private readonly object lockHandle = new object();

@@ -31,9 +31,8 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             // Without a target name, the suggested file is torneTec.rtf in the user's Documents
             // folder.
             var path = TargetName != null ?  Path.Combine(documentsFolder, TargetName) : Path.Combine(documentsFolder, "torneTec.rtf");
-            var  doc = TargetName != null ? new FileInfo(path) : new FileInfo(path);
             //get initialized fileinfo for default dialog path
-            fileInfo = doc;
+            fileInfo = new FileInfo(path);
             //return fileinfo if already exist, otherwise open save dialog
             fileInfo = fileInfo.OpenSaveFileDialog("rich text (*.rtf)|*.rtf");
 

@@ -53,8 +53,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 				((ProductsViewModel)Content.Rls.Product.Obj.DataContext).__SelectProductSetCommand.Execute(searchResult.First().UiName);
 			}
 			//to disable step buttons because of empty search result
-            ICommand searchFunc = ((MainWindowViewModel)MainWindow.Obj.DataContext).__SearchBoxStepCommand;
-            ((SearchBoxStepCommand)searchFunc).SearchResultCollection = null;
+            ((SearchBoxStepCommand)((MainWindowViewModel)MainWindow.Obj.DataContext).__SearchBoxStepCommand).SearchResultCollection = null;
         }
 
         public SearchBoxEmptyCommand()

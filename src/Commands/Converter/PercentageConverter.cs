@@ -24,8 +24,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands.Converter
             double lhs = System.Convert.ToDouble(value);
             // A product, not a quotient. E.g. value 0.4, parameter 300 gives 120; value 0.25,
             // parameter 100 gives 25.
-            double precentage = lhs * rhs;
-            return precentage;
+            return lhs * rhs;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
