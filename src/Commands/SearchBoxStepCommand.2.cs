@@ -38,7 +38,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands {
 
             // A new search always starts at the first hit, whatever direction was asked for.
             if (SearchResultCollection == null || parameter.ToString() == "First" || combobox.Text != LastSearchText) {
-                SearchResultCollection = DialogConnector.Obj.GetProductSetDetailsSearchResult((string)combobox.Text);
+                SearchResultCollection = DialogConnector.Obj.GetProductSetDetailsSearchResult(combobox.Text);
                 parameter = "First";
                 LastSearchText = combobox.Text;
             }
