@@ -203,19 +203,19 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                     // they are.
                                     case InstallationActionStateEnum.DoNotInstall when
                                         subInstance.CompareTo(subInstance.Parent.DsProductSetInstances.First()) == 0:
-                                        comboBoxDependency.SelectedIndex = 3;
+                                        comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                         subInstance.UiActionState = InstallationActionStateEnum.Required;
                                         subInstance.UiActionHiddenState = InstallationActionStateEnum.DoNotInstall;
                                         comboBoxDependency.IsEnabled = false;
                                         break;
                                     case InstallationActionStateEnum.Install:
-                                        comboBoxDependency.SelectedIndex = 3;
+                                        comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                         subInstance.UiActionState = InstallationActionStateEnum.Required;
                                         subInstance.UiActionHiddenState = InstallationActionStateEnum.Install;
                                         comboBoxDependency.IsEnabled = false;
                                         break;
                                     case InstallationActionStateEnum.Leave:
-                                        comboBoxDependency.SelectedIndex = 3;
+                                        comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                         subInstance.UiActionState = InstallationActionStateEnum.Required;
                                         subInstance.UiActionHiddenState = InstallationActionStateEnum.Leave;
                                         comboBoxDependency.IsEnabled = false;
@@ -224,7 +224,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                         // Setting -1 first makes WPF raise a selection change even
                                         // though the index is already 3.
                                         comboBoxDependency.SelectedIndex = -1;
-                                        comboBoxDependency.SelectedIndex = 3;
+                                        comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                         break;
                                     case InstallationActionStateEnum.Remove:
                                         // The prompt is shown once; later dependencies reuse the
@@ -239,7 +239,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                                         if (mbrStay == System.Windows.MessageBoxResult.No)
                                         {
-                                            comboBoxDependency.SelectedIndex = 3;
+                                            comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                             subInstance.UiActionState = InstallationActionStateEnum.Required;
                                             subInstance.UiActionHiddenState = InstallationActionStateEnum.Remove;
                                             comboBoxDependency.IsEnabled = false;
@@ -251,7 +251,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                     case InstallationActionStateEnum.Suggested:
                                         // If the clicked item is already at index 0, no prompt is
                                         // shown.
-                                        if (comboBox.SelectedIndex == 0)
+                                        if (comboBox.SelectedIndex == (int)InstallationActionStateEnum.DoNotInstall)
                                         {
                                             break;
                                         }
@@ -266,7 +266,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                         // the loop stops after this child.
                                         if (mbrDisDep == System.Windows.MessageBoxResult.No)
                                         {
-                                            comboBox.SelectedIndex = 0;
+                                            comboBox.SelectedIndex = (int)InstallationActionStateEnum.DoNotInstall;
                                             currentInstance.UiActionState = InstallationActionStateEnum.DoNotInstall;
                                             currentInstance.UiActionHiddenState = InstallationActionStateEnum.DoNotInstall;
                                             switchAllClicked = true;
@@ -280,10 +280,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                             {
                                 // Required dependencies get their selection re-raised on any
                                 // non-Install change.
-                                if (comboBoxDependency.SelectedIndex == 3)
+                                if (comboBoxDependency.SelectedIndex == (int)InstallationActionStateEnum.Required)
                                 {
                                     comboBoxDependency.SelectedIndex = -1;
-                                    comboBoxDependency.SelectedIndex = 3;
+                                    comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                 }
 
                                 var hasProductSetDependency =
@@ -294,7 +294,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                 if (!hasProductSetDependency && value == InstallationActionStateEnum.DoNotInstall)
                                 {
                                     // change comboBox to what it has been before a switch to DoNotInstall was performed
-                                    if (comboBoxDependency.SelectedIndex == 3)
+                                    if (comboBoxDependency.SelectedIndex == (int)InstallationActionStateEnum.Required)
                                     {
                                         // With a load file in interactive mode, the stored earlier
                                         // choice is replaced by DoNotInstall.
@@ -305,7 +305,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                                         if (subInstance.UiActionHiddenState == InstallationActionStateEnum.Install)
                                         {
-                                            comboBoxDependency.SelectedIndex = 1;
+                                            comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Install;
                                             subInstance.UiActionState = InstallationActionStateEnum.Install;
                                             subInstance.UiActionHiddenState = null;
                                         }
@@ -320,7 +320,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                     }
 
                                     // Items at index 6 or 7 stay disabled.
-                                    if (comboBoxDependency.SelectedIndex != 6 && comboBoxDependency.SelectedIndex != 7)
+                                    if (comboBoxDependency.SelectedIndex != (int)InstallationActionStateEnum.LockedManufacturer && comboBoxDependency.SelectedIndex != (int)InstallationActionStateEnum.Lockeddisabled)
                                     {
                                         comboBoxDependency.IsEnabled = true;
                                     }
