@@ -36,8 +36,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
         {
             // Because the class lists ICommand again, interface calls from WPF map to this method.
             // Calls through a BaseCommand reference still reach the base version.
-            var baseCanExecute = base.CanExecute(parameter);
-            return baseCanExecute && !DialogConnector.Obj.InstallationStarted;
+            return base.CanExecute(parameter) && !DialogConnector.Obj.InstallationStarted;
         }
 
         private readonly object lockHandle = new object();
@@ -51,7 +50,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             // Lock whole method (thread safety, multiple events fired)
             lock (lockHandle)
             {
-                if (!Executeable)
+                if (!Executable)
                 {
                     // Single call of next command
                     return;
@@ -274,14 +273,14 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             // runs.
             if (productSetTmp.Any() || MsCmdLineStates.Configonly)
             {
-                var dirAlreadyExistangPath = DialogConnector.Obj.FindBlockedPathsBySelection(DialogConnector.Obj.ProductSets);
+                var blockedPaths = DialogConnector.Obj.FindBlockedPathsBySelection(DialogConnector.Obj.ProductSets);
 
-                if (dirAlreadyExistangPath.Any())
+                if (blockedPaths.Any())
                 {
                     var paths = new System.Text.StringBuilder();
                     // Each key is written as a heading line, followed by its paths, one quoted
                     // path per line.
-                    foreach (var pathlist in dirAlreadyExistangPath)
+                    foreach (var pathlist in blockedPaths)
                     {
                         paths.AppendLine();
                         paths.AppendLine(pathlist.Key + ":");

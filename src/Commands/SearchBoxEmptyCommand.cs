@@ -36,8 +36,8 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             if (DialogConnector.Obj.RunMode == InstallStateEnum.Uninstall) {
 				//Modify the list so that it only contains DsProductSets that have at least one entry which has UiActionDefaultState = Uninstall
 				searchResult = DialogConnector.Obj.ProductSets
-					.Where(ee => ee.DsProductSetInstances
-						.Any(ff => ff.UiActionDefaultState == InstallationActionStateEnum.Uninstall))
+					.Where(e => e.DsProductSetInstances
+						.Any(i => i.UiActionDefaultState == InstallationActionStateEnum.Uninstall))
 					.ToList();
 			}
 
@@ -53,8 +53,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 				((ProductsViewModel)Content.Rls.Product.Obj.DataContext).__SelectProductSetCommand.Execute(searchResult.First().UiName);
 			}
 			//to disable step buttons because of empty search result
-            ICommand searchFunc = ((MainWindowViewModel)MainWindow.Obj.DataContext).__SearchBoxStepCommand;
-            ((SearchBoxStepCommand)searchFunc).SearchResultCollection = null;
+            ((SearchBoxStepCommand)((MainWindowViewModel)MainWindow.Obj.DataContext).__SearchBoxStepCommand).SearchResultCollection = null;
         }
 
         public SearchBoxEmptyCommand()

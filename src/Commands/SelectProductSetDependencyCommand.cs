@@ -203,19 +203,19 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                     // they are.
                                     case InstallationActionStateEnum.DoNotInstall when
                                         subInstance.CompareTo(subInstance.Parent.DsProductSetInstances.First()) == 0:
-                                        comboBoxDependency.SelectedIndex = 3;
+                                        comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                         subInstance.UiActionState = InstallationActionStateEnum.Required;
                                         subInstance.UiActionHiddenState = InstallationActionStateEnum.DoNotInstall;
                                         comboBoxDependency.IsEnabled = false;
                                         break;
                                     case InstallationActionStateEnum.Install:
-                                        comboBoxDependency.SelectedIndex = 3;
+                                        comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                         subInstance.UiActionState = InstallationActionStateEnum.Required;
                                         subInstance.UiActionHiddenState = InstallationActionStateEnum.Install;
                                         comboBoxDependency.IsEnabled = false;
                                         break;
                                     case InstallationActionStateEnum.Leave:
-                                        comboBoxDependency.SelectedIndex = 3;
+                                        comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                         subInstance.UiActionState = InstallationActionStateEnum.Required;
                                         subInstance.UiActionHiddenState = InstallationActionStateEnum.Leave;
                                         comboBoxDependency.IsEnabled = false;
@@ -224,7 +224,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                         // Setting -1 first makes WPF raise a selection change even
                                         // though the index is already 3.
                                         comboBoxDependency.SelectedIndex = -1;
-                                        comboBoxDependency.SelectedIndex = 3;
+                                        comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                         break;
                                     case InstallationActionStateEnum.Remove:
                                         // The prompt is shown once; later dependencies reuse the
@@ -239,7 +239,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                                         if (mbrStay == System.Windows.MessageBoxResult.No)
                                         {
-                                            comboBoxDependency.SelectedIndex = 3;
+                                            comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                             subInstance.UiActionState = InstallationActionStateEnum.Required;
                                             subInstance.UiActionHiddenState = InstallationActionStateEnum.Remove;
                                             comboBoxDependency.IsEnabled = false;
@@ -251,7 +251,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                     case InstallationActionStateEnum.Suggested:
                                         // If the clicked item is already at index 0, no prompt is
                                         // shown.
-                                        if (comboBox.SelectedIndex == 0)
+                                        if (comboBox.SelectedIndex == (int)InstallationActionStateEnum.DoNotInstall)
                                         {
                                             break;
                                         }
@@ -266,7 +266,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                         // the loop stops after this child.
                                         if (mbrDisDep == System.Windows.MessageBoxResult.No)
                                         {
-                                            comboBox.SelectedIndex = 0;
+                                            comboBox.SelectedIndex = (int)InstallationActionStateEnum.DoNotInstall;
                                             currentInstance.UiActionState = InstallationActionStateEnum.DoNotInstall;
                                             currentInstance.UiActionHiddenState = InstallationActionStateEnum.DoNotInstall;
                                             switchAllClicked = true;
@@ -280,10 +280,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                             {
                                 // Required dependencies get their selection re-raised on any
                                 // non-Install change.
-                                if (comboBoxDependency.SelectedIndex == 3)
+                                if (comboBoxDependency.SelectedIndex == (int)InstallationActionStateEnum.Required)
                                 {
                                     comboBoxDependency.SelectedIndex = -1;
-                                    comboBoxDependency.SelectedIndex = 3;
+                                    comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Required;
                                 }
 
                                 var hasProductSetDependency =
@@ -294,7 +294,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                 if (!hasProductSetDependency && value == InstallationActionStateEnum.DoNotInstall)
                                 {
                                     // change comboBox to what it has been before a switch to DoNotInstall was performed
-                                    if (comboBoxDependency.SelectedIndex == 3)
+                                    if (comboBoxDependency.SelectedIndex == (int)InstallationActionStateEnum.Required)
                                     {
                                         // With a load file in interactive mode, the stored earlier
                                         // choice is replaced by DoNotInstall.
@@ -305,7 +305,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                                         if (subInstance.UiActionHiddenState == InstallationActionStateEnum.Install)
                                         {
-                                            comboBoxDependency.SelectedIndex = 1;
+                                            comboBoxDependency.SelectedIndex = (int)InstallationActionStateEnum.Install;
                                             subInstance.UiActionState = InstallationActionStateEnum.Install;
                                             subInstance.UiActionHiddenState = null;
                                         }
@@ -320,7 +320,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                                     }
 
                                     // Items at index 6 or 7 stay disabled.
-                                    if (comboBoxDependency.SelectedIndex != 6 && comboBoxDependency.SelectedIndex != 7)
+                                    if (comboBoxDependency.SelectedIndex != (int)InstallationActionStateEnum.LockedManufacturer && comboBoxDependency.SelectedIndex != (int)InstallationActionStateEnum.Lockeddisabled)
                                     {
                                         comboBoxDependency.IsEnabled = true;
                                     }
@@ -366,10 +366,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 // character.
                 if (btnMaster.Uid.Contains("__") && comboBoxMaster.SelectedIndex == (int)InstallationActionStateEnum.Remove)
                 {
-                    string currentToggleButtonXXSubstring = btnMaster.Uid.Substring(1, btnMaster.Uid.Length - 1);
-                    string currentChildToggleButtonXXSubstring = childToggleButton.Uid.Substring(0, childToggleButton.Uid.Length - 1);
+                    string masterUidPart = btnMaster.Uid.Substring(1, btnMaster.Uid.Length - 1);
+                    string childUidPart = childToggleButton.Uid.Substring(0, childToggleButton.Uid.Length - 1);
 
-                    if (currentToggleButtonXXSubstring == currentChildToggleButtonXXSubstring)
+                    if (masterUidPart == childUidPart)
                     {
                         if (comboBoxSub.SelectedIndex == (int)InstallationActionStateEnum.Install)
                         {
@@ -385,10 +385,10 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 // are Required.
                 if (!btnMaster.Uid.Contains("__") && comboBoxMaster.SelectedIndex == (int)InstallationActionStateEnum.Install)
                 {
-                    string currentToggleButtonXXSubstring = btnMaster.Uid.Substring(0, btnMaster.Uid.Length - 1);
-                    string currentChildToggleButtonXXSubstring = childToggleButton.Uid.Substring(1, childToggleButton.Uid.Length - 1);
+                    string masterUidPart = btnMaster.Uid.Substring(0, btnMaster.Uid.Length - 1);
+                    string childUidPart = childToggleButton.Uid.Substring(1, childToggleButton.Uid.Length - 1);
 
-                    if (childToggleButton.Uid.Contains("__") && currentToggleButtonXXSubstring == currentChildToggleButtonXXSubstring && comboBoxSub.SelectedIndex != (int)InstallationActionStateEnum.Required)
+                    if (childToggleButton.Uid.Contains("__") && masterUidPart == childUidPart && comboBoxSub.SelectedIndex != (int)InstallationActionStateEnum.Required)
                     {
                         comboBoxSub.SelectedIndex = (int)InstallationActionStateEnum.Install;
                     }
@@ -415,7 +415,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                     (ToggleButton)Product.Obj.ProductSetContainer.Children[0];
             }
 
-            var comboBoxesInstallButNotDefault = new List<ComboBox>();
+            var enabledComboBoxes = new List<ComboBox>();
 
             foreach (var toggle in Product.Obj.ProductSetContainer.Children)
             {
@@ -427,7 +427,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
                 // state.
                 if (combobox != null && combobox.IsEnabled)
                 {
-                    comboBoxesInstallButNotDefault.Add(combobox);
+                    enabledComboBoxes.Add(combobox);
                 }
             }
 
@@ -436,7 +436,7 @@ namespace torneTec.SetupGen.MasterSetup.Commands
             Product.SetProductSetDetails(instance.Parent, null);
             var pvm = (ProductsViewModel)Product.Obj.DataContext;
 
-            if (!comboBoxesInstallButNotDefault.Any())
+            if (!enabledComboBoxes.Any())
             {
                 return;
             }
@@ -447,19 +447,19 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                     // All unselected or all at index 0 offers Select all; all at index 1 offers
                     // Select none. A mixed selection leaves the label unchanged.
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == -1))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == -1))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectAll, SelectAllProductSetsCommand.SelectAllTooltip);
                         return;
                     }
 
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == 1))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == 1))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectNone, SelectAllProductSetsCommand.SelectNoneTooltip);
                         return;
                     }
 
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == 0))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == 0))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectAll, SelectAllProductSetsCommand.SelectAllTooltip);
                         return;
@@ -469,20 +469,20 @@ namespace torneTec.SetupGen.MasterSetup.Commands
 
                 case InstallStateEnum.Configure:
 
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == -1))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == -1))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectAll, SelectAllProductSetsCommand.SelectAllTooltip);
                         return;
                     }
 
                     // Configure mode uses index 5 instead of 1 for "everything selected".
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == 5))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == 5))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectNone, SelectAllProductSetsCommand.SelectNoneTooltip);
                         return;
                     }
 
-                    if (comboBoxesInstallButNotDefault.All(e => e.SelectedIndex == 0))
+                    if (enabledComboBoxes.All(e => e.SelectedIndex == 0))
                     {
                         SetSelectAllButton(pvm, SelectAllProductSetsCommand.SelectAll, SelectAllProductSetsCommand.SelectAllTooltip);
                         return;
