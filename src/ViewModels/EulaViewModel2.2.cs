@@ -66,14 +66,14 @@ namespace torneTec.SetupGen.MasterSetup.ViewModels
         /// "Eula.rtf" becomes "Eula_42.rtf". Names that are null, empty or four characters or
         /// shorter come back unchanged.
         /// </summary>
-        string CreateSaveName(string s)
+        string CreateSaveName(string documentName)
         {
             string fileNameWithExtension = LoadDocumentName;
 
             int positionBeforeExtension = 4; // Wir gehen davon aus, dass die Datei immer mindestens einen Punkt und eine Dateinameerweiterung hat
-            if (!String.IsNullOrEmpty(s) && s.Length > positionBeforeExtension)
+            if (!String.IsNullOrEmpty(documentName) && documentName.Length > positionBeforeExtension)
             {
-                fileNameWithExtension = s.Insert(s.Length - positionBeforeExtension, "_" + DialogConnector.Obj.DvdId);
+                fileNameWithExtension = documentName.Insert(documentName.Length - positionBeforeExtension, "_" + DialogConnector.Obj.DvdId);
             }
             return fileNameWithExtension;
         }

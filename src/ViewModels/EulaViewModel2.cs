@@ -110,20 +110,20 @@ namespace torneTec.SetupGen.MasterSetup.ViewModels
         /// <summary>
         /// Creates the name of the save.
         /// </summary>
-        /// <param name="s">The s.</param>
+        /// <param name="documentName">The document name.</param>
         /// <returns></returns>
-        private string CreateSaveName(string s)
+        private string CreateSaveName(string documentName)
         {
-            // The fallback is LoadDocumentName unchanged, which is returned when s is null or
+            // The fallback is LoadDocumentName unchanged, which is returned when documentName is null or
             // empty, or no longer than ".rtf".
-            string _s = this.LoadDocumentName;
+            string saveName = this.LoadDocumentName;
             int len = ".rtf".Length;
             // The length test keeps the insert position above zero. The DvdId is put before the
             // last four characters whether or not the name ends in ".rtf", so "torneTec_EULA2.rtf"
             // with DvdId 42 becomes "torneTec_EULA2_42.rtf".
-            if (!string.IsNullOrEmpty(s) && s.Length > len)
-                _s = s.Insert((s.Length - len), "_" + DialogConnector.Obj.DvdId); // e.g. "torneTec_EULA2_{DVDID}.rtf"
-            return _s;
+            if (!string.IsNullOrEmpty(documentName) && documentName.Length > len)
+                saveName = documentName.Insert((documentName.Length - len), "_" + DialogConnector.Obj.DvdId); // e.g. "torneTec_EULA2_{DVDID}.rtf"
+            return saveName;
         }
 
         /// <summary>
