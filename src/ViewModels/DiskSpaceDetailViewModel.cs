@@ -202,10 +202,9 @@ namespace torneTec.SetupGen.MasterSetup.ViewModels
                 }
                 else
                 {
-                    IEnumerable enumerable = GetErrors(nameof(__GlobalInstallationPath));
                     // The cast requires GetErrors to return a List<ValidationResult> for this
                     // property name; only the first error is shown.
-                    List<ValidationResult> listErrors = (List<ValidationResult>)enumerable;
+                    List<ValidationResult> listErrors = (List<ValidationResult>)GetErrors(nameof(__GlobalInstallationPath));
                     ValidationResult error = listErrors.FirstOrDefault();
                     if (DsModernDialog.BtnMessage != null && error != null)
                     {
