@@ -41,7 +41,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         
         private static bool InitialStartImCheckBoxChecked { get; set; }
 
-        private static StackPanel __LeftDiskSpaceItem { get; set; }
+        private static StackPanel LeftDiskSpaceItem { get; set; }
 
         #endregion property
 
@@ -51,11 +51,11 @@ namespace torneTec.SetupGen.MasterSetup.Pages
         {
             if (show)
             {
-                __LeftDiskSpaceItem.Visibility = Visibility.Visible;
+                LeftDiskSpaceItem.Visibility = Visibility.Visible;
             }
             else
             {
-                __LeftDiskSpaceItem.Visibility = Visibility.Collapsed;
+                LeftDiskSpaceItem.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -248,7 +248,7 @@ namespace torneTec.SetupGen.MasterSetup.Pages
 
             LeftDiskSpace.Visibility = Visibility.Collapsed;
 
-            __LeftDiskSpaceItem = LeftDiskSpace;
+            LeftDiskSpaceItem = LeftDiskSpace;
 
             DirtyFlagShutDownCheckBox = false;
             DirtyFlagStartImCheckBox = false;
